@@ -1,0 +1,283 @@
+using UnityEngine;
+using System;
+
+public class CUISuccessEffect : MonoBehaviour
+{
+    public UISprite m_pMainSprite;
+    public UISprite m_pBgSprite;
+    public GameObject m_pBubbleObject;
+
+    //콜백 이벤트
+    Action m_pEventCallBack;
+
+    public int m_nMoveState = 0;
+
+    private float m_fMoveTick = 0;
+    private float m_fMoveSpeed = 0;
+
+    public float m_fFirstMoveSpeed = 1400.0f;
+    public float m_fSecondMoveSpeed = 150.00f;
+    private float m_fCheckTime = 0.6f;
+    public float m_fEndMoveSpeed = 1600.0f;
+
+    private Vector3 m_vInitPositon = Vector3.zero;
+    private Vector3 m_vStartPositon = Vector3.zero;
+    private Vector3 m_vTargetPositon = Vector3.zero;
+
+    private Vector3 m_vDir = Vector3.zero;
+
+    public E_Direction m_eDirection = E_Direction.eUp;
+
+    // Use this for initialization
+    void Start()
+    {
+
+    }
+
+    public void PlayChanracterAnimation(Action eventCallBack)
+    {
+        Debug.Log("PlaySuccessCharacter():");
+
+        m_vInitPositon = m_pMainSprite.gameObject.transform.localPosition;
+
+        m_pEventCallBack = eventCallBack;
+
+        InitFirstMove();
+    }
+
+    void SetActiveCount(bool bActive)
+    {
+        m_pBubbleObject.SetActive(bActive);
+    }
+
+    void InitFirstMove()
+    {
+        if (m_eDirection == E_Direction.eUp)
+        {
+            CSoundManager.Get.PlaySound(Vector2.zero, "CharacterShow");
+
+            m_vDir = Vector3.up;
+            m_vStartPositon = m_pMainSprite.gameObject.transform.localPosition;
+            m_vTargetPositon = m_vStartPositon;
+            m_vTargetPositon.y = -150.0f;
+        }
+        else if (m_eDirection == E_Direction.eRight)
+        {
+            m_vDir = Vector3.right;
+            m_vStartPositon = m_pMainSprite.gameObject.transform.localPosition;
+            m_vTargetPositon = m_vStartPositon;
+
+            m_vTargetPositon.x = -244.0f;
+        }
+
+        m_nMoveState = 1;
+        m_fMoveTick = 0;
+
+        m_fMoveSpeed = m_fFirstMoveSpeed;
+
+        if (m_eDirection == E_Direction.eRight)
+        {
+            SetActiveCount(false);
+        }
+
+    }
+
+    void InitSecondMove()
+    {
+        if (m_eDirection == E_Direction.eUp)
+        {
+            m_vDir = Vector3.up;
+            m_vStartPositon = m_pMainSprite.gameObject.transform.localPosition;
+            m_vTargetPositon = m_vStartPositon;
+
+            m_vTargetPositon.y = -100.0f;
+        }
+        else if (m_eDirection == E_Direction.eRight)
+        {
+            m_vDir = Vector3.right;
+            m_vStartPositon = m_pMainSprite.gameObject.transform.localPosition;
+            m_vTargetPositon = m_vStartPositon;
+        }
+
+        m_nMoveState = 2;
+        m_fMoveTick = 0;
+
+        m_fMoveSpeed = m_fSecondMoveSpeed;
+
+        if (m_eDirection == E_Direction.eUp)
+        {
+            m_fCheckTime = 0.6f;
+        }
+        else if (m_eDirection == E_Direction.eRight)
+        {
+            m_fCheckTime = 1.20f;
+
+            SetActiveCount(true);
+        }
+    }
+
+    void InitEndMove()
+    {
+        if (m_eDirection == E_Direction.eUp)
+        {
+            m_vDir = Vector3.down;
+            m_vStartPositon = m_pMainSprite.gameObject.transform.localPosition;
+            m_vTargetPositon = m_vInitPositon;
+        }
+        else if (m_eDirection == E_Direction.eRight)
+        {
+            m_vDir = Vector3.left;
+            m_vStartPositon = m_pMainSprite.gameObject.transform.localPosition;
+            m_vTargetPositon = m_vInitPositon;
+        }
+
+        m_nMoveState = 3;
+        m_fMoveTick = 0;
+
+        m_fMoveSpeed = m_fEndMoveSpeed;
+
+        if (m_eDirection == E_Direction.eRight)
+        {
+            SetActiveCount(false);
+        }
+    }
+
+    void CallBackEvent()
+    {
+        m_nMoveState = 0;
+
+        if (m_pEventCallBack != null)
+        {
+            m_pEventCallBack();
+        }
+
+        Destroy(this.gameObject);
+    }
+
+    //dir , state : 1 .. 3
+    bool Update_MoveArride()
+    {
+        bool bArride = false;
+
+        float fTemp = Time.deltaTime * m_fMoveSpeed;
+
+        var vTemp = m_vDir * fTemp;
+
+        var fDistace = (m_vTargetPositon - m_pMainSprite.gameObject.transform.localPosition).magnitude;
+        if (vTemp.magnitude >= fDistace)
+        {
+            bArride = true;
+
+            m_pMainSprite.gameObject.transform.localPosition = m_vTargetPositon;
+        }
+        else
+        {
+            m_pMainSprite.gameObject.transform.localPosition += vTemp;
+        }
+
+        return bArride;
+    }
+
+    public void Update_BgAlpha()
+    {
+        if (m_nMoveState == 1)
+        {
+            m_pBgSprite.alpha += Time.deltaTime * 1.0f;
+
+            if (m_pBgSprite.alpha >= 1.0f)
+            {
+                m_pBgSprite.alpha = 1.0f;
+            }
+        }
+        else
+        {
+            m_pBgSprite.alpha -= Time.deltaTime * 1.0f;
+
+            if (m_pBgSprite.alpha <= 0.0f)
+            {
+                m_pBgSprite.alpha = 0.0f;
+            }
+        }
+    }
+
+    void Update_UpDirection()
+    {
+        if (m_nMoveState == 1)
+        {
+            Update_BgAlpha();
+
+            if (Update_MoveArride() == true)
+            {
+                InitSecondMove();
+            }
+        }
+        else if (m_nMoveState == 2)
+        {
+            m_fMoveTick += Time.deltaTime;
+
+            if (Update_MoveArride() == true && m_fMoveTick >= m_fCheckTime)
+            {
+                InitEndMove();
+            }
+        }
+        else if (m_nMoveState == 3)
+        {
+            Update_BgAlpha();
+
+            if (Update_MoveArride() == true)
+            {
+                CallBackEvent();
+            }
+        }
+    }
+
+    void Update_RightDirection()
+    {
+        if (m_nMoveState == 1)
+        {
+            Update_BgAlpha();
+
+            if (Update_MoveArride() == true)
+            {
+                InitSecondMove();
+
+            }
+        }
+        else if (m_nMoveState == 2)
+        {
+            m_fMoveTick += Time.deltaTime;
+
+            if (Update_MoveArride() == true && m_fMoveTick >= m_fCheckTime)
+            {
+                InitEndMove();
+            }
+        }
+        else if (m_nMoveState == 3)
+        {
+            Update_BgAlpha();
+
+            if (Update_MoveArride() == true)
+            {
+                CallBackEvent();
+            }
+        }
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        switch (m_eDirection)
+        {
+            case E_Direction.eUp:
+                {
+                    Update_UpDirection();
+                }
+                break;
+            case E_Direction.eRight:
+                {
+                    Update_RightDirection();
+                }
+                break;
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class CUIEntity : MonoBehaviour 
+{
+	public CUIEntity() 
+	{
+
+	}
+
+	void Start()
+	{
+
+	}
+
+	void Update()
+	{
+
+	}
+}
