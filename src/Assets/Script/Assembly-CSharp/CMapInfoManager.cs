@@ -1377,7 +1377,7 @@ public class CMapInfoManager : MonoBehaviour
         return pResultList;
     }
 
-    public void ResetTileOwner(int nAreaIndex, int nTileIndex, CJewelEntity pOwnerJewelEntity, CJewelEntity pEqualCheckEntity = null)
+    public void ResetTileOwner(int nAreaIndex, int nTileIndex, CJewelEntity pOwnerJewelEntity = null, CJewelEntity pEqualCheckEntity = null)
     {
         CTileEntity pTileEntity = CMapInfoManager.Get.GetTileEntity(nAreaIndex, nTileIndex);
         if (pEqualCheckEntity != null)

@@ -538,7 +538,7 @@ public class CJewelEntity : CEntityBase
 	{
 		if(m_pAnimCtrl != null)
 		{
-			string strAniStateName = m_pAnimCtrl.GetRemoveAnimationName(m_eCreateEntityObjectType);
+			m_pAnimCtrl.GetRemoveAnimationName(m_eCreateEntityObjectType);
 			m_pAnimCtrl.PlayJewelDestroyAnimation();
 		}
 		
@@ -648,7 +648,7 @@ public class CJewelEntity : CEntityBase
 	/// <summary>
 	/// 보석의 터치에 의해 이동할 보석을 세팅한다.
 	/// </summary>
-	public void TargetChange(int nTargetTileIndex, E_EntityMoveState eEntityMoveState)
+	public void TargetChange(int nTargetTileIndex, E_EntityMoveState eEntityMoveState = E_EntityMoveState.eStart)
 	{
         IsActive = true;
         m_eEntityMoveState = eEntityMoveState;

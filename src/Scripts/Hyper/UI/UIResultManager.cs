@@ -373,8 +373,8 @@ public sealed class CUIResultManager : CUIBase
 			return;
 		
 		CAdmobManager.Get.TopBannerHide();
-		CStateManager.Get.RemoveInGameBeforeState();
-		CSceneManager.Get.LoadScene(E_SceneType.eLobby, E_LobbyBackAction.eFromIngameSelectToMenu);
+		CStateManager.Get.RemoveInGameBeforeState(E_PositionState.eNone);
+		CSceneManager.Get.LoadScene(E_SceneType.eLobby, 101002);
 	}
 
 	public void OnClickRePlay()

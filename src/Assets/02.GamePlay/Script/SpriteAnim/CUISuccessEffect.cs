@@ -34,7 +34,7 @@ public class CUISuccessEffect : MonoBehaviour
 
     }
 
-    public void PlayChanracterAnimation(Action eventCallBack)
+    public void PlayChanracterAnimation(Action eventCallBack = null)
     {
         Debug.Log("PlaySuccessCharacter():");
 

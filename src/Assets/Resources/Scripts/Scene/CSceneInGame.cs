@@ -1706,10 +1706,10 @@ public class CSceneInGame : CSceneBase {
             if (IsPicking()) {
                 int nTileIndex = GetTileIndex();
                 if ( CTutorialManager.Get.TutorilalProgressState ) {
-                    if ( CTutorialManager.Get.NowTutorialGroupData.TutorialType == E_TutorialSType.eJewelMove
+                    if ( CTutorialManager.Get.NowTutorialGroupData.TutorialType == E_TutorialType.eMove
                         && CTutorialManager.Get.NowTutorialGroupData.MoveIndex != nTileIndex ) {
                         return;
-                    } else if ( CTutorialManager.Get.NowTutorialGroupData.TutorialType != E_TutorialSType.eJewelMove ) {
+                    } else if ( CTutorialManager.Get.NowTutorialGroupData.TutorialType != E_TutorialType.eMove ) {
                         return;
                     }
                 }

@@ -676,9 +676,9 @@ public class CStateManager : MonoBehaviour
 
                             if (pRewardRandomItemPopupUI != null)
                             {
-                                if (pRewardRandomItemPopupUI.m_eItemOpenStateType == CUIRewardRandomItemPopup.E_RandomItemOpenState.eFinishItemOpenState)
+                                if (pRewardRandomItemPopupUI.m_eItemOpenStateType == E_RandomItemOpenState.eFinishItemOpenState)
                                 {
-                                    pRewardRandomItemPopupUI.m_eItemOpenStateType = CUIRewardRandomItemPopup.E_RandomItemOpenState.eNone;
+                                    pRewardRandomItemPopupUI.m_eItemOpenStateType = E_RandomItemOpenState.eNone;
                                     pRewardRandomItemPopupUI.m_pReceiptItemPopup.SetLobbyReset();
                                     Get.InState(E_PositionState.eStageStartPopup, E_PositionState.eNone, true);
                                 }

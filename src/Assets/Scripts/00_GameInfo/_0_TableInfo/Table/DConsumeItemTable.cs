@@ -1,0 +1,31 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class DConsumeItemTable
+{
+	Dictionary<int, DConsumeItem> m_dicTable = new Dictionary<int, DConsumeItem>();
+
+	// Default constructor - the rows are loaded later by LoadData
+	public DConsumeItemTable()
+	{
+	}
+
+	public void LoadData(CTextParseMng pMng, string strFilePathName)
+	{
+		pMng.Read_Int_OnlyKey_Table(strFilePathName, m_dicTable);
+	}
+	public DConsumeItem GetData(int Key)
+	{
+		if (!m_dicTable.ContainsKey(Key))
+		{
+			return null;
+		}
+
+		return m_dicTable[Key];
+	}
+
+	public Dictionary<int, DConsumeItem> GetDictionaryAllData()
+	{
+		return m_dicTable;
+	}
+}
