@@ -80,6 +80,8 @@ public class GameHost
         for (int c = 0; c < t.childCount; c++) Search(t.GetChild(c), name, matches, false);
     }
 
+    static bool Grey(UILabel label) { return label.color.r < 0.9f && label.color.r == label.color.g && label.color.g == label.color.b; }
+
     static string Plain(string name) { return name.Replace("(Clone)", "").Trim(); }
 
     // The visible screens: each active UI's labels and buttons, the board, and what OnGUI drew.
@@ -115,7 +117,7 @@ public class GameHost
             if (!ch.gameObject.activeInHierarchy) continue;
             string p = path + Plain(ch.name);
             UILabel label = ch.GetComponent<UILabel>();
-            if (label != null && !string.IsNullOrEmpty(label.text)) sb.Append("  ").Append(p).Append(": ").Append(label.text.Replace("\n", " ")).Append('\n');
+            if (label != null && !string.IsNullOrEmpty(label.text)) sb.Append("  ").Append(p).Append(": ").Append(label.text.Replace("\n", " ")).Append(Grey(label) ? " (grey)" : "").Append('\n');
             if (ch.GetComponent<UIButton>() != null) sb.Append("  (button) ").Append(p).Append('\n');
             ShowWidgets(ch, p + "/", sb);
         }
