@@ -199,6 +199,12 @@ public class CSoundManager : MonoBehaviour
         {
             return;
         }
+        // the same effect plays at most MaxLimitCount times at once.
+        ClipEntity.currentCount = GetPlayingCount(ClipEntity.clip);
+        if (ClipEntity.Playable == false)
+        {
+            return;
+        }
         // 효과음 위치.
         targetAudioSource.transform.position = position;
         targetAudioSource.clip = ClipEntity.clip;
@@ -476,6 +482,19 @@ public class CSoundManager : MonoBehaviour
                 audioSource.Stop();
             }
         });
+    }
+
+    int GetPlayingCount(AudioClip clip)
+    {
+        int nCount = 0;
+        foreach (AudioSource audioSource in m_pAudioSourceArray)
+        {
+            if (audioSource != null && audioSource.isPlaying && audioSource.clip == clip)
+            {
+                nCount++;
+            }
+        }
+        return nCount;
     }
 
     AudioSource GetUsableAudioSource()

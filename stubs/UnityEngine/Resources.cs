@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Resources (Unity is not rebuilt): reads src/Assets/Resources; .prefab files in the plain layout of DESIGN.md become inactive template GameObjects.
+// Stand-in for UnityEngine's Resources (Unity is not rebuilt): reads src/Assets/Resources; .prefab files in the plain layout of DESIGN.md become inactive template GameObjects; a .guiskin file a blank GUISkin.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -74,6 +74,7 @@ namespace UnityEngine
                 case ".txt": case ".json": case ".bytes": case ".csv": case ".xml": return typeof(TextAsset);
                 case ".png": case ".jpg": case ".jpeg": case ".tga": return typeof(Texture2D);
                 case ".wav": case ".ogg": case ".mp3": return typeof(AudioClip);
+                case ".guiskin": return typeof(GUISkin);
             }
             return null;
         }
@@ -142,6 +143,8 @@ namespace UnityEngine
             }
             else if (type == typeof(Texture2D))
                 asset = new Texture2D(4, 4) { name = strName };
+            else if (type == typeof(GUISkin))
+                asset = new GUISkin { name = strName };
             else
                 asset = new AudioClip { name = strName };
             s_mapAsset[file] = asset;

@@ -6210,7 +6210,7 @@ public class CMapInfoManager : MonoBehaviour
         if (bEnd == true)
         {
             bool bReturnChecking = false;
-            if(m_eSpecialRemoveState == E_SpecialRemoveState.eNone)
+            if(m_eSpecialRemoveState == E_SpecialRemoveState.eEqualJewelRemove)
             {
                 ClearActEntity();
                 bReturnChecking = true;

@@ -1700,7 +1700,7 @@ public class CJewelEntity : CEntityBase
 					CheckArridInit();
 				}
 
-				if(CMapInfoManager.Get.m_eGamePlayEvent == E_GamePlayEvent.eNone)
+				if(CMapInfoManager.Get.m_eGamePlayEvent == E_GamePlayEvent.eJewelChangeStart)
 				{
 					if(m_bArrid == true)
 					{

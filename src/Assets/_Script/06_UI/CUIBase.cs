@@ -40,8 +40,10 @@ public class CUIBase : MonoBehaviour
             yield break;
         }
 
+        // shown at once and faded in; it ends in SetVisible(true) (the UI's Initialize) the frame after the fade,
+        // so after what the caller does when its own wait of the fade time is over (CSceneInGame.ProcessStart: InitQuest)
         SetAlpha(0f);
-        SetVisible(true);
+        gameObject.SetActive(true);
 
         float fTick = 0f;
         while (fTick < fTime)
@@ -50,7 +52,9 @@ public class CUIBase : MonoBehaviour
             fTick += Time.deltaTime;
             SetAlpha(Mathf.Clamp01(fTick / fTime));
         }
+        yield return null;
         SetAlpha(1f);
+        SetVisible(true);
     }
 
     public IEnumerator FadeOut(float fTime)

@@ -613,7 +613,7 @@ public sealed class CUIOptionManager : CUIBase
 
         SetLogInState();
 
-        CGameDataManager.Get.AccountInfo.SaveData();
+        CGameDataManager.Get.SaveAccountData();
     }
 
     public void OnEventLoadData(bool result)

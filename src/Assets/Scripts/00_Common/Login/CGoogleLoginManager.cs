@@ -290,6 +290,7 @@ public class CGoogleLoginManager : MonoBehaviour
         {
             UnityEngine.Debug.LogWarning("Error opening Saved Game" + _status);
             m_eDataStateType = E_DataStateType.eNone;
+            CUIManager.Get.RemoveWaitingUI();
         }
 
     }

@@ -184,6 +184,12 @@ public sealed class CAdmobManager : MonoBehaviour
         //OnAdOpening() -> 오픈
         //OnAdStarted() -> 시작
 
+        m_rewardAd.OnAdRewarded -= OnAdRewarded;
+        m_rewardAd.OnAdClosed -= OnAdClosed;
+        m_rewardAd.OnAdFailedToLoad -= OnAdFailedToLoad;
+        m_rewardAd.OnAdLoaded -= OnAdLoaded;
+        m_rewardAd.OnAdOpening -= OnAdOpening;
+        m_rewardAd.OnAdStarted -= OnAdStarted;
         m_rewardAd.OnAdRewarded += OnAdRewarded;
         m_rewardAd.OnAdClosed += OnAdClosed;
         m_rewardAd.OnAdFailedToLoad += OnAdFailedToLoad;

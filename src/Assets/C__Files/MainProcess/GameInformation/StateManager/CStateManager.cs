@@ -236,7 +236,6 @@ public class CStateManager : MonoBehaviour
 
             case E_PositionState.eAdvertiseRewardPopup:
                 //------------------------------------------------------------------------------------------------------- 
-                CUIManager.Get.SetVisible("UIAdvertisingRewardPopup", true);
 
                 if (CUIManager.Get.ExistUIUnit("UIAdvertisingRewardPopup") == false)
                 {

@@ -1,17 +1,4 @@
-// Tutorial text row (TextTutorial): TextKey;Korean;English;Chinese
-public class DTextTutorial : CParse
+// Tutorial text row (TextTutorial): the same columns as every text row.
+public class DTextTutorial : DTextData
 {
-    public int TextKey { get; private set; }
-    public string TextKorean { get; private set; }
-    public string TextEnglish { get; private set; }
-    public string TextChinease { get; private set; }
-
-    public override void LoadValue(string strData)
-    {
-        string[] arrValue = strData.Split(';');
-        TextKey = int.Parse(arrValue[0]);
-        TextKorean = GetCheckNoneString(arrValue[1]);
-        TextEnglish = GetCheckNoneString(arrValue[2]);
-        TextChinease = GetCheckNoneString(arrValue[3]);
-    }
 }

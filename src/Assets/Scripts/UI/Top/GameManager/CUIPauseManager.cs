@@ -193,7 +193,7 @@ public sealed class CUIPauseManager : CUIBase
 			m_fClickTimeTick = 0.2f;
 		}
 
-		CSoundManager.Get.PlayUiButton( CGameDataManager.Get.BGMSoundState );
+		CSoundManager.Get.PlayUiButton( CGameDataManager.Get.EffectSoundState );
 
         CGameDataManager.Get.EffectSoundState = !CGameDataManager.Get.EffectSoundState;
 		SetSoundState( E_SoundState.FXSound, CGameDataManager.Get.EffectSoundState );

@@ -568,6 +568,7 @@ public sealed class CUIAdvertisingRewardPopup : CUIBase
                     ActiveAdsGoldReceipt(false);
                     CGameDataManager.Get.PlayerInfo.AddGold(m_adsTimeLimitRewardValue);
                     UpdateGoldTween();
+                    CAdvertisingTimeManager.Get.SaveAdsRewardTime();
 
                     if (CUIManager.Get.ExistUIUnit("UILobby"))
                     {
@@ -596,7 +597,6 @@ public sealed class CUIAdvertisingRewardPopup : CUIBase
         SetGetGoldState();
         m_eRewarGoldType = E_RewarGoldType.eNone;
 
-        CAdvertisingTimeManager.Get.SaveAdsRewardTime();
         CGameDataManager.Get.SaveAccountData();
 
         if (CGameDataManager.Get.NetworkConnect == true)

@@ -579,7 +579,6 @@ public sealed class CUILobby : CUIBase
         if (Input.touchCount > 1)
             return;
         OpenURL();
-        OpenURL();
     }
 
     public void OnClickBtnQuit()
