@@ -160,7 +160,7 @@ public class GameHost
     }
 
     // The current area as 9 rows of 9 cells: a jewel (1..6 normal, H/V/B/T+colour line, bomb, timer:count, SB super bomb,
-    // TB target bomb, ST stone, MI moving item; "." none, "#" inactive tile), then "/oN.L" for each obstacle ob_N of level L.
+    // TB target bomb, ST stone, MI moving item; "." none, "#" inactive tile), then "/oN.L" for each obstacle ob_N of level L (read from its image code).
     static void ShowBoard(StringBuilder sb)
     {
         CSceneInGame scene = CSceneManager.Get != null ? CSceneManager.Get.CurrentScene as CSceneInGame : null;
@@ -176,7 +176,7 @@ public class GameHost
             CJewelEntity jewel = map.GetJewelEntity(nArea, i) as CJewelEntity;
             string s = jewel != null ? JewelCode(jewel) : (tile != null && tile.IsActive ? "." : "#");
             foreach (CObstacleEntity ob in listObstacle)
-                if (ob.TileIndex == i) s += "/o" + ((int)ob.CreateEntityObjectType - 50) + (ob.GetImageIndex() % 100 > 0 ? "." + ob.GetImageIndex() % 100 : "");
+                if (ob.TileIndex == i) s += "/o" + (ob.GetImageIndex() / 10000 % 100) + (ob.GetImageIndex() % 100 > 0 ? "." + ob.GetImageIndex() % 100 : "");
             arrCell[i] = s;
             nWidth = Math.Max(nWidth, s.Length);
         }

@@ -201,11 +201,13 @@ public class AdsRuleTests : GameTest
         BootToLobby();
         int opened = 0;
         Interstitial().OnAdOpening += (s, e) => opened++;
-        Run("click UILobbyStageSlot#4 OnClickStageStart");
+        Run("click UILobbyStageSlot#12 OnClickStageStart");    // not a tutorial stage: tutorial stages skip the ad
         Run("click UIStageStartPopup OnClickPlayWithItem");
         Run("wait 3");
         Assert.Equal(1, opened);
         Assert.False(CAdmobManager.Get.m_checkShowInterstitialADState);
+        Run("click UIRandomBoxPopup OnClickRandomBox");
+        Run("wait 3");
 
         Interstitial().OnAdOpening += (s, e) => opened++;   // the in-game load requested a new one
         Run("click UIInGameManager OnClickInGameOption");

@@ -12,6 +12,7 @@ public class OptionTests : GameTest
         run("click UILobbyStageSlot#1 OnClickStageStart");
         run("click UIStageStartPopup OnClickPlay");
         run("wait 6");
+        run("click UITutorialPopup OnClickSkip");   // stage 1's tutorial, skipped (nothing to click when it is off)
     }
 
     [Fact]
@@ -93,9 +94,14 @@ public class OptionTests : GameTest
         Assert.All(CGameDataManager.Get.PlayerInfo.ConsumeItemInfo, item => Assert.Equal(100, item.ItemCount));
         Run("click UILobby OnClickBtnOption");
         Run("click UIOptionManager OnClickTestConsumeItem0");
+        Run("click UIOptionManager OnClickBtnBack");
+        // the lobby's test button: stages 1 to 10 cleared
+        Run("click UILobby OnClickBtnTest");
+        Assert.Contains("m_labelStageNumber: 10\n", Run("show"));
 
         BootToLobby();
         Assert.All(CGameDataManager.Get.PlayerInfo.ConsumeItemInfo, item => Assert.Equal(0, item.ItemCount));
+        for (int n = 1; n <= 10; n++) Assert.True(CGameDataManager.Get.PlayerInfo.FindStage(n).CompletionState);
     }
 }
 
@@ -180,6 +186,7 @@ public class SoundRuleTests : GameTest
 
         Run("click UIPauseManager OnClickRePlay");
         Run("wait 6");
+        Run("click UITutorialPopup OnClickSkip");
         Assert.NotSame(first, CSceneManager.Get.CurrentScene);
         Assert.Equal(E_SceneType.eInGame, CSceneManager.Get.CurrentScene.SceneType);
         Assert.Equal(1, CGameDataManager.Get.LastSelectStage);

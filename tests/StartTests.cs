@@ -43,7 +43,7 @@ public class StartRuleTests : GameTest
         Assert.Equal(2, clip.MaxLimitCount);
         // rows sharing a key stay in file order
         var steps = data.TutorialGroupDataTable.GetListData(1);
-        Assert.Equal(new[] { E_TutorialType.eImage, E_TutorialType.eMove, E_TutorialType.eComplete }, steps.ConvertAll(s => s.TutorialType).ToArray());
+        Assert.Equal(new[] { E_TutorialType.eImage, E_TutorialType.eMove, E_TutorialType.eButtonClick, E_TutorialType.eComplete }, steps.ConvertAll(s => s.TutorialType).ToArray());
         Assert.Equal(40, steps[1].MoveIndex);
     }
 

@@ -252,7 +252,7 @@ public sealed class CUITutorialPopup : CUIBase
                 m_tutorialTypeManager[0].gameObject.transform.localPosition = new Vector3(nNewX, nNewY, 0);
                 break;
             case E_TutorialType.eButtonClick:
-                if (m_nowTutorialGroupData.TargetIndex >= -1 ) {
+                if (m_nowTutorialGroupData.TargetIndex >= 0 ) {
                     m_tutorialTypeManager[2].gameObject.transform.localPosition = new Vector3(nNewX, nNewY, 0);
                 } else {
                     m_tutorialTypeManager[2].gameObject.transform.localPosition = new Vector3(276, 538, 0);

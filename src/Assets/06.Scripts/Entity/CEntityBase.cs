@@ -25,7 +25,7 @@ public class CEntityBase : MonoBehaviour
     protected Vector3 m_vStart = Vector3.zero;
     protected Vector3 m_vTarget = Vector3.zero;
     protected Vector3 m_vDirect = Vector3.zero;
-    protected float m_fMoveSpeed = 0;
+    protected float m_fMoveSpeed = 600;     // 합치기(교환과 같은 속도) : 속도를 정하지 않는 이동이 쓴다
 
     // 도착 유무 (이동 함수가 세팅, 사용하는 쪽이 해제)
     protected bool m_bArrid = false;

@@ -112,15 +112,17 @@ public enum E_EntityObjectType
     eJewel_SB,
     eTargetBomb,
 
+    // 보석 밑 바닥(얼음, 채우기 땅)은 eBlockingFloor 보다 작아야 한다 : 코드는 ">= eBlockingFloor" 를 막힘으로 본다
+    // (얼음은 낮은 땅 밑, 매치된 보석 밑에서 깨진다 - RemoveObstacleEntity)
+    eInfectionIceFloor = 49,    // ob_6
+    eFillFloor = 50,            // ob_9
     eLowFloor = 51,             // ob_1
     eBlockingFloor = 52,        // ob_2
     eSpiderWeb = 53,            // ob_3
     eHigthTent = 54,            // ob_4
     eStarItem = 55,             // ob_5
-    eInfectionIceFloor = 56,    // ob_6
     eInfectionBlockingFloor = 57, // ob_7
     eBlockingMoveAbleStone = 58,  // ob_8
-    eFillFloor = 59,            // ob_9
     eMovingItem = 60,           // ob_10
     eGoalInPoint = 61,          // ob_11
 }
@@ -246,8 +248,8 @@ public enum E_GamePlayEvent
 public enum E_GameAreaPlay
 {
     eNone,
+    eNow = eNone,               // 지금 구역에서 플레이 중 (구역 이동 없음) : 코드는 이동이 끝나면 eNone 을 넣는다
     eFirstStart,
-    eNow,
     eAreaMoveStartDelay,
     eAreaMoveStart,
     eAreaMoveEnd,

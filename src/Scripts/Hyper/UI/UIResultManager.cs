@@ -221,7 +221,7 @@ public sealed class CUIResultManager : CUIBase
 
 		if(stageInfo !=null)
 		{
-			stageInfo.CompletionState =	CGameDataManager.Get.GameResult;
+			stageInfo.CompletionState |=	CGameDataManager.Get.GameResult;
 		}
 		else
 		{

@@ -566,7 +566,7 @@ public class CSceneInGame : CSceneBase {
     private bool IsActableEntity(int nStart = 0) {
         m_nDebugStart = nStart;
         m_nDebugCount = 0;
-        if (CMapInfoManager.Get.m_eGamePlayEvent == E_GamePlayEvent.eNone || CMapInfoManager.Get.m_eGamePlayEvent == E_GamePlayEvent.eJewelChangeReturn) {
+        if ((CMapInfoManager.Get.m_eGamePlayEvent == E_GamePlayEvent.eNone && nStart < 1) || CMapInfoManager.Get.m_eGamePlayEvent == E_GamePlayEvent.eJewelChangeReturn) {
             return true;
         }
         m_nDebugCount = 1;
@@ -737,7 +737,7 @@ public class CSceneInGame : CSceneBase {
                     CMapInfoManager.Get.RemoveJewelEntity(pObstacleEntity.AreaIndex, nOutIndex);
                 }
                 CUIInGameManager pInGameManager = CUIManager.Get.GenerateUIUnit("UIInGameManager", null) as CUIInGameManager;
-				pInGameManager.SetObstacleRemoveSuccessUICheck();
+				pInGameManager.SetObstacleRemoveSuccessUICheck(true);
                 break;
             }
         }
@@ -830,10 +830,10 @@ public class CSceneInGame : CSceneBase {
         pUiGetPoint.SetGetPointInfo(nNowScore, ePointType.eNormalPoint);
         m_pMainInGameUI.SetAddPointValue(nNowScore);
         m_pMainInGameUI.SetStarProgressUpdate(CGameDataManager.Get.m_pScoreInfo.TotalScore);
-        if (CMapInfoManager.Get.m_pNowQuest.QuestCondition == E_QuestCondition.eJewelScore) {
+        if (CMapInfoManager.Get.m_pNowQuest.QuestCondition == E_QuestCondition.eScore) {
             m_pMainInGameUI.SetJewelScoreSuccessUICheck(CMapInfoManager.Get.m_pNowQuest.Value, CGameDataManager.Get.m_pScoreInfo.TotalScore);
         }
-        if (CMapInfoManager.Get.m_pNowQuest.QuestCondition == E_QuestCondition.eJewelScore) {
+        if (CMapInfoManager.Get.m_pNowQuest.QuestCondition == E_QuestCondition.eScore) {
             if (CGameDataManager.Get.m_pScoreInfo.TotalScore >= CMapInfoManager.Get.m_pNowQuest.Value) {
                 SuccessQuest();
             }
@@ -1666,7 +1666,7 @@ public class CSceneInGame : CSceneBase {
             return;
         }
 
-        if (CGameDataManager.Get.InGameRewardItem) {
+        if (CGameDataManager.Get.InGameRewardItem && !CTutorialManager.Get.TutorilalProgressState) {
             return;
         }
 
@@ -2214,13 +2214,13 @@ public class CSceneInGame : CSceneBase {
             Debug.Log("SetResultUI()::CMapInfoManager.Get.IsGamePlayAct = " + CMapInfoManager.Get.IsGamePlayAct);
             m_nSuccessState = 4;
             StageInfo pStageInfo = CGameDataManager.Get.PlayerInfo.FindStage(CGameDataManager.Get.LastSelectStage);
-            pStageInfo.StageGrid = m_pMainInGameUI.StarCount;
+            pStageInfo.StageGrid = Mathf.Max(pStageInfo.StageGrid, m_pMainInGameUI.StarCount);
             pStageInfo.CompletionState = true;
+            CGameDataManager.Get.PlayerInfo.LastPlayStage = CGameDataManager.Get.LastSelectStage;
             CGameDataManager.Get.SaveAccountData();
             m_nSuccessState = 0;
 
             CGameDataManager.Get.GameResult = true;
-            CGameDataManager.Get.PlayerInfo.LastPlayStage = CGameDataManager.Get.LastSelectStage;
 
             CStateManager.Get.InState(E_PositionState.eResultManager, E_PositionState.eNone);
         } catch (System.Exception e) {

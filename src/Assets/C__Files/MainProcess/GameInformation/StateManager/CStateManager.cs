@@ -552,6 +552,7 @@ public class CStateManager : MonoBehaviour
                 //------------------------------------------------------------------------------------------------------- 
                 Debug.Log("CUISetKeyName.UITutorialPopup");
                 CUIManager.Get.SetVisible("UITutorialPopup", false);
+                CTutorialManager.Get.TutorilalProgressState = false;
 
                 Debug.Log("CGameDataManager.Get.InGameRewardItem : " + CGameDataManager.Get.InGameRewardItem);
                 if (CGameDataManager.Get.InGameRewardItem == true)

@@ -210,7 +210,7 @@ public sealed class CUIRandomBoxPopup : CUIBase
 
 		//for test
 		Debug.Log(     "pJewelEntity1.EntityObjectType = "     + pJewelEntity1.EntityObjectType );
-		m_eInGameRewardItemType = E_InGameRewardItemType.e3x3Bomb_x2;
+		//m_eInGameRewardItemType = E_InGameRewardItemType.e3x3Bomb_x2;
 		//=======================================================
 		switch ( m_eInGameRewardItemType )
 		{

@@ -1,0 +1,161 @@
+using System.IO;
+using GooglePlayGames;
+using GooglePlayGames.BasicApi;
+using Xunit;
+
+// J21/J22/J23: Google sign-in, cloud save and cloud load from the option screen.
+public class CloudTests : GameTest
+{
+    internal static string Message()
+    {
+        CUISystemMessage box = CUIManager.Get.GetUIUnit("UISystemMessage") as CUISystemMessage;
+        return box != null && box.Visible ? box.messageLabel.text : null;
+    }
+
+    internal static void OpenOptionsLoggedIn(System.Func<string, string> run)
+    {
+        run("click UILobby OnClickBtnOption");
+        run("click UIOptionManager OnClickBtnLogIn");
+        run("frames 2");
+    }
+
+    string SaveDate { get { return Label(UI<CUIOptionManager>("UIOptionManager").gameObject, "m_labelLastSaveTimeValue"); } }
+
+    [Fact]
+    public void CloudSaveThenLoadRestoresThePlayerData()
+    {
+        BootToLobby();
+        OpenOptionsLoggedIn(Run);
+        Run("click UIOptionManager OnClickBtnSave");
+        Run("frames 4");
+        Assert.Equal("Save succeed", Message());
+        Assert.False(CGameDataManager.Get.CheckWaitingState);
+        Assert.Equal(string.Format("{0}-{1}-{2}", System.DateTime.Now.Year, System.DateTime.Now.Month, System.DateTime.Now.Day), SaveDate);
+        Run("click UISystemMessage OnOK");
+
+        Run("click UIOptionManager OnClickTestConsumeGold10000");
+        Assert.Equal(10500, CGameDataManager.Get.PlayerInfo.Gold);
+        Run("click UIOptionManager OnClickBtnLoad");
+        Assert.Equal(CDataScriptManager.Get.GetText(1010), Message());
+        Run("click UISystemMessage OnOK");
+        Run("frames 4");
+        Assert.False(CGameDataManager.Get.CheckWaitingState);
+        Assert.Equal(500, CGameDataManager.Get.PlayerInfo.Gold);
+        Assert.Equal("500 G", Label(UI<CUILobby>("UILobby").gameObject, "m_labelGold"));
+
+        BootToLobby();
+        Assert.Equal(500, CGameDataManager.Get.PlayerInfo.Gold);
+    }
+
+    [Fact]
+    public void LoginIsKeptForTheNextStartUntilLogout()
+    {
+        BootToLobby();
+        OpenOptionsLoggedIn(Run);
+        Assert.True(CGoogleLoginManager.Get.IsSignIn());
+        Assert.Equal("User ID(local_player)", Label(UI<CUIOptionManager>("UIOptionManager").gameObject, "m_labelGoogleUserID"));
+
+        PlayGamesPlatform.ResetForTests();
+        BootToLobby();
+        Assert.True(CGoogleLoginManager.Get.IsSignIn());
+        Run("click UILobby OnClickBtnOption");
+        string shown = Run("show");
+        Assert.Contains("m_labelGoogleUserID: User ID(local_player)", shown);
+        Assert.Contains("(button) m_btnLogOut", shown);
+
+        Run("click UIOptionManager OnClickBtnLogOut");
+        Assert.False(CGoogleLoginManager.Get.IsSignIn());
+        Assert.Equal("", Label(UI<CUIOptionManager>("UIOptionManager").gameObject, "m_labelGoogleUserID"));
+        Run("wait 1.1");
+        shown = Run("show");
+        Assert.Contains("(button) m_btnLogIn", shown);
+        Assert.DoesNotContain("m_btnLogOut", shown);
+    }
+}
+
+// The rules under the jobs: the overwrite question, a load with nothing saved, the save date kept, a refused saved game.
+public class CloudRuleTests : GameTest
+{
+    static string CloudFile(string dataPath) { return Path.Combine(dataPath, "savedgames", "TurtlePuzzleSaveData.bin"); }
+
+    [Fact]
+    public void OverwriteIsAskedOnlyWhenASaveExistsAndCancelKeepsIt()
+    {
+        BootToLobby();
+        CloudTests.OpenOptionsLoggedIn(Run);
+        Run("click UIOptionManager OnClickBtnSave");
+        Run("frames 4");
+        Assert.Equal("Save succeed", CloudTests.Message());
+        Run("click UISystemMessage OnOK");
+        string saved = File.ReadAllText(CloudFile(DataPath));
+
+        Run("click UIOptionManager OnClickTestConsumeGold10000");
+        Run("click UIOptionManager OnClickBtnSave");
+        Run("frames 4");
+        Assert.Equal("Other saved data exist. Do you want overwrite?", CloudTests.Message());
+        Run("click UISystemMessage OnCancel");
+        Run("frames 4");
+        Assert.Null(CloudTests.Message());
+        Assert.Equal(saved, File.ReadAllText(CloudFile(DataPath)));
+
+        Run("click UIOptionManager OnClickBtnSave");
+        Run("frames 4");
+        Run("click UISystemMessage OnOK");
+        Run("frames 4");
+        Assert.Equal("Save succeed", CloudTests.Message());
+        Assert.Contains("\"Gold\":10500", File.ReadAllText(CloudFile(DataPath)));
+    }
+
+    [Fact]
+    public void LoadWithNothingSavedSaysSoAndKeepsTheData()
+    {
+        BootToLobby();
+        CloudTests.OpenOptionsLoggedIn(Run);
+        Run("click UIOptionManager OnClickBtnSave");
+        Run("frames 4");
+        Run("click UISystemMessage OnOK");
+        // the test button deletes the cloud save
+        Run("click UIOptionManager OnClickBtnAchievementTest");
+        Run("frames 2");
+        Assert.False(File.Exists(CloudFile(DataPath)));
+
+        Run("click UIOptionManager OnClickTestConsumeGold10000");
+        PlayerInfo before = CGameDataManager.Get.PlayerInfo;
+        Run("click UIOptionManager OnClickBtnLoad");
+        Run("click UISystemMessage OnOK");
+        Run("frames 4");
+        Assert.Equal("There is no data saved.", CloudTests.Message());
+        Assert.Same(before, CGameDataManager.Get.PlayerInfo);
+        Assert.Equal(10500, CGameDataManager.Get.PlayerInfo.Gold);
+        Assert.False(CGameDataManager.Get.CheckWaitingState);
+    }
+
+    [Fact]
+    public void SaveDateIsKeptInTheAccountSaveForTheNextStart()
+    {
+        BootToLobby();
+        CloudTests.OpenOptionsLoggedIn(Run);
+        Run("click UIOptionManager OnClickBtnSave");
+        Run("frames 4");
+
+        BootToLobby();
+        Assert.Equal(System.DateTime.Now.Year, CGameDataManager.Get.PlayerInfo.LastSaveYears);
+        Run("click UILobby OnClickBtnOption");
+        Assert.Contains("m_labelLastSaveTimeValue: " + System.DateTime.Now.Year + "-", Run("show"));
+    }
+
+    [Fact]
+    public void RefusedSavedGameTakesTheWaitingScreenDown()
+    {
+        // a Play Games set up without saved games refuses to open one
+        PlayGamesPlatform.InitializeInstance(new PlayGamesClientConfiguration.Builder().Build());
+        BootToLobby();
+        CloudTests.OpenOptionsLoggedIn(Run);
+        Run("click UIOptionManager OnClickBtnSave");
+        Run("frames 4");
+        Assert.False(CGameDataManager.Get.CheckWaitingState);
+        Assert.Equal(500, CGameDataManager.Get.PlayerInfo.Gold);
+        Run("key escape");
+        Assert.False(UI<CUIOptionManager>("UIOptionManager").Visible);
+    }
+}
