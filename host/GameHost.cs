@@ -92,13 +92,17 @@ public class GameHost
         GameObject go = Find(path);
         if (go == null) return "not found: " + path + "\n";
         if (!go.activeInHierarchy) return "not active: " + path + "\n";
-        foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+        // the button's handler: on the object or, as NGUI's onClick targets, on a parent
+        for (Transform t = go.transform; t != null; t = t.parent)
         {
-            MethodInfo mi = mb.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-            if (mi == null) continue;
-            mi.Invoke(mb, null);
-            Engine.Step();
-            return "";
+            foreach (MonoBehaviour mb in t.GetComponents<MonoBehaviour>())
+            {
+                MethodInfo mi = mb.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+                if (mi == null) continue;
+                mi.Invoke(mb, null);
+                Engine.Step();
+                return "";
+            }
         }
         return "no method " + method + " on " + path + "\n";
     }
