@@ -23,6 +23,7 @@ public abstract class GameTest : IDisposable
     protected void BootToLobby()
     {
         Host.Boot();
+        UnityEngine.Random.InitState(12345);   // the game seeds from the clock; tests repeat exactly
         Run("wait 6");
     }
 

@@ -49,7 +49,7 @@ public class TutorialTests : TutorialTest
         // its pointer, with no target tile (-1), at the default spot
         Assert.Equal(new Vector3(276, 538, 0), Host.Find("UITutorialPopup/m_tutorialTypeManager#3").transform.localPosition);
 
-        Run("wait 3");
+        for (int i = 0; i < 300 && !CMapInfoManager.Get.IsGamePlayAct; i++) Run("frames 1");   // the board at rest
         Run("click UITutorialPopup OnClickNextProgress");
         Assert.False(Popup.Visible);
         Assert.False(Tutorial.TutorilalProgressState);
