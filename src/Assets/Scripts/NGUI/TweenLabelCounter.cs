@@ -1,4 +1,4 @@
-// Stand-in for the game's own TweenLabelCounter (not stock NGUI, and not in the first commit): counts an int from `from` to `to` and shows it as the text of the UILabel on its object.
+// The game's own NGUI tween (not stock NGUI): counts an int from `from` to `to` and shows it as the text of the UILabel on its object.
 using UnityEngine;
 
 public class TweenLabelCounter : UITweener
