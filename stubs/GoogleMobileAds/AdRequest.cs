@@ -23,7 +23,6 @@ namespace GoogleMobileAds.Api
 
     public class AdSize
     {
-        public static readonly AdSize Banner = new AdSize(320, 50);
         public static readonly AdSize MediumRectangle = new AdSize(300, 250);
         public static readonly AdSize SmartBanner = new AdSize(-1, -2);
 

@@ -39,7 +39,6 @@ namespace GoogleMobileAds.Api
         public InterstitialAd(string adUnitId) { AdUnitId = adUnitId; }
 
         public string AdUnitId { get; private set; }
-        public bool IsDestroyed { get { return m_bDestroyed; } }
 
         public void LoadAd(AdRequest request)
         {

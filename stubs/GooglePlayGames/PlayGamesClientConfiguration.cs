@@ -1,7 +1,7 @@
 // Stand-in for Google Play Games plugin <= v10's PlayGamesClientConfiguration and DataSource (a service, not rebuilt).
 namespace GooglePlayGames.BasicApi
 {
-    public enum DataSource { ReadCacheOrNetwork, ReadNetworkOnly }
+    public enum DataSource { ReadCacheOrNetwork }
 
     public struct PlayGamesClientConfiguration
     {

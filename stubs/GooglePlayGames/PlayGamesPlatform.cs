@@ -58,7 +58,6 @@ namespace GooglePlayGames
         public PlayGamesClientConfiguration Configuration { get { return m_config; } }
         internal bool IsAlive { get { return s_pInstance == this; } }
 
-        public bool IsAuthenticated() { return m_pLocalUser.authenticated; }
         public string GetUserId() { return m_pLocalUser.id; }
         public void SignOut() { m_pLocalUser.SignOut(); }
     }
@@ -72,7 +71,6 @@ namespace GooglePlayGames
 
         public bool authenticated { get { return m_bAuthenticated; } }
         public string id { get { return m_bAuthenticated ? PlayGamesPlatform.LocalPlayerId : ""; } }
-        public string userName { get { return m_bAuthenticated ? "Local Player" : ""; } }
 
         // succeeds on the next frame, like the plugin's asynchronous sign-in
         public void Authenticate(Action<bool, string> callback)

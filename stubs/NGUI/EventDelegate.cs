@@ -19,9 +19,6 @@ public class EventDelegate
     public EventDelegate(MonoBehaviour target, string methodName) { m_pTarget = target; m_strMethodName = methodName; }
     public EventDelegate(Callback call) { Set(call); }
 
-    public MonoBehaviour target { get { return m_pTarget; } }
-    public string methodName { get { return m_strMethodName; } }
-
     // as NGUI: a callback on a MonoBehaviour is kept as target + method name, so that Instantiate's copy calls its own target
     private void Set(Callback call)
     {

@@ -10,11 +10,8 @@ public class UIButton : UIButtonColor
 {
     [SerializeField] private string m_strNormalSprite = "";
     public string hoverSprite = "";
-    public string pressedSprite = "";
     public string disabledSprite = "";
     public List<EventDelegate> onClick = new List<EventDelegate>();
-
-    [SerializeField] private bool m_bIsEnabled = true;
 
     public string normalSprite
     {
@@ -22,17 +19,7 @@ public class UIButton : UIButtonColor
         set
         {
             m_strNormalSprite = value;
-            if (m_bIsEnabled) SetSprite(value);
-        }
-    }
-
-    public bool isEnabled
-    {
-        get { return m_bIsEnabled; }
-        set
-        {
-            m_bIsEnabled = value;
-            SetSprite(value ? m_strNormalSprite : disabledSprite);
+            SetSprite(value);
         }
     }
 
@@ -45,7 +32,7 @@ public class UIButton : UIButtonColor
     // NGUI's touch message: runs onClick when the button is usable
     protected virtual void OnClick()
     {
-        if (m_bIsEnabled && isActiveAndEnabled) EventDelegate.Execute(onClick);
+        if (isActiveAndEnabled) EventDelegate.Execute(onClick);
     }
 }
 

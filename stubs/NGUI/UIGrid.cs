@@ -8,9 +8,6 @@ public class UIWidgetContainer : MonoBehaviour
 
 public class UIGrid : UIWidgetContainer
 {
-    public enum Arrangement { Horizontal, Vertical }
-
-    public Arrangement arrangement = Arrangement.Horizontal;
     public int maxPerLine = 0;
     public float cellWidth = 200f;
     public float cellHeight = 200f;
@@ -31,17 +28,14 @@ public class UIGrid : UIWidgetContainer
         enabled = false;
     }
 
-    // each child at its cell, row after row (column after column when Vertical), from the top left
+    // each child at its cell, row after row, from the top left
     public virtual void Reposition()
     {
         int x = 0, y = 0;
         foreach (Transform t in NGUIChildList(transform, hideInactive))
         {
             float fDepth = t.localPosition.z;
-            t.localPosition = (arrangement == Arrangement.Horizontal)
-                ? new Vector3(cellWidth * x, -cellHeight * y, fDepth)
-                : new Vector3(cellWidth * y, -cellHeight * x, fDepth);
-
+            t.localPosition = new Vector3(cellWidth * x, -cellHeight * y, fDepth);
             if (++x >= maxPerLine && maxPerLine > 0)
             {
                 x = 0;

@@ -16,7 +16,6 @@ public abstract class UITweener : MonoBehaviour
     private float m_fFactor = 0f;
     private float m_fDirection = 1f;
 
-    public float tweenFactor { get { return m_fFactor; } set { m_fFactor = Mathf.Clamp01(value); Sample(m_fFactor, false); } }
 
     #region Unity
     protected virtual void Start()
@@ -87,7 +86,6 @@ public abstract class UITweener : MonoBehaviour
 
     public void Play() { Play(true); }
     public void PlayForward() { Play(true); }
-    public void PlayReverse() { Play(false); }
 
     public void ResetToBeginning()
     {

@@ -49,10 +49,8 @@ public class UIAtlas : MonoBehaviour
 public class UIPanel : UIRect
 {
     [SerializeField] private Vector2 m_vClipOffset = Vector2.zero;
-    [SerializeField] private int m_nDepth = 0;
 
     public Vector2 clipOffset { get { return m_vClipOffset; } set { m_vClipOffset = value; } }
-    public int depth { get { return m_nDepth; } set { m_nDepth = value; } }
 }
 
 // the stand-in's screen is 720x1280: the root's height is fixed

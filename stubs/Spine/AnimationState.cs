@@ -22,7 +22,6 @@ namespace Spine
         public Animation Animation { get; internal set; }
         public bool Loop { get; set; }
         public float TrackTime { get; internal set; }
-        public bool IsComplete { get { return TrackTime >= Animation.Duration; } }
 
         internal void OnComplete() { if (Complete != null) Complete(this); }
     }

@@ -1,19 +1,14 @@
 // Stand-in for UnityEngine's asset types and AudioSource (Unity is not rebuilt): text assets with their text, blank textures, silent 1 s clips; AudioSource keeps its state and plays nothing.
-using System.Text;
 
 namespace UnityEngine
 {
     public class TextAsset : Object
     {
-        private byte[] m_arrBytes;
         private string m_strText;
 
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { m_strText = text; m_arrBytes = Encoding.UTF8.GetBytes(text); }
-        internal TextAsset(string strName, byte[] arrBytes, string strText) { m_strName = strName; m_arrBytes = arrBytes; m_strText = strText; }
+        internal TextAsset(string strName, string strText) { m_strName = strName; m_strText = strText; }
 
         public string text { get { return m_strText; } }
-        public byte[] bytes { get { return m_arrBytes; } }
         public override string ToString() { return m_strText; }
     }
 
@@ -42,17 +37,11 @@ namespace UnityEngine
 
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
         // a clip that does not loop ends after its length
         public bool isPlaying { get { return m_bPlaying && clip != null && (loop || Time.time < m_fStartTime + clip.length); } }
 
         public void Play() { m_bPlaying = true; m_fStartTime = Time.time; }
         public void Stop() { m_bPlaying = false; }
-        public void Pause() { m_bPlaying = false; }
-        public void PlayOneShot(AudioClip clip) { }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }
 }

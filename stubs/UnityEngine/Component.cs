@@ -10,24 +10,16 @@ namespace UnityEngine
 
         public GameObject gameObject { get { return m_pGameObject; } }
         public Transform transform { get { return m_pGameObject != null ? m_pGameObject.m_pTransform : null; } }
-        public string tag { get { return m_pGameObject.tag; } set { m_pGameObject.tag = value; } }
 
         internal override string GetName() { return m_pGameObject != null ? m_pGameObject.name : m_strName; }
         internal override void SetName(string strName) { if (m_pGameObject != null) m_pGameObject.name = strName; else m_strName = strName; }
 
         public T GetComponent<T>() { return m_pGameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return m_pGameObject.GetComponent(type); }
         public T[] GetComponents<T>() { return m_pGameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return m_pGameObject.GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { return m_pGameObject.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>() { return m_pGameObject.GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_pGameObject.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return m_pGameObject.GetComponentInParent<T>(); }
-        public bool CompareTag(string tag) { return m_pGameObject.CompareTag(tag); }
-
-        public void SendMessage(string methodName) { m_pGameObject.SendMessage(methodName); }
-        public void SendMessage(string methodName, object value) { m_pGameObject.SendMessage(methodName, value); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { m_pGameObject.SendMessage(methodName, value, options); }
     }
 
     public class Behaviour : Component
@@ -94,36 +86,14 @@ namespace UnityEngine
         #endregion
 
         #region Coroutines
-        public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            System.Reflection.MethodInfo mi = Engine.FindMethod(GetType(), methodName, value != null ? 1 : 0) ?? Engine.FindMethod(GetType(), methodName, 1);
-            if (mi == null)
-            {
-                Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
-                return null;
-            }
-            IEnumerator routine = mi.Invoke(this, mi.GetParameters().Length == 1 ? new object[] { value } : null) as IEnumerator;
-            return Engine.StartCoroutine(this, routine, methodName);
-        }
-
+        public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
         public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutine(this, routine); }
-        public void StopCoroutine(Coroutine routine) { Engine.StopCoroutine(this, routine); }
-        public void StopCoroutine(string methodName) { Engine.StopCoroutine(this, methodName); }
         public void StopAllCoroutines() { Engine.StopCoroutinesOf(this); }
         #endregion
 
         #region Invoke
-        public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, 0f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { Engine.CancelInvoke(this, null); }
-        public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
-        public bool IsInvoking() { return Engine.IsInvoking(this, null); }
-        public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
+        public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time); }
+        public void CancelInvoke() { Engine.CancelInvoke(this); }
         #endregion
-
-        public static void print(object message) { Debug.Log(message); }
     }
 }

@@ -13,53 +13,31 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { m_fSeconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
     public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public void Reset() { }
-    }
 
     public class AsyncOperation : YieldInstruction
     {
         internal bool m_bDone = false;
         public bool isDone { get { return m_bDone; } }
-        public float progress { get { return m_bDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
     }
 
-    // not used at run time: a declaration is enough
-    public class WWW : CustomYieldInstruction, IDisposable
-    {
-        private string m_strUrl;
-        public WWW(string url) { m_strUrl = url; }
-        public string url { get { return m_strUrl; } }
-        public bool isDone { get { return true; } }
-        public string error { get { return "WWW is not served here"; } }
-        public override bool keepWaiting { get { return false; } }
-        public void Dispose() { }
-    }
+    // never made here: a declaration for the game's `is WWW` tests
+    public class WWW { }
 
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour m_pOwner;
         internal IEnumerator m_pRoutine;
-        internal string m_strMethod;
         internal Stack<IEnumerator> m_stackRoutine = new Stack<IEnumerator>();
         internal object m_pWait;
         internal int m_nResumeFrame;
         internal float m_fResumeTime;
         internal bool m_bDone = false;
 
-        internal Coroutine(MonoBehaviour pOwner, IEnumerator pRoutine, string strMethod)
+        internal Coroutine(MonoBehaviour pOwner, IEnumerator pRoutine)
         {
             m_pOwner = pOwner;
             m_pRoutine = pRoutine;
-            m_strMethod = strMethod;
             m_stackRoutine.Push(pRoutine);
         }
 
@@ -93,7 +71,7 @@ namespace UnityEngine
                     continue;
                 }
                 object cur = top.Current;
-                if (cur is IEnumerator && !(cur is CustomYieldInstruction))
+                if (cur is IEnumerator)
                 {
                     m_stackRoutine.Push((IEnumerator)cur);
                     continue;
@@ -111,7 +89,6 @@ namespace UnityEngine
             if (m_pWait is WaitForSeconds) return Time.time >= m_fResumeTime - 0.0001f;
             if (m_pWait is Coroutine) return ((Coroutine)m_pWait).m_bDone;
             if (m_pWait is AsyncOperation) return ((AsyncOperation)m_pWait).isDone;
-            if (m_pWait is CustomYieldInstruction) return !((CustomYieldInstruction)m_pWait).keepWaiting;
             return true;
         }
     }

@@ -15,7 +15,6 @@ namespace UnityEngine
             public MonoBehaviour m_pOwner;
             public string m_strMethod;
             public float m_fTime;
-            public float m_fRepeat;
             public bool m_bDone;
         }
 
@@ -81,7 +80,7 @@ namespace UnityEngine
                     bAny = true;
                     mb.m_bStarted = true;
                     IEnumerator routine = CallMethod(mb, "Start") as IEnumerator;
-                    if (routine != null) StartCoroutine(mb, routine, null);
+                    if (routine != null) StartCoroutine(mb, routine);
                 }
                 if (!bAny) break;
             }
@@ -163,7 +162,7 @@ namespace UnityEngine
 
         internal static void Unregister(MonoBehaviour mb)
         {
-            CancelInvoke(mb, null);
+            CancelInvoke(mb);
             StopCoroutinesOf(mb);
         }
 
@@ -208,7 +207,7 @@ namespace UnityEngine
         #endregion
 
         #region Coroutines
-        internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine, string strMethod)
+        internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine)
         {
             if (routine == null) { Debug.LogError("StartCoroutine: routine is null"); return null; }
             if (mb.m_bDestroyed || mb.m_pGameObject == null || !mb.m_pGameObject.activeInHierarchy)
@@ -216,7 +215,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + (mb.m_pGameObject != null ? mb.m_pGameObject.name : "") + "' is inactive!");
                 return null;
             }
-            Coroutine c = new Coroutine(mb, routine, strMethod);
+            Coroutine c = new Coroutine(mb, routine);
             s_listCoroutine.Add(c);
             c.Advance();
             return c;
@@ -237,16 +236,6 @@ namespace UnityEngine
                 if (c.m_pOwner == mb && c.m_pRoutine == routine) c.m_bDone = true;
         }
 
-        internal static void StopCoroutine(MonoBehaviour mb, Coroutine routine)
-        {
-            if (routine != null && routine.m_pOwner == mb) routine.m_bDone = true;
-        }
-
-        internal static void StopCoroutine(MonoBehaviour mb, string strMethod)
-        {
-            foreach (Coroutine c in s_listCoroutine)
-                if (c.m_pOwner == mb && c.m_strMethod == strMethod) c.m_bDone = true;
-        }
 
         internal static void StopCoroutinesOf(MonoBehaviour mb)
         {
@@ -262,20 +251,15 @@ namespace UnityEngine
         #endregion
 
         #region Invoke
-        internal static void AddInvoke(MonoBehaviour mb, string strMethod, float fTime, float fRepeat)
+        internal static void AddInvoke(MonoBehaviour mb, string strMethod, float fTime)
         {
-            s_listInvoke.Add(new CInvoke { m_pOwner = mb, m_strMethod = strMethod, m_fTime = Time.time + Math.Max(0f, fTime), m_fRepeat = fRepeat });
+            s_listInvoke.Add(new CInvoke { m_pOwner = mb, m_strMethod = strMethod, m_fTime = Time.time + Math.Max(0f, fTime) });
         }
 
-        internal static void CancelInvoke(MonoBehaviour mb, string strMethod)
+        internal static void CancelInvoke(MonoBehaviour mb)
         {
             foreach (CInvoke inv in s_listInvoke)
-                if (inv.m_pOwner == mb && (strMethod == null || inv.m_strMethod == strMethod)) inv.m_bDone = true;
-        }
-
-        internal static bool IsInvoking(MonoBehaviour mb, string strMethod)
-        {
-            return s_listInvoke.Exists(inv => !inv.m_bDone && inv.m_pOwner == mb && (strMethod == null || inv.m_strMethod == strMethod));
+                if (inv.m_pOwner == mb) inv.m_bDone = true;
         }
 
         private static void RunInvokes()
@@ -285,8 +269,7 @@ namespace UnityEngine
             {
                 if (inv.m_bDone || inv.m_fTime > fNow) continue;
                 if (inv.m_pOwner.m_bDestroyed) { inv.m_bDone = true; continue; }
-                if (inv.m_fRepeat > 0f) inv.m_fTime += inv.m_fRepeat;
-                else inv.m_bDone = true;
+                inv.m_bDone = true;
                 MethodInfo mi = FindMethod(inv.m_pOwner.GetType(), inv.m_strMethod, 0);
                 if (mi == null)
                 {
@@ -304,12 +287,8 @@ namespace UnityEngine
     public class Time
     {
         public static float deltaTime { get { return Engine.FrameTime; } }
-        public static float unscaledDeltaTime { get { return Engine.FrameTime; } }
-        public static float fixedDeltaTime { get { return Engine.FrameTime; } }
         public static float time { get { return (float)(Engine.s_nFrame * (1.0 / 30.0)); } }
-        public static float unscaledTime { get { return time; } }
         public static float realtimeSinceStartup { get { return time; } }
-        public static float timeSinceLevelLoad { get { return time; } }
         public static int frameCount { get { return Engine.s_nFrame; } }
         public static float timeScale { get; set; } = 1f;
     }

@@ -7,7 +7,6 @@ namespace UnityEngine
     {
         public string name = "";
 
-        public GUIStyle() { }
         public GUIStyle(string strName) { name = strName; }
 
         public static implicit operator GUIStyle(string str) { return new GUIStyle(str); }
@@ -29,7 +28,6 @@ namespace UnityEngine
 
     public class GUILayout
     {
-        public static void BeginArea(Rect screenRect) { }
         public static void BeginArea(Rect screenRect, string text, GUIStyle style) { }
         public static void EndArea() { }
         public static void BeginHorizontal(params GUILayoutOption[] options) { }
@@ -37,17 +35,13 @@ namespace UnityEngine
         public static void BeginVertical(params GUILayoutOption[] options) { }
         public static void EndVertical() { }
         public static Vector2 BeginScrollView(Vector2 scrollPosition, GUIStyle style) { return scrollPosition; }
-        public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) { return scrollPosition; }
         public static void EndScrollView() { }
         public static GUILayoutOption Width(float width) { return new GUILayoutOption(); }
         public static GUILayoutOption Height(float height) { return new GUILayoutOption(); }
 
         public static void Label(string text, params GUILayoutOption[] options) { GUI.DrawnLabels.Add(text); }
 
-        // nobody clicks here: a button stays up, a toggle keeps its value
-        public static bool Button(string text, params GUILayoutOption[] options) { GUI.DrawnLabels.Add(text); return false; }
-        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { GUI.DrawnLabels.Add(text); return false; }
-        public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { GUI.DrawnLabels.Add(text); return value; }
+        // nobody clicks here: a toggle keeps its value
         public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options) { GUI.DrawnLabels.Add(text); return value; }
     }
 }

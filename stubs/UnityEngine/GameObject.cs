@@ -1,12 +1,9 @@
 // Stand-in for UnityEngine's GameObject (Unity is not rebuilt): a named node with a Transform and components, activation with the lifecycle calls.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
-    public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
-
     public sealed class GameObject : Object
     {
         internal List<Component> m_listComponent = new List<Component>();
@@ -16,19 +13,6 @@ namespace UnityEngine
         internal bool m_bDontDestroyOnLoad = false;
         internal bool m_bInScene = false;               // a root of the scene (Engine.SceneRoots)
         internal int m_nLayer = 0;
-        internal string m_strTag = "Untagged";
-
-        public GameObject() : this("New Game Object") { }
-
-        public GameObject(string name) : this(name, false)
-        {
-            Engine.AddRoot(this);
-        }
-
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
 
         // a GameObject outside the scene (templates and copies being built)
         internal GameObject(string name, bool bAsset)
@@ -44,7 +28,6 @@ namespace UnityEngine
         public Transform transform { get { return m_pTransform; } }
         public GameObject gameObject { get { return this; } }
         public int layer { get { return m_nLayer; } set { m_nLayer = value; } }
-        public string tag { get { return m_strTag; } set { m_strTag = value; } }
         public bool activeSelf { get { return m_bActiveSelf; } }
 
         public bool activeInHierarchy
@@ -62,8 +45,6 @@ namespace UnityEngine
         }
 
         public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
-
-        public bool CompareTag(string tag) { return m_strTag == tag; }
         #endregion
 
         #region Activation
@@ -134,8 +115,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             List<T> list = new List<T>();
@@ -150,16 +129,6 @@ namespace UnityEngine
             List<T> list = new List<T>();
             Collect(this, includeInactive, list, false);
             return list.ToArray();
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = m_pTransform; t != null; t = t.m_pParent)
-            {
-                T c = t.m_pGameObject.GetComponent<T>();
-                if (c != null && (!(c is Object) || (Object)(object)c)) return c;
-            }
-            return default(T);
         }
 
         // without includeInactive: none when the object or an ancestor is inactive (templates count by their own active flags)
@@ -192,7 +161,7 @@ namespace UnityEngine
         }
         #endregion
 
-        #region Find, SendMessage
+        #region Find
         public static GameObject Find(string name)
         {
             string[] parts = name.TrimStart('/').Split('/');
@@ -223,25 +192,6 @@ namespace UnityEngine
             return null;
         }
 
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            bool bFound = false;
-            foreach (Component c in m_listComponent.ToArray())
-            {
-                MonoBehaviour mb = c as MonoBehaviour;
-                if (mb == null) continue;
-                MethodInfo mi = Engine.FindMethod(mb.GetType(), methodName, 1) ?? Engine.FindMethod(mb.GetType(), methodName, 0);
-                if (mi == null) continue;
-                bFound = true;
-                mi.Invoke(mb, BindingFlags.DoNotWrapExceptions, null, mi.GetParameters().Length == 1 ? new object[] { value } : null, null);
-            }
-            if (!bFound && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
         #endregion
 
         #region Destroy

@@ -9,32 +9,21 @@ using System.Text.Json.Serialization.Metadata;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
-    public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
+    public enum RuntimePlatform { WindowsPlayer = 2, Android = 11 }
+    public enum NetworkReachability { NotReachable = 0, ReachableViaLocalAreaNetwork = 2 }
 
     public class Debug
     {
-        public static bool isDebugBuild { get { return true; } }
-
         public static void Log(object message) { Console.Error.WriteLine(message); }
-        public static void Log(object message, Object context) { Log(message); }
         public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
-        public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception exception) { Console.Error.WriteLine("Exception: " + exception); }
-        public static void LogException(Exception exception, Object context) { LogException(exception); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-        public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
     }
 
     public class Application
     {
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
         public static bool runInBackground { get; set; }
         public static int targetFrameRate { get; set; } = -1;
         public static string dataPath { get { return Resources.AssetsFolder; } }
@@ -55,14 +44,6 @@ namespace UnityEngine
         public static void OpenURL(string url)
         {
             Console.WriteLine("OpenURL: " + url);
-        }
-
-        public static void Quit()
-        {
-            Engine.SendToAll("OnApplicationQuit", null);
-            Console.WriteLine("Application.Quit");
-            Console.Out.Flush();
-            Environment.Exit(0);
         }
 
         internal static void Clear() { internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
@@ -110,8 +91,6 @@ namespace UnityEngine
         private class CStore
         {
             public Dictionary<string, string> s { get; set; } = new Dictionary<string, string>();
-            public Dictionary<string, int> i { get; set; } = new Dictionary<string, int>();
-            public Dictionary<string, float> f { get; set; } = new Dictionary<string, float>();
         }
 
         private static CStore s_pStore;
@@ -133,21 +112,12 @@ namespace UnityEngine
 
         public static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(Store)); }
 
-        private static void Remove(string key) { Store.s.Remove(key); Store.i.Remove(key); Store.f.Remove(key); }
-
-        public static void SetString(string key, string value) { Remove(key); Store.s[key] = value; Save(); }
-        public static void SetInt(string key, int value) { Remove(key); Store.i[key] = value; Save(); }
-        public static void SetFloat(string key, float value) { Remove(key); Store.f[key] = value; Save(); }
+        public static void SetString(string key, string value) { Store.s[key] = value; Save(); }
 
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { string v; return Store.s.TryGetValue(key, out v) ? v : defaultValue; }
-        public static int GetInt(string key) { return GetInt(key, 0); }
-        public static int GetInt(string key, int defaultValue) { int v; return Store.i.TryGetValue(key, out v) ? v : defaultValue; }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue) { float v; return Store.f.TryGetValue(key, out v) ? v : defaultValue; }
 
-        public static bool HasKey(string key) { return Store.s.ContainsKey(key) || Store.i.ContainsKey(key) || Store.f.ContainsKey(key); }
-        public static void DeleteKey(string key) { Remove(key); Save(); }
+        public static void DeleteKey(string key) { Store.s.Remove(key); Save(); }
         public static void DeleteAll() { s_pStore = new CStore(); Save(); }
     }
 
@@ -203,21 +173,6 @@ namespace UnityEngine
         {
             if (string.IsNullOrEmpty(json)) return null;
             return JsonSerializer.Deserialize(json, type, s_options);
-        }
-
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            JsonTypeInfo ti = s_options.GetTypeInfo(objectToOverwrite.GetType());
-            using (JsonDocument doc = JsonDocument.Parse(json))
-            {
-                foreach (JsonProperty jp in doc.RootElement.EnumerateObject())
-                {
-                    foreach (JsonPropertyInfo p in ti.Properties)
-                    {
-                        if (p.Name == jp.Name && p.Set != null) p.Set(objectToOverwrite, jp.Value.Deserialize(p.PropertyType, s_options));
-                    }
-                }
-            }
         }
     }
 }

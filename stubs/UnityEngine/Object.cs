@@ -23,9 +23,6 @@ namespace UnityEngine
 
         internal virtual string GetName() { return m_strName; }
         internal virtual void SetName(string strName) { m_strName = strName; }
-
-        public int GetInstanceID() { return m_nInstanceID; }
-
         #region Null rule
         private static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.m_bDestroyed; }
 
@@ -51,20 +48,10 @@ namespace UnityEngine
         #endregion
 
         #region Instantiate
-        public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original, null, false); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent, false); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Instantiate((Object)original, parent, worldPositionStays); }
-        public static Object Instantiate(Object original) { return Instantiate(original, null, false); }
+        public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            T pCopy = Instantiate(original);
-            Transform tr = pCopy is GameObject ? (pCopy as GameObject).transform : pCopy is Component ? (pCopy as Component).transform : null;
-            if (tr != null) { tr.position = position; tr.rotation = rotation; }
-            return pCopy;
-        }
-
-        private static Object Instantiate(Object original, Transform parent, bool bWorldPositionStays)
+        // a root of the scene, at the original's world position and rotation
+        public static Object Instantiate(Object original)
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject pSource = original is GameObject ? (GameObject)original : original is Component ? ((Component)original).gameObject : null;
@@ -74,14 +61,9 @@ namespace UnityEngine
             Dictionary<object, object> mapCopy = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             GameObject pCopy = ObjectCloner.CloneTree(pSource, mapCopy);
             pCopy.m_strName = pSource.name + "(Clone)";
-            if (parent != null)
-                pCopy.transform.SetParent(parent, bWorldPositionStays);
-            else
-            {
-                pCopy.transform.localPosition = pSource.transform.position;
-                pCopy.transform.localRotation = pSource.transform.rotation;
-                Engine.AddRoot(pCopy);
-            }
+            pCopy.transform.localPosition = pSource.transform.position;
+            pCopy.transform.localRotation = pSource.transform.rotation;
+            Engine.AddRoot(pCopy);
             GameObject.RefreshTree(pCopy);
             return original is GameObject ? pCopy : (Object)mapCopy[original];
         }
@@ -172,7 +154,6 @@ namespace UnityEngine
             GameObject pCopy = new GameObject(pSource.name, false);
             pCopy.m_bActiveSelf = pSource.m_bActiveSelf;
             pCopy.m_nLayer = pSource.m_nLayer;
-            pCopy.m_strTag = pSource.m_strTag;
             Transform trSrc = pSource.transform, trCopy = pCopy.transform;
             trCopy.m_vLocalPosition = trSrc.m_vLocalPosition;
             trCopy.m_qLocalRotation = trSrc.m_qLocalRotation;

@@ -4,30 +4,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1, Collide = 2 }
+    public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1 }
 
     public struct LayerMask
     {
         private static readonly string[] s_arrName = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "NGUI", "PickingArea", "Click" };
-
-        public int value;
-
         public static int NameToLayer(string layerName) { return Array.IndexOf(s_arrName, layerName); }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < s_arrName.Length ? s_arrName[layer] : ""; }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int nMask = 0;
-            foreach (string n in layerNames)
-            {
-                int nLayer = NameToLayer(n);
-                if (nLayer >= 0) nMask |= 1 << nLayer;
-            }
-            return nMask;
-        }
-
-        public static implicit operator int(LayerMask mask) { return mask.value; }
-        public static implicit operator LayerMask(int n) { return new LayerMask { value = n }; }
     }
 
     public struct Ray
@@ -47,7 +29,6 @@ namespace UnityEngine
         public Collider collider { get; internal set; }
         public Vector3 point { get; internal set; }
         public float distance { get; internal set; }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
     }
 
     public class Collider : Component
@@ -64,10 +45,6 @@ namespace UnityEngine
 
     public class Physics
     {
-        public const int DefaultRaycastLayers = -5;
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal); }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal); }
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { return Raycast(ray, out hitInfo, maxDistance, layerMask, QueryTriggerInteraction.UseGlobal); }
 
         // the nearest active BoxCollider (axis-aligned box: world centre, size by lossyScale) on a layer of the mask
@@ -120,28 +97,7 @@ namespace UnityEngine
     // orthographic: world = position + (screen - centre) * (2 * orthographicSize / Screen.height); screen (0,0) bottom-left
     public sealed class Camera : Behaviour
     {
-        public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 1f;
-        public float depth { get; set; }
-        public int cullingMask { get; set; } = -1;
-
-        public static Camera main
-        {
-            get
-            {
-                Camera pFirst = null;
-                foreach (GameObject root in Engine.SceneRoots.ToArray())
-                {
-                    foreach (Camera cam in root.GetComponentsInChildren<Camera>())
-                    {
-                        if (!cam.enabled) continue;
-                        if (cam.gameObject.CompareTag("MainCamera")) return cam;
-                        if (pFirst == null) pFirst = cam;
-                    }
-                }
-                return pFirst;
-            }
-        }
 
         private float UnitsPerPixel { get { return 2f * orthographicSize / Screen.height; } }
 

@@ -87,7 +87,6 @@ namespace UnityEngine
 
         #region Load
         public static Object Load(string path) { return Load(path, typeof(Object)); }
-        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 
         public static Object Load(string path, Type systemTypeInstance)
         {
@@ -139,7 +138,7 @@ namespace UnityEngine
                 byte[] arrBytes = File.ReadAllBytes(file);
                 string strText;
                 using (StreamReader sr = new StreamReader(new MemoryStream(arrBytes), Encoding.UTF8, true)) strText = sr.ReadToEnd();
-                asset = new TextAsset(strName, arrBytes, strText);
+                asset = new TextAsset(strName, strText);
             }
             else if (type == typeof(Texture2D))
                 asset = new Texture2D(4, 4) { name = strName };
@@ -279,7 +278,6 @@ namespace UnityEngine
                     pObj.m_nLayer = int.TryParse(strValue, out nLayer) ? nLayer : LayerMask.NameToLayer(strValue);
                     if (pObj.m_nLayer < 0) throw new ArgumentException("unknown layer");
                     return;
-                case "tag": pObj.m_strTag = strValue; return;
                 case "localPosition": tr.m_vLocalPosition = (Vector3)Convert(strValue, typeof(Vector3)); return;
                 case "localScale": tr.m_vLocalScale = (Vector3)Convert(strValue, typeof(Vector3)); return;
                 case "localEulerAngles": tr.localEulerAngles = (Vector3)Convert(strValue, typeof(Vector3)); return;

@@ -1,12 +1,9 @@
 // Stand-in for UnityEngine's Transform (Unity is not rebuilt): the hierarchy (parent, ordered children, Find by path) and local/world position, rotation, scale.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum Space { World = 0, Self = 1 }
-
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform m_pParent;
         internal List<Transform> m_listChild = new List<Transform>();
@@ -22,8 +19,6 @@ namespace UnityEngine
             get { return m_pParent; }
             set { SetParent(value, true); }
         }
-
-        public void SetParent(Transform p) { SetParent(p, true); }
 
         public void SetParent(Transform p, bool worldPositionStays)
         {
@@ -50,14 +45,6 @@ namespace UnityEngine
         public Transform root { get { Transform t = this; while (t.m_pParent != null) t = t.m_pParent; return t; } }
         public int childCount { get { return m_listChild.Count; } }
         public Transform GetChild(int index) { return m_listChild[index]; }
-        public int GetSiblingIndex() { return m_pParent != null ? m_pParent.m_listChild.IndexOf(this) : 0; }
-
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.m_pParent)
-                if (t == p) return true;
-            return false;
-        }
 
         // "a/b/c": each part a direct child by name, inactive ones included
         public Transform Find(string n)
@@ -76,10 +63,6 @@ namespace UnityEngine
             }
             return t;
         }
-
-        public Transform FindChild(string n) { return Find(n); }
-
-        public IEnumerator GetEnumerator() { return m_listChild.ToArray().GetEnumerator(); }
         #endregion
 
         #region Local and world
@@ -100,8 +83,6 @@ namespace UnityEngine
             set { m_qLocalRotation = m_pParent == null ? value : Quaternion.Inverse(m_pParent.rotation) * value; }
         }
 
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-
         public Vector3 lossyScale { get { return m_pParent == null ? m_vLocalScale : Vector3.Scale(m_pParent.lossyScale, m_vLocalScale); } }
 
         public Vector3 TransformPoint(Vector3 p)
@@ -117,23 +98,10 @@ namespace UnityEngine
             return new Vector3(Div(v.x, m_vLocalScale.x), Div(v.y, m_vLocalScale.y), Div(v.z, m_vLocalScale.z));
         }
 
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-
         private static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
 
-        public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
-
-        public void Rotate(Vector3 eulers, Space relativeTo)
-        {
-            Quaternion q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) m_qLocalRotation = m_qLocalRotation * q;
-            else rotation = q * rotation;
-        }
-
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
+        public void Rotate(Vector3 eulers) { m_qLocalRotation = m_qLocalRotation * Quaternion.Euler(eulers); }
         public void Rotate(Vector3 axis, float angle) { m_qLocalRotation = m_qLocalRotation * Quaternion.AngleAxis(angle, axis); }
-
-        public void Translate(Vector3 translation) { position = position + rotation * translation; }
         #endregion
     }
 }

@@ -14,16 +14,6 @@ public class DAdsCountRewardTable
 	{
 		pMng.Read_Int_OnlyKey_Table(strFilePathName, m_dicTable);
 	}
-	public DAdsCountReward GetData(int Key)
-	{
-		if (!m_dicTable.ContainsKey(Key))
-		{
-			return null;
-		}
-
-		return m_dicTable[Key];
-	}
-
 	public Dictionary<int, DAdsCountReward> GetDictionaryAllData()
 	{
 		return m_dicTable;

@@ -14,16 +14,6 @@ public class DConsumeItemTable
 	{
 		pMng.Read_Int_OnlyKey_Table(strFilePathName, m_dicTable);
 	}
-	public DConsumeItem GetData(int Key)
-	{
-		if (!m_dicTable.ContainsKey(Key))
-		{
-			return null;
-		}
-
-		return m_dicTable[Key];
-	}
-
 	public Dictionary<int, DConsumeItem> GetDictionaryAllData()
 	{
 		return m_dicTable;

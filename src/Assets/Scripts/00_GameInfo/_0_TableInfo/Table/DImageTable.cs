@@ -23,9 +23,4 @@ public class DImageTable
 
 		return m_dicTable[Key];
 	}
-
-	public Dictionary<int, DImage> GetDictionaryAllData()
-	{
-		return m_dicTable;
-	}
 }

@@ -14,16 +14,6 @@ public class DItemTable
 	{
 		pMng.Read_Int_OnlyKey_Table(strFilePathName, m_dicTable);
 	}
-	public DItem GetData(int Key)
-	{
-		if (!m_dicTable.ContainsKey(Key))
-		{
-			return null;
-		}
-
-		return m_dicTable[Key];
-	}
-
 	public Dictionary<int, DItem> GetDictionaryAllData()
 	{
 		return m_dicTable;

@@ -23,9 +23,4 @@ public class DMapTable
 
 		return m_dicTable[Key];
 	}
-
-	public Dictionary<int, DMap> GetDictionaryAllData()
-	{
-		return m_dicTable;
-	}
 }

@@ -14,16 +14,6 @@ public class DRandomRewardTable
 	{
 		pMng.Read_Int_OnlyKey_Table(strFilePathName, m_dicTable);
 	}
-	public DRandomReward GetData(int Key)
-	{
-		if (!m_dicTable.ContainsKey(Key))
-		{
-			return null;
-		}
-
-		return m_dicTable[Key];
-	}
-
 	public Dictionary<int, DRandomReward> GetDictionaryAllData()
 	{
 		return m_dicTable;
