@@ -21,14 +21,14 @@ public class AdsTests : GameTest
         Run("frames 2");
         Assert.Equal(1, CGameDataManager.Get.PlayerInfo.AdsRewardCountInfo.NowAdsRewardCount);
         Assert.Equal(1f / 20f, popup.GetComponentInChildren<UIProgressBar>(true).value, 3);
-        Assert.True(AdsRuleTests.Active(popup, "m_btnGetGold"));
+        Assert.True(Active(popup, "m_btnGetGold"));
 
         Run("click UIAdvertisingRewardPopup OnClickGetGold");
         Run("wait 1.5");
         Assert.Equal(600, CGameDataManager.Get.PlayerInfo.Gold);
         Assert.Equal("600", Label(popup.gameObject, "m_labelGold"));
         Assert.Equal("600 G", Label(UI<CUILobby>("UILobby").gameObject, "m_labelGold"));
-        Assert.False(AdsRuleTests.Active(popup, "m_btnGetGold"));
+        Assert.False(Active(popup, "m_btnGetGold"));
 
         BootToLobby();
         Assert.Equal("600 G", Label(UI<CUILobby>("UILobby").gameObject, "m_labelGold"));
@@ -39,12 +39,12 @@ public class AdsTests : GameTest
     {
         BootToLobby();
         CUILobby lobby = UI<CUILobby>("UILobby");
-        Assert.True(AdsRuleTests.Active(lobby, "m_btnTimeLimitAds"));
+        Assert.True(Active(lobby, "m_btnTimeLimitAds"));
         Run("click UILobby OnClickBtnTimeLimitAdsReward");
         Run("frames 2");
         Assert.Equal(1000, CGameDataManager.Get.PlayerInfo.Gold);
         Assert.Equal("1000 G", Label(lobby.gameObject, "m_labelGold"));
-        Assert.False(AdsRuleTests.Active(lobby, "m_btnTimeLimitAds"));
+        Assert.False(Active(lobby, "m_btnTimeLimitAds"));
         Assert.NotEqual("", CRegistManager.Get.LoadReg_String(CRegistManager.E_RegID.eAdsShowLastSaveTime));
     }
 }
@@ -52,11 +52,6 @@ public class AdsTests : GameTest
 // The rules the ad rewards rest on: grades, one payment per ad, the 20-minute timer, failed loads, banners.
 public class AdsRuleTests : GameTest
 {
-    internal static bool Active(Component root, string name)
-    {
-        foreach (Transform t in root.GetComponentsInChildren<Transform>(true)) if (t.name == name) return t.gameObject.activeInHierarchy;
-        return false;
-    }
 
     static BannerView Banner(string field)
     {

@@ -29,12 +29,29 @@ public abstract class GameTest : IDisposable
 
     protected string Run(string command) { return Host.Execute(command); }
 
+    // From the lobby: picks the stage's slot, presses the popup's Play (no start bonus), waits for the board
+    // and skips the stage's tutorial if one shows.
+    protected void PlayFromLobby(int nStage)
+    {
+        Run("click UILobbyStageSlot#" + nStage + " OnClickStageStart");
+        Run("click UIStageStartPopup OnClickPlay");
+        Run("wait 6");
+        CUIBase tutorial = CUIManager.Get.GetUIUnit("UITutorialPopup");
+        if (tutorial != null && tutorial.Visible) Run("click UITutorialPopup OnClickSkip");
+    }
+
     protected T UI<T>(string key) where T : CUIBase { return CUIManager.Get.GetUIUnit(key) as T; }
 
     protected static string Label(GameObject root, string name)
     {
         foreach (UILabel label in root.GetComponentsInChildren<UILabel>(true)) if (label.name == name) return label.text;
         return null;
+    }
+
+    protected static bool Active(Component root, string name)
+    {
+        foreach (Transform t in root.GetComponentsInChildren<Transform>(true)) if (t.name == name) return t.gameObject.activeInHierarchy;
+        return false;
     }
 
     public void Dispose()

@@ -7,19 +7,11 @@ public class OptionTests : GameTest
     internal static E_PositionState Now { get { return CStateManager.Get.m_pPositionState.m_eNowState; } }
     internal static AudioSource Bgm { get { return CSoundManager.Get.GetComponent<AudioSource>(); } }
 
-    internal static void PlayStage1(System.Func<string, string> run)
-    {
-        run("click UILobbyStageSlot#1 OnClickStageStart");
-        run("click UIStageStartPopup OnClickPlay");
-        run("wait 6");
-        run("click UITutorialPopup OnClickSkip");   // stage 1's tutorial, skipped (nothing to click when it is off)
-    }
-
     [Fact]
     public void PauseMenuSilencesMusicResumesAndQuitsToLobby()
     {
         BootToLobby();
-        PlayStage1(Run);
+        PlayFromLobby(1);
         Assert.Equal(E_PositionState.eInGame, Now);
 
         Run("click UIInGameManager OnClickInGameOption");
@@ -126,7 +118,7 @@ public class SoundRuleTests : GameTest
         CSoundManager.Get.PlaySound(Vector3.zero, "GetStar");
         Assert.Equal(1, Playing("GetStar"));
 
-        OptionTests.PlayStage1(Run);
+        PlayFromLobby(1);
         Assert.Equal("InGame", OptionTests.Bgm.clip.name);
         Assert.Equal(1f, OptionTests.Bgm.volume);
         Assert.Equal(0, Playing("GetStar"));
@@ -142,7 +134,7 @@ public class SoundRuleTests : GameTest
         Run("click UIOptionManager OnClickBtnEffectSound");
         Run("click UIOptionManager OnClickBtnBack");
 
-        OptionTests.PlayStage1(Run);
+        PlayFromLobby(1);
         Assert.Equal(0f, OptionTests.Bgm.volume);
         CSoundManager.Get.PlaySound(Vector3.zero, "Changing");
         foreach (AudioSource s in Effects) if (s.isPlaying) Assert.Equal(0f, s.volume);
@@ -174,7 +166,7 @@ public class SoundRuleTests : GameTest
     public void PauseReplayReloadsTheStageAndItsClickSoundFollowsItsOwnSwitch()
     {
         BootToLobby();
-        OptionTests.PlayStage1(Run);
+        PlayFromLobby(1);
         CSceneBase first = CSceneManager.Get.CurrentScene;
         Run("click UIInGameManager OnClickInGameOption");
         Run("click UIPauseManager OnClickBGMSound");

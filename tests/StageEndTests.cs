@@ -4,27 +4,11 @@ using Xunit;
 
 // Shared by the stage-end tests: stage 9 is cleared by the one swap 31-40 (5 moves, stars at 100/1500/100000),
 // stage 10 has one move and a quest it cannot reach (the same swap spends it).
-public abstract class StageEndBase : GameTest
+public abstract class StageEndBase : InGameTest
 {
-    protected void Play(int nStage)
-    {
-        BootToLobby();
-        Run("click UILobbyStageSlot#" + nStage + " OnClickStageStart");
-        Run("click UIStageStartPopup OnClickPlay");
-        Run("wait 6");
-        Run("click UITutorialPopup OnClickSkip");   // the stage's tutorial
-    }
-
     protected CUIResultManager Result { get { return UI<CUIResultManager>("UIResultManager"); } }
     protected CUIMissionFailPopup FailPopup { get { return UI<CUIMissionFailPopup>("UIMissionFailPopup"); } }
-    protected CUIInGameManager Hud { get { return UI<CUIInGameManager>("UIInGameManager"); } }
     protected static StageInfo Stage(int nStage) { return CGameDataManager.Get.PlayerInfo.FindStage(nStage); }
-
-    protected static bool Active(Component root, string name)
-    {
-        foreach (Transform t in root.GetComponentsInChildren<Transform>(true)) if (t.name == name) return t.gameObject.activeInHierarchy;
-        return false;
-    }
 
     protected static int ActiveCount(Component root, string name)
     {
@@ -54,7 +38,7 @@ public abstract class StageEndBase : GameTest
     // out of moves on stage 10: its one swap, then the popup
     protected void FailStage10()
     {
-        Play(10);
+        StartStage(10);
         Run("swap 31 40");
         Run("wait 4");
     }
@@ -66,7 +50,7 @@ public class StageEndTests : StageEndBase
     [Fact]
     public void ClearedStageShowsTheResultSavesItAndOpensTheNext()
     {
-        Play(9);
+        StartStage(9);
         Run("swap 31 40");
         Assert.True(EffectShows("UISuccessEffect", 3));
         Run("wait 10");
@@ -149,7 +133,7 @@ public class StageEndRuleTests : StageEndBase
     [Fact]
     public void StarsComeFromTheScoreThresholds()
     {
-        Play(9);
+        StartStage(9);
         int[] arrScore = { 99, 100, 1499, 1500, 99999, 100000 };
         int[] arrStars = { 0, 1, 1, 2, 2, 3 };
         for (int i = 0; i < arrScore.Length; i++)
@@ -169,7 +153,7 @@ public class StageEndRuleTests : StageEndBase
         Stage(10).StageGrid = 1;
         CGameDataManager.Get.SaveAccountData();
 
-        Play(9);
+        StartStage(9);
         Run("swap 31 40");
         Run("wait 12");
         Assert.True(Result.Visible);
@@ -217,7 +201,7 @@ public class StageEndRuleTests : StageEndBase
     [Fact]
     public void FiveMovesLeftShowsTheLastCountEffect()
     {
-        Play(10);
+        StartStage(10);
         Hud.SetDecreaseActionCount(5);     // 6 moves
         Run("swap 31 40");
         Assert.True(EffectShows("UILastCountEffect", 3));
@@ -230,7 +214,7 @@ public class StageEndRuleTests : StageEndBase
     [Fact]
     public void NextStageButtonsLoadTheFollowingStage()
     {
-        Play(9);
+        StartStage(9);
         Run("swap 31 40");
         Run("wait 12");
         Assert.True(Active(Result, "m_btnNextStageAds"));     // stage < 10: next with item
@@ -260,7 +244,7 @@ public class StageEndRuleTests : StageEndBase
         BootToLobby();
         Stage(10).CompletionState = true;
         CGameDataManager.Get.SaveAccountData();
-        Play(9);
+        StartStage(9);
         Run("swap 31 40");
         Run("wait 12");
         Assert.True(Active(Result, "SlotTreasure5"));

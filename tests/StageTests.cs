@@ -5,16 +5,11 @@ using Xunit;
 // Shared by the in-game tests: start a stage from the lobby as a player does, and read the board.
 public abstract class InGameTest : GameTest
 {
-    // Boots, picks the stage's lobby slot, presses the popup's Play (no start bonus), waits for the board
-    // and skips the stage's tutorial if one shows.
+    // Boots, then plays the stage from the lobby.
     protected CSceneInGame StartStage(int nStage)
     {
         BootToLobby();
-        Run("click UILobbyStageSlot#" + nStage + " OnClickStageStart");
-        Run("click UIStageStartPopup OnClickPlay");
-        Run("wait 6");
-        CUIBase tutorial = CUIManager.Get.GetUIUnit("UITutorialPopup");
-        if (tutorial != null && tutorial.Visible) Run("click UITutorialPopup OnClickSkip");
+        PlayFromLobby(nStage);
         return CSceneManager.Get.CurrentScene as CSceneInGame;
     }
 

@@ -120,7 +120,7 @@ public class SystemRuleTests : GameTest
         Assert.Equal(new[] { E_PositionState.eLogo, E_PositionState.eLobby }, State.m_lstAllState.ToArray());
 
         // in a stage: the pause menu, then back to the game
-        OptionTests.PlayStage1(Run);
+        PlayFromLobby(1);
         Assert.Equal(new[] { E_PositionState.eLogo, E_PositionState.eLobby, E_PositionState.eInGame }, State.m_lstAllState.ToArray());
         Run("key escape");
         Assert.Equal(E_PositionState.ePause, State.m_eNowState);
