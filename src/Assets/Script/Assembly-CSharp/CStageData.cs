@@ -87,15 +87,13 @@ public class CStageData
 public class CRandomCreateMng
 {
     public List<E_EntityObjectType> m_lstRandomJewel = new List<E_EntityObjectType>();
-    // 누적 확률 구간 [시작, 끝)
-    private List<int> m_lstRangeStart = new List<int>();
-    private List<int> m_lstRangeEnd = new List<int>();
+    // 보석마다 확률 (누적 구간 [시작, 끝) 의 길이)
+    private List<int> m_lstWeight = new List<int>();
 
     public void AddRandomCreateData(E_EntityObjectType eType, int nRangeStart, int nRangeEnd)
     {
         m_lstRandomJewel.Add(eType);
-        m_lstRangeStart.Add(nRangeStart);
-        m_lstRangeEnd.Add(nRangeEnd);
+        m_lstWeight.Add(nRangeEnd - nRangeStart);
     }
 
     public E_EntityObjectType GetRandomJewel()
@@ -116,7 +114,7 @@ public class CRandomCreateMng
         {
             if (m_lstRandomJewel[i] != eExceptType)
             {
-                nTotal += m_lstRangeEnd[i] - m_lstRangeStart[i];
+                nTotal += m_lstWeight[i];
             }
         }
         if (nTotal <= 0)
@@ -131,12 +129,11 @@ public class CRandomCreateMng
             {
                 continue;
             }
-            int nRange = m_lstRangeEnd[i] - m_lstRangeStart[i];
-            if (nPick < nRange)
+            if (nPick < m_lstWeight[i])
             {
                 return m_lstRandomJewel[i];
             }
-            nPick -= nRange;
+            nPick -= m_lstWeight[i];
         }
         return m_lstRandomJewel[m_lstRandomJewel.Count - 1];
     }
