@@ -10,10 +10,12 @@ public abstract class GameTest : IDisposable
 {
     protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "puzzle-test-" + Guid.NewGuid().ToString("N"));
     protected readonly GameHost Host = new GameHost();
+    private readonly StringWriter m_pLog = new StringWriter();   // what the engine logs to stderr
 
     protected GameTest()
     {
         Directory.CreateDirectory(DataPath);
+        Console.SetError(m_pLog);
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", DataPath);
         GoogleMobileAds.Api.RewardBasedVideoAd.ResetForTests();
         GooglePlayGames.PlayGamesPlatform.ResetForTests();
@@ -58,5 +60,9 @@ public abstract class GameTest : IDisposable
     {
         Engine.Reset();
         try { Directory.Delete(DataPath, true); } catch (IOException) { }
+        Console.SetError(new StreamWriter(Console.OpenStandardError()) { AutoFlush = true });
+        string strLog = m_pLog.ToString();
+        int nAt = strLog.IndexOf("Exception: ");
+        Assert.True(nAt < 0, nAt < 0 ? "" : strLog.Substring(nAt, Math.Min(600, strLog.Length - nAt)));
     }
 }

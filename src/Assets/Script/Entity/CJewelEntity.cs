@@ -1676,7 +1676,7 @@ public class CJewelEntity : CEntityBase
 
 		if(CSceneManager.Get.CurrentScene != null)
         {
-            pSceneInGame = (CSceneInGame)CSceneManager.Get.CurrentScene;
+            pSceneInGame = CSceneManager.Get.CurrentScene as CSceneInGame;
             if(pSceneInGame == null)
             {
                 return;
