@@ -123,6 +123,20 @@ public class StageEndTests : StageEndBase
         Assert.Null(UI<CUIResultManager>("UIResultManager"));
         Assert.Equal("10", Label(Hud.gameObject, "m_labelStageNo"));
         Assert.Equal("1", Label(Hud.gameObject, "m_labelMoveCount"));
+
+        // the last stage replays as well: its one move left spent, quit, then Replay
+        StartStage(CMapInfoManager.Get.StageFileCount);
+        CGameDataManager.Get.ActionPoint = 1;
+        Run("swap 4 5");
+        Run("wait 4");
+        Run("click UIMissionFailPopup OnClickGameQuit");
+        Assert.True(Result.Visible);
+        Run("click UIResultManager OnClickRePlay");
+        Run("wait 6");
+        Assert.Null(UI<CUIResultManager>("UIResultManager"));
+        Assert.Equal("12", Label(Hud.gameObject, "m_labelStageNo"));
+        Assert.Equal("20", Label(Hud.gameObject, "m_labelMoveCount"));
+        Assert.Equal("0", Label(Hud.gameObject, "m_labelStagePoint"));
     }
 }
 

@@ -384,7 +384,7 @@ public sealed class CUIResultManager : CUIBase
 			return;
 
 
-		if(CGameDataManager.Get.LastSelectStage < CMapInfoManager.Get.StageFileCount)
+		if(CGameDataManager.Get.LastSelectStage <= CMapInfoManager.Get.StageFileCount)
 		{
 			m_eStageReplayType			=	E_StageReplayType.eStageReplay;
 			Debug.Log("m_eStageReplayType : " + m_eStageReplayType);
