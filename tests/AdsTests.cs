@@ -11,7 +11,7 @@ public class AdsTests : GameTest
     public void AdWatchedInThePopupThenItsGoldClaimed()
     {
         BootToLobby();
-        Run("click UILobby OnClickBtnGold");
+        Run("click UILobby/m_btnGold OnClick");
         CUIAdvertisingRewardPopup popup = UI<CUIAdvertisingRewardPopup>("UIAdvertisingRewardPopup");
         Assert.True(popup.Visible);
         Assert.Equal("200", Label(popup.gameObject, "m_labelRewardGold_3"));
@@ -40,7 +40,7 @@ public class AdsTests : GameTest
         BootToLobby();
         CUILobby lobby = UI<CUILobby>("UILobby");
         Assert.True(Active(lobby, "m_btnTimeLimitAds"));
-        Run("click UILobby OnClickBtnTimeLimitAdsReward");
+        Run("click UILobby/m_btnTimeLimitAds OnClick");
         Run("frames 2");
         Assert.Equal(1000, CGameDataManager.Get.PlayerInfo.Gold);
         Assert.Equal("1000 G", Label(lobby.gameObject, "m_labelGold"));
@@ -75,7 +75,7 @@ public class AdsRuleTests : GameTest
         for (int i = 0; i < cases.GetLength(0); i++)
         {
             info.NowAdsRewardCount = cases[i, 0];
-            Run("click UILobby OnClickBtnGold");
+            Run("click UILobby/m_btnGold OnClick");
             int before = Gold;
             Run("click UIAdvertisingRewardPopup OnClickGetGold");
             Assert.Equal(cases[i, 1], Gold - before);
@@ -84,7 +84,7 @@ public class AdsRuleTests : GameTest
         }
         // the count stops at the last grade
         info.NowAdsRewardCount = 20;
-        Run("click UILobby OnClickBtnGold");
+        Run("click UILobby/m_btnGold OnClick");
         Run("click UIAdvertisingRewardPopup OnClickShowAdvertising");
         Run("frames 2");
         Assert.Equal(20, info.NowAdsRewardCount);
@@ -95,12 +95,12 @@ public class AdsRuleTests : GameTest
     public void OneAdPaysOnceAndOnlyItsOwnReward()
     {
         BootToLobby();   // CAdmobManager.Initialize has run three times by now
-        Run("click UILobby OnClickBtnTimeLimitAdsReward");
+        Run("click UILobby/m_btnTimeLimitAds OnClick");
         Run("frames 2");
         Assert.Equal(1000, Gold);
 
         // the next ad, in the popup, counts one and pays nothing in the lobby
-        Run("click UILobby OnClickBtnGold");
+        Run("click UILobby/m_btnGold OnClick");
         Assert.False(Active(UI<CUIAdvertisingRewardPopup>("UIAdvertisingRewardPopup"), "m_btnAdsGoldReceipt"));
         Run("click UIAdvertisingRewardPopup OnClickShowAdvertising");
         Run("frames 2");
@@ -113,7 +113,7 @@ public class AdsRuleTests : GameTest
     {
         BootToLobby();
         CUILobby lobby = UI<CUILobby>("UILobby");
-        Run("click UILobby OnClickBtnGold");
+        Run("click UILobby/m_btnGold OnClick");
         CUIAdvertisingRewardPopup popup = UI<CUIAdvertisingRewardPopup>("UIAdvertisingRewardPopup");
         Run("click UIAdvertisingRewardPopup OnClickShowAdvertising");
         Run("frames 2");
@@ -147,7 +147,7 @@ public class AdsRuleTests : GameTest
     public void FailedLoadTakesTheScreensFailPath()
     {
         BootToLobby();
-        Run("click UILobby OnClickBtnGold");
+        Run("click UILobby/m_btnGold OnClick");
         CUIAdvertisingRewardPopup popup = UI<CUIAdvertisingRewardPopup>("UIAdvertisingRewardPopup");
         Run("click UIAdvertisingRewardPopup OnClickShowAdvertising");
         Run("frames 1");   // closed: the next ad is loading
@@ -180,11 +180,11 @@ public class AdsRuleTests : GameTest
         BootToLobby();
         Assert.False(Banner("m_topBannerAd").IsShown);
         Assert.False(Banner("m_bottomBannerAd").IsShown);
-        Run("click UILobby OnClickBtnQuit");
+        Run("click UILobby/m_btnQuit OnClick");
         Assert.True(Banner("m_bottomBannerAd").IsShown);
         Run("click UIGameEndManager OnClickCancel");
         Assert.False(Banner("m_bottomBannerAd").IsShown);
-        Run("click UILobby OnClickBtnOption");
+        Run("click UILobby/m_btnOption OnClick");
         Assert.True(Banner("m_topBannerAd").IsShown);
         Run("click UIOptionManager OnClickBtnBack");
         Assert.False(Banner("m_topBannerAd").IsShown);

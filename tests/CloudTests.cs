@@ -14,7 +14,7 @@ public class CloudTests : GameTest
 
     internal static void OpenOptionsLoggedIn(System.Func<string, string> run)
     {
-        run("click UILobby OnClickBtnOption");
+        run("click UILobby/m_btnOption OnClick");
         run("click UIOptionManager OnClickBtnLogIn");
         run("frames 2");
     }
@@ -58,7 +58,7 @@ public class CloudTests : GameTest
         PlayGamesPlatform.ResetForTests();
         BootToLobby();
         Assert.True(CGoogleLoginManager.Get.IsSignIn());
-        Run("click UILobby OnClickBtnOption");
+        Run("click UILobby/m_btnOption OnClick");
         string shown = Run("show");
         Assert.Contains("m_labelGoogleUserID: User ID(local_player)", shown);
         Assert.Contains("(button) m_btnLogOut", shown);
@@ -140,7 +140,7 @@ public class CloudRuleTests : GameTest
 
         BootToLobby();
         Assert.Equal(System.DateTime.Now.Year, CGameDataManager.Get.PlayerInfo.LastSaveYears);
-        Run("click UILobby OnClickBtnOption");
+        Run("click UILobby/m_btnOption OnClick");
         Assert.Contains("m_labelLastSaveTimeValue: " + System.DateTime.Now.Year + "-", Run("show"));
     }
 

@@ -41,7 +41,7 @@ public class OptionTests : GameTest
     {
         BootToLobby();
         Assert.Equal(1f, Bgm.volume);
-        Run("click UILobby OnClickBtnOption");
+        Run("click UILobby/m_btnOption OnClick");
         Assert.Equal(E_PositionState.eOption, Now);
         Run("click UIOptionManager OnClickBtnBackgroundSound");
         Assert.Equal(0f, Bgm.volume);
@@ -53,7 +53,7 @@ public class OptionTests : GameTest
         Assert.False(CGameDataManager.Get.BGMSoundState);
         Assert.True(CGameDataManager.Get.EffectSoundState);
         Assert.Equal(0f, Bgm.volume);
-        Run("click UILobby OnClickBtnOption");
+        Run("click UILobby/m_btnOption OnClick");
         Assert.Equal("option_bgm_off", GameObject.Find("m_btnBackgroundSound").GetComponent<UISprite>().spriteName);
         Assert.Equal("option_effect_on", GameObject.Find("m_btnEffectSound").GetComponent<UISprite>().spriteName);
     }
@@ -62,7 +62,7 @@ public class OptionTests : GameTest
     public void CustomerCentrePopupOpensAndCloses()
     {
         BootToLobby();
-        Run("click UILobby OnClickBtnOption");
+        Run("click UILobby/m_btnOption OnClick");
         Run("click UIOptionManager OnClickBtnCustomerCenter");
         Assert.Equal(E_PositionState.eEmailPopup, Now);
         Assert.Contains("[UIEmailPopup]", Run("show"));
@@ -76,7 +76,7 @@ public class OptionTests : GameTest
     public void OptionTestButtonsChangeAndSaveThePlayerData()
     {
         BootToLobby();
-        Run("click UILobby OnClickBtnOption");
+        Run("click UILobby/m_btnOption OnClick");
         Run("click UIOptionManager OnClickTestConsumeItem100");
         Run("click UIOptionManager OnClickTestConsumeGold10000");
         Assert.Equal("10500 G", Label(UI<CUILobby>("UILobby").gameObject, "m_labelGold"));
@@ -84,7 +84,7 @@ public class OptionTests : GameTest
         BootToLobby();
         Assert.Equal(10500, CGameDataManager.Get.PlayerInfo.Gold);
         Assert.All(CGameDataManager.Get.PlayerInfo.ConsumeItemInfo, item => Assert.Equal(100, item.ItemCount));
-        Run("click UILobby OnClickBtnOption");
+        Run("click UILobby/m_btnOption OnClick");
         Run("click UIOptionManager OnClickTestConsumeItem0");
         Run("click UIOptionManager OnClickBtnBack");
         // the lobby's test button: stages 1 to 10 cleared
@@ -128,7 +128,7 @@ public class SoundRuleTests : GameTest
     public void SwitchedOffChannelsStaySilentUntilSwitchedOn()
     {
         BootToLobby();
-        Run("click UILobby OnClickBtnOption");
+        Run("click UILobby/m_btnOption OnClick");
         Run("click UIOptionManager OnClickBtnBackgroundSound");
         Run("wait 0.3");
         Run("click UIOptionManager OnClickBtnEffectSound");

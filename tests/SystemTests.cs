@@ -26,7 +26,7 @@ public class SystemTests : GameTest
         Assert.Equal(E_PositionState.eLobby, Now);
         Assert.DoesNotContain("[UIGameEndManager]", Run("show"));
 
-        Run("click UILobby OnClickBtnOption");
+        Run("click UILobby/m_btnOption OnClick");
         Run("key escape");
         Assert.Equal(E_PositionState.eLobby, Now);
         Assert.False(UI<CUIOptionManager>("UIOptionManager").Visible);
@@ -58,8 +58,8 @@ public class SystemTests : GameTest
         Console.SetOut(output);
         try
         {
-            Run("click UILobby OnClickBtnMoveMaket");
-            Run("click UILobby OnClickBtnGameMore");
+            Run("click UILobby/m_btnMoveMaket OnClick");
+            Run("click UILobby/m_btnGameMore OnClick");
         }
         finally { Console.SetOut(stdout); }
         string url = "OpenURL: https://play.google.com/store/apps/details?id=com.turtle.puzzle" + Environment.NewLine;
@@ -101,7 +101,7 @@ public class SystemRuleTests : GameTest
     {
         BootToLobby();
         Assert.Equal(new[] { E_PositionState.eLogo, E_PositionState.eLobby }, State.m_lstAllState.ToArray());
-        Run("click UILobby OnClickBtnOption");
+        Run("click UILobby/m_btnOption OnClick");
         Run("click UIOptionManager OnClickBtnCustomerCenter");
         Assert.Equal(new[] { E_PositionState.eLogo, E_PositionState.eLobby, E_PositionState.eOption, E_PositionState.eEmailPopup }, State.m_lstAllState.ToArray());
         Assert.Equal(E_PositionState.eOption, State.m_eOldState);
@@ -158,7 +158,7 @@ public class SystemRuleTests : GameTest
     public void MessageBoxShowsItsTextAndCallsBackThroughOkOrCancel()
     {
         BootToLobby();
-        Run("click UILobby OnClickBtnOption");
+        Run("click UILobby/m_btnOption OnClick");
         string called = "";
         CStateManager.Get.InState(E_PositionState.eMessageBox);
         CUISystemMessage.Get.SetText(CUISystemMessage.eState.OKCancel, "Really?", () => called += "ok", () => called += "cancel");
