@@ -54,6 +54,7 @@ public class CloudTests : GameTest
         OpenOptionsLoggedIn(Run);
         Assert.True(CGoogleLoginManager.Get.IsSignIn());
         Assert.Equal("User ID(local_player)", Label(UI<CUIOptionManager>("UIOptionManager").gameObject, "m_labelGoogleUserID"));
+        Assert.Contains("(button) m_btnLogOut", Run("show"));
 
         PlayGamesPlatform.ResetForTests();
         BootToLobby();
@@ -70,6 +71,13 @@ public class CloudTests : GameTest
         shown = Run("show");
         Assert.Contains("(button) m_btnLogIn", shown);
         Assert.DoesNotContain("m_btnLogOut", shown);
+
+        // a logout holds at the next start
+        PlayGamesPlatform.ResetForTests();
+        BootToLobby();
+        Assert.False(CGoogleLoginManager.Get.IsSignIn());
+        Run("click UILobby/m_btnOption OnClick");
+        Assert.Contains("(button) m_btnLogIn", Run("show"));
     }
 }
 

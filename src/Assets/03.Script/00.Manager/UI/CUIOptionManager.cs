@@ -323,6 +323,7 @@ public sealed class CUIOptionManager : CUIBase
             yield return true;
         }
 
+        SetLogInState();
         yield return null;
     }
 

@@ -151,6 +151,7 @@ public class CGoogleLoginManager : MonoBehaviour
     public void SingOut()
     {
         PlayGamesPlatform.Instance.SignOut();
+        CRegistManager.Get.SaveReg_Value(CRegistManager.E_RegID.eGoogleLoginState, false);
     }
 
     public bool IsSignIn()  //인증 상태 확인
