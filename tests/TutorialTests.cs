@@ -91,6 +91,27 @@ public class TutorialRuleTests : TutorialTest
     }
 
     [Fact]
+    public void AStageWonDuringItsTutorialEndsItAndTheNextStageTakesSwaps()
+    {
+        StartTutorialStage(1, "OnClickPlayWithItem");
+        Run("click UITutorialPopup OnClickOK");
+        Random.InitState(4);    // refills on which the move's cascade completes the quest
+        Swap(40, 41);
+        Run("wait 20");
+        Assert.True(UI<CUIResultManager>("UIResultManager").Visible);
+        Assert.False(Popup.Visible);
+        Assert.False(Tutorial.TutorilalProgressState);
+        Assert.Null(UI<CUIRandomBoxPopup>("UIRandomBoxPopup"));
+
+        Run("click UIResultManager/m_btnLobbyBack OnClick");
+        Run("wait 3");
+        Random.InitState(12345);
+        PlayFromLobby(12);
+        Swap(4, 5);
+        Assert.Equal("19", Moves);
+    }
+
+    [Fact]
     public void SkipOrTheBackKeyEndsTheTutorialAndFreesTheBoard()
     {
         StartTutorialStage(1, "OnClickPlay");

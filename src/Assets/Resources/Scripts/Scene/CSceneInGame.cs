@@ -2221,7 +2221,10 @@ public class CSceneInGame : CSceneBase {
             m_nSuccessState = 0;
 
             CGameDataManager.Get.GameResult = true;
-
+            if (CTutorialManager.Get.TutorilalProgressState) {
+                CGameDataManager.Get.InGameRewardItem = false;
+                CStateManager.Get.OutState(E_PositionState.eNone);
+            }
             CStateManager.Get.InState(E_PositionState.eResultManager, E_PositionState.eNone);
         } catch (System.Exception e) {
             Debug.Log("e.Message = " + e.Message);
