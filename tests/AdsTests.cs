@@ -4,7 +4,7 @@ using GoogleMobileAds.Api;
 using UnityEngine;
 using Xunit;
 
-// J18/J19: gold for ads, in the lobby (timed button) and in the ad-reward popup (count ladder).
+// Gold for ads, in the lobby (timed button) and in the ad-reward popup (count ladder).
 public class AdsTests : GameTest
 {
     [Fact]

@@ -57,7 +57,7 @@ public abstract class BoardTest : InGameTest
     protected string HudLabel(string strName) { return Label(Hud.gameObject, strName); }
 }
 
-// J05: a swap on the board as the host makes it, one that matches and one that goes back.
+// A swap on the board as the host makes it, one that matches and one that goes back.
 public class BoardTests : BoardTest
 {
     [Fact]

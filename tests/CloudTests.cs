@@ -3,7 +3,7 @@ using GooglePlayGames;
 using GooglePlayGames.BasicApi;
 using Xunit;
 
-// J21/J22/J23: Google sign-in, cloud save and cloud load from the option screen.
+// Google sign-in, cloud save and cloud load from the option screen.
 public class CloudTests : GameTest
 {
     internal static string Message()

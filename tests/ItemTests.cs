@@ -47,7 +47,7 @@ public abstract class ItemTest : InGameTest
     }
 }
 
-// J13/J14/J15/J17: use an item, buy one, the start-of-stage box, the treasure chest.
+// Use an item, buy one, the start-of-stage box, the treasure chest.
 public class ItemTests : ItemTest
 {
     [Fact]

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// J12/J20/J24/J25: the pause menu, the option screen's sound switches, the customer-centre popup and the option test buttons.
+// The pause menu, the option screen's sound switches, the customer-centre popup and the option test buttons.
 public class OptionTests : GameTest
 {
     internal static E_PositionState Now { get { return CStateManager.Get.m_pPositionState.m_eNowState; } }
@@ -171,7 +171,7 @@ public class SoundRuleTests : GameTest
         Run("click UIInGameManager OnClickInGameOption");
         Run("click UIPauseManager OnClickBGMSound");
         Run("wait 0.3");
-        // the effect switch is on: its click is heard although the music is off (G27)
+        // the effect switch is on: its click is heard although the music is off
         Run("click UIPauseManager OnClickEffectSound");
         Assert.Equal(1f, CSoundManager.Get.transform.Find("UiButton").GetComponent<AudioSource>().volume);
         Assert.False(CGameDataManager.Get.EffectSoundState);

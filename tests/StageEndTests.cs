@@ -44,7 +44,7 @@ public abstract class StageEndBase : InGameTest
     }
 }
 
-// J09/J10/J11: a stage cleared to the result screen; out of moves to the mission-fail popup and on.
+// A stage cleared to the result screen; out of moves to the mission-fail popup and on.
 public class StageEndTests : StageEndBase
 {
     [Fact]

@@ -77,7 +77,7 @@ public abstract class InGameTest : GameTest
     protected static bool Idle { get { return CMapInfoManager.Get.IsGamePlayAct && CMapInfoManager.Get.GamePlayEvent == E_GamePlayEvent.eNone; } }
 }
 
-// J03/J04: pick a stage in the lobby, its start popup, and the in-game scene with its board and HUD.
+// Pick a stage in the lobby, its start popup, and the in-game scene with its board and HUD.
 public class StageTests : InGameTest
 {
     [Fact]

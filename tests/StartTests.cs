@@ -3,7 +3,7 @@ using GameAccount.Data;
 using UnityEngine;
 using Xunit;
 
-// J01/J02/J32: boot through the logo into the lobby and its stage map, with the account save.
+// Boot through the logo into the lobby and its stage map, with the account save.
 public class StartTests : GameTest
 {
     [Fact]

@@ -4,7 +4,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// J27/J28/J30/J31/J32: the back key and quit confirmation, return from background, on-screen log and FPS, store links, the message box.
+// The back key and quit confirmation, return from background, on-screen log and FPS, store links, the message box.
 public class SystemTests : GameTest
 {
     static E_PositionState Now { get { return CStateManager.Get.m_pPositionState.m_eNowState; } }

@@ -27,7 +27,7 @@ public abstract class TutorialTest : InGameTest
     }
 }
 
-// J26: the tutorial of the first stages, run through its steps to the end.
+// The tutorial of the first stages, run through its steps to the end.
 public class TutorialTests : TutorialTest
 {
     [Fact]

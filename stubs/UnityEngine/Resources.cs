@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Resources (Unity is not rebuilt): reads src/Assets/Resources; .prefab files in the plain layout of DESIGN.md become inactive template GameObjects; a .guiskin file a blank GUISkin.
+// Stand-in for UnityEngine's Resources (Unity is not rebuilt): reads src/Assets/Resources; .prefab files in the plain layout that the README describes become inactive template GameObjects; a .guiskin file a blank GUISkin.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -152,7 +152,7 @@ namespace UnityEngine
         #endregion
     }
 
-    // The plain prefab layout (DESIGN.md, "Prefabs"): "Name : Type Type", 4 spaces of indent per level, ".field = value" lines.
+    // The plain prefab layout: "Name : Type Type", 4 spaces of indent per level, ".field = value" lines.
     internal static class PrefabReader
     {
         private const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;

@@ -4478,7 +4478,7 @@ public class CMapInfoManager : MonoBehaviour
 
     private void QuestSuccess2x2()
     {
-        return; // G36: the 2x2 pieces are counted when they merge, the rest of the line when it breaks
+        return; // the 2x2 pieces are counted when they merge, the rest of the line when it breaks
         foreach (CJewelEntity item in lstSuccessLine_H)
         {
             if (CMapInfoManager.Get.IsNormalJewel(item.GroupObjectType) == true)
