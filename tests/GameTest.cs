@@ -10,6 +10,7 @@ public abstract class GameTest : IDisposable
 {
     protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "puzzle-test-" + Guid.NewGuid().ToString("N"));
     protected readonly GameHost Host = new GameHost();
+    private readonly TextWriter m_pStderr = Console.Error;
     private readonly StringWriter m_pLog = new StringWriter();   // what the engine logs to stderr
 
     protected GameTest()
@@ -60,7 +61,7 @@ public abstract class GameTest : IDisposable
     {
         Engine.Reset();
         try { Directory.Delete(DataPath, true); } catch (IOException) { }
-        Console.SetError(new StreamWriter(Console.OpenStandardError()) { AutoFlush = true });
+        Console.SetError(m_pStderr);
         string strLog = m_pLog.ToString();
         int nAt = strLog.IndexOf("Exception: ");
         Assert.True(nAt < 0, nAt < 0 ? "" : strLog.Substring(nAt, Math.Min(600, strLog.Length - nAt)));

@@ -2221,6 +2221,7 @@ public class CSceneInGame : CSceneBase {
             m_nSuccessState = 0;
 
             CGameDataManager.Get.GameResult = true;
+
             if (CTutorialManager.Get.TutorilalProgressState) {
                 CGameDataManager.Get.InGameRewardItem = false;
                 CStateManager.Get.OutState(E_PositionState.eNone);
