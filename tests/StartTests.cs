@@ -1,3 +1,5 @@
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using GameAccount.Data;
 using UnityEngine;
@@ -25,7 +27,8 @@ public class StartTests : GameTest
     }
 }
 
-// The rules the start rests on: table rows read by their readers, the account save, missing data reported.
+// The rules the start rests on: table rows read by their readers, the account save, missing data reported,
+// the parsers, the loading tasks, a class kept in the prefs, the manager found by an object that wakes first.
 public class StartRuleTests : GameTest
 {
     [Fact]
@@ -80,5 +83,79 @@ public class StartRuleTests : GameTest
         finally { System.Console.SetError(stderr); }
         Assert.Contains("NoSuchTable", log.ToString());
         Assert.Contains("nStageIndex = " + (CMapInfoManager.Get.StageFileCount + 1), log.ToString());
+    }
+
+    [Fact]
+    public void ParserReadsLongListsAndVectorsWithSpaces()
+    {
+        CParse parse = new CParse();
+        Assert.Equal(new List<long> { 1, 3000000000 }, parse.GetList_Int64("1,3000000000"));
+        Assert.Equal(new Vector3(1f, 2f, 3f), parse.GetVector3("1, 2, 3"));
+    }
+
+    // a loading task as a scene builds it, with a nested coroutine that waits, then a plain value
+    static IEnumerator LoadingTask(List<string> steps)
+    {
+        yield return NestedStep(steps);
+        yield return true;
+        steps.Add("end");
+    }
+
+    static IEnumerator NestedStep(List<string> steps)
+    {
+        steps.Add("nested");
+        yield return new WaitForSeconds(1f);
+        steps.Add("waited");
+    }
+
+    [Fact]
+    public void LoadingTasksRunNestedCoroutinesAndTheirWaits()
+    {
+        BootToLobby();
+        List<string> steps = new List<string>();
+        CSequencialTaskManager tasks = new CSequencialTaskManager();
+        tasks.Add(LoadingTask(steps));
+        CUIManager.Get.StartCoroutine(tasks.Run());
+        Run("wait 0.5");
+        Assert.Equal(new[] { "nested" }, steps);
+        Run("wait 1");
+        Assert.Equal(new[] { "nested", "waited", "end" }, steps);
+        Assert.True(tasks.IsDone);
+    }
+
+    class CSavedSlots { public int[] m_nSlots = { 3, 0, 5 }; }
+
+    [Fact]
+    public void ClassSavedInPrefsKeepsTheZerosOfItsArray()
+    {
+        BootToLobby();
+        CRegistManager.Get.SaveReg_Class(CRegistManager.E_RegID.eNone, new CSavedSlots());
+        CSavedSlots loaded = new CSavedSlots { m_nSlots = null };
+        Assert.True(CRegistManager.Get.LoadReg_Class(CRegistManager.E_RegID.eNone, loaded));
+        Assert.Equal(new[] { 3, 0, 5 }, loaded.m_nSlots);
+    }
+
+    // a scene object whose Awake comes before the manager's
+    class CEarlyCaller : MonoBehaviour
+    {
+        internal CProjectManager m_pFound;
+        void Awake() { m_pFound = CProjectManager.Get; }
+    }
+
+    [Fact]
+    public void ManagerIsFoundByAnObjectThatWakesBeforeIt()
+    {
+        GameObject template = Resources.Load("ProjcetManager") as GameObject;
+        GameObject slot = Resources.Load("ProjectData/UI/Sub/UITilelEntitySlot") as GameObject;
+        template.SetActive(false);   // copies that wake only when their scene comes up
+        slot.SetActive(false);
+        GameObject scene = Object.Instantiate(slot);
+        GameObject manager = Object.Instantiate(template);
+        manager.name = "ProjcetManager";
+        manager.transform.parent = scene.transform;
+        manager.SetActive(true);
+        CEarlyCaller caller = scene.AddComponent<CEarlyCaller>();
+        scene.SetActive(true);
+        Assert.True(caller.m_pFound == manager.GetComponent<CProjectManager>());
     }
 }

@@ -43,6 +43,7 @@ public sealed class CProjectManager : MonoBehaviour
                     var _singletonObj = Resources.Load("ProjcetManager", typeof(GameObject)) as GameObject;
                     gameObject = Instantiate(_singletonObj);
                 }
+                m_pSingleton = gameObject.GetComponent<CProjectManager>();
             }
 
             return m_pSingleton;

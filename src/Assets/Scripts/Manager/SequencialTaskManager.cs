@@ -108,11 +108,6 @@ public class CSequencialTaskManager
                     }
                     else if (ce.Current is IEnumerator)
                     {
-                        stack.Pop();
-                        stack.Push(ce.Current as IEnumerator);
-                    }
-                    else
-                    {
                         stack.Push(ce.Current as IEnumerator);
                     }
                 }

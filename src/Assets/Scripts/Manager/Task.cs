@@ -6,7 +6,7 @@ public sealed class CTask : IEnumerator
 {
     public object Current
     {
-        get { return this; }
+        get { return m_ieEnumerator.Current; }
     }
 
     System.Collections.IEnumerator m_ieEnumerator;

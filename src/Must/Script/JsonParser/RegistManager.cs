@@ -138,7 +138,7 @@ public class CRegistManager : MonoBehaviour
 
 				default:
 				
-				strValue += pFieldInfo.GetValue(value).ToString() + strSpliteText;
+				strValue += pFieldInfo.GetValue(value) + strSpliteText;   // a null field is saved empty
 
 				nCount++;
 				break;
@@ -281,7 +281,7 @@ public class CRegistManager : MonoBehaviour
 
 			case "System.Int32[]":
 
-				string[] strSplitValue = strParseList[nCount].Split(',');
+				string[] strSplitValue = strParseList[nCount].Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);   // the save ends each value with ','
 
                 int[] aryValue = new int[strSplitValue.Length];
 
@@ -291,8 +291,6 @@ public class CRegistManager : MonoBehaviour
 				}
 			
 				List<int> list = aryValue.ToList();
-
-				list.RemoveAll( target => target == 0);
 
 				aryValue = list.ToArray();
 

@@ -98,7 +98,7 @@ public class CParse
             if( m_Data.Length == 0 )
                 continue;
 
-            m_Return.Add( int.Parse( m_Data ) );
+            m_Return.Add( long.Parse( m_Data ) );
         }
 
         return m_Return;
@@ -151,7 +151,7 @@ public class CParse
 
     public Vector3 GetVector3( string strData )
     {
-        string[] pParse = strData.Split( ',', ' ' );
+        string[] pParse = strData.Split( new char[] { ',', ' ' }, System.StringSplitOptions.RemoveEmptyEntries );
 
         if( pParse.Length < 3 )
         {
