@@ -116,8 +116,9 @@ public class CProjectSettingManager : MonoBehaviour
 
         Debug.LogError("Screen.height = " + Screen.height);
 
-        int width  = Screen.width;
-        int height = Screen.height;
+        float ratio = Math.Min(1f, m_nMaximumFullScreenResolutionHeight / (float)Screen.height);   // capped at the maximum height, same aspect
+        int width  = (int)(Screen.width * ratio);
+        int height = (int)(Screen.height * ratio);
 
         Screen.SetResolution(width, height, true);
 
@@ -125,8 +126,8 @@ public class CProjectSettingManager : MonoBehaviour
 
         Debug.Log("Screen.height = " + Screen.height);
 
-        m_nLastWidth = 720;
-        m_nLastHeight = m_nMaximumFullScreenResolutionHeight;
+        m_nLastWidth = width;
+        m_nLastHeight = height;
     }
 
     private void ShowFPSCounterGUI()

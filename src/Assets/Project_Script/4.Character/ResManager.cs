@@ -216,6 +216,7 @@ public class CResourceManager : MonoBehaviour
 					{
 						break;
 					}
+					strPath = null;   // none of the extensions is there
 				}
 
             break;
@@ -295,14 +296,14 @@ public class CResourceManager : MonoBehaviour
 		
 		GetKeyValueFromDataPath(path, out strPathKey, out strResName);
 		
-		if(resRetData != null)
-		{
-			AddResData(strPathKey, strResName, resRetData);
-		}
-		
 		if(resRetData == null)
 		{
 			resRetData = Resources.Load(path) as Object;
+		}
+		
+		if(resRetData != null)
+		{
+			AddResData(strPathKey, strResName, resRetData);
 		}
 		
 		if(resRetData == null)

@@ -77,9 +77,12 @@ public sealed class CParallelTaskManager
                     //  다음 실행 단위로 
                     if (enumerator.MoveNext() == false)
                     {
-                        //  더이상 실행되지 않는 Task 일 경우..
-                        leftCount--;
-                        Progress = (float)(totalCount - leftCount) / (float)totalCount;
+                        //  더이상 실행되지 않는 Task 일 경우.. (중첩된 코루틴이 아닌 Task 자신이 끝날 때만 센다)
+                        if (taskStack.Count == 1)
+                        {
+                            leftCount--;
+                            Progress = (float)(totalCount - leftCount) / (float)totalCount;
+                        }
                         taskStack.Pop();
                     }
                     else

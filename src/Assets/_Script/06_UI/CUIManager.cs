@@ -103,7 +103,11 @@ public class CUIManager : MonoBehaviour {
     CUIBase CreateUIUnit(string key, eAttachType attachType, Transform parent)
     {
         DUI tableData = CDataScriptManager.Get.UITable.GetData(key);
-        if (tableData == null) Debug.LogError("CreateUIUnit()::key =  " + key);
+        if (tableData == null)
+        {
+            Debug.LogError("CreateUIUnit()::key =  " + key);
+            return null;
+        }
         string filePath = "ProjectData/UI/" + tableData.ResourcePath;
         GameObject obj = CResourceManager.Get.LoadGameData(filePath);
 
@@ -315,8 +319,8 @@ public class CUIManager : MonoBehaviour {
             if (visible)
             {
                 Debug.Log("GenerateUIUnit :: " + key);
-                GenerateUIUnit(key);
-                m_DicActivatedUIUnits[key].SetVisible(visible);
+                CUIBase pBase = GenerateUIUnit(key);
+                if (pBase != null) pBase.SetVisible(visible);
             }
         }
     }

@@ -36,7 +36,7 @@ namespace GameAccount.Data
             }
 
             BinaryFormatter formatter = new BinaryFormatter();
-            FileStream fs = new FileStream(path, FileMode.Open);
+            using FileStream fs = new FileStream(path, FileMode.Open);   // closed even when the file does not read
 
             var account = formatter.Deserialize(fs) as Account;
             CGameDataManager.Get.PlayerInfo = account.PlayerInfoData;
@@ -64,8 +64,8 @@ namespace GameAccount.Data
                 return tempAccount;
             }
 
-            FileStream fs = new FileStream(path, FileMode.Open);
-            XmlReader xmlReader = XmlReader.Create(fs);
+            using FileStream fs = new FileStream(path, FileMode.Open);   // both closed even when the file does not read
+            using XmlReader xmlReader = XmlReader.Create(fs);
             XmlSerializer xs = new XmlSerializer(typeof(Account));
             
             //deserialize하면 account 필드를 채워줌

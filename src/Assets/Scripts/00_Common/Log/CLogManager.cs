@@ -150,9 +150,7 @@ public sealed class CLogManager : MonoBehaviour
                 //Log Data Scrollview 시작
                 m_Vec2ListScrollPos = GUILayout.BeginScrollView(m_Vec2ListScrollPos, m_LogSkin.scrollView);
                 //수직 배치 시작
-                GUILayout.BeginVertical();
-                //지정 값
-                GUILayout.Width(Screen.width - 40);//디바이스의 해상도가 크다 보니 UI 크기를 조정 시킴.
+                GUILayout.BeginVertical(GUILayout.Width(Screen.width - 40));//디바이스의 해상도가 크다 보니 UI 크기를 조정 시킴.
                 //Log Data 보여줌
                 for (int i = 0; i < m_ListLogMessage.Count; i++)
                 {
