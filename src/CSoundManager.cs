@@ -271,17 +271,20 @@ public class CSoundManager : MonoBehaviour
         
         m_nCurrentBGMIndex = index;
         StopAllCoroutines();
+        StartCoroutine(UpdateReleaseClips());
         SetSoundInfo();
         StartCoroutine(PlayBGMProcess());
     }
     public void SetSwichBGM(bool swich)
     {
+        bool bSwichOn = swich && !m_bSwichBGM;   // PlayBGM skipped the scene's music while it was off
         m_bSwichBGM = swich;
         if (swich)
         {
             m_fBgmVolume = 1.0f;
             m_pBgmSource.volume = m_fBgmVolume;
-            DirectPlayBGM(CSceneManager.Get.CurrentScene.m_pMap.BgmIndex);
+            if (bSwichOn)
+                DirectPlayBGM(CSceneManager.Get.CurrentScene.m_pMap.BgmIndex);
         }
         else
         {
@@ -301,6 +304,7 @@ public class CSoundManager : MonoBehaviour
         {
             NGUITools.soundVolume = 0.0f;
             m_fFxVolume = 0.0f;
+            SetFXVolume();
         }
 
     }

@@ -81,7 +81,7 @@ public class CloudTests : GameTest
     }
 }
 
-// The rules under the jobs: the overwrite question, a load with nothing saved, the save date kept, a refused saved game.
+// The rules under the jobs: the overwrite question, a load with nothing saved, the save date kept, a refused saved game, a save that fails to open, a failed sign-in.
 public class CloudRuleTests : GameTest
 {
     static string CloudFile(string dataPath) { return Path.Combine(dataPath, "savedgames", "TurtlePuzzleSaveData.bin"); }
@@ -165,5 +165,45 @@ public class CloudRuleTests : GameTest
         Assert.Equal(500, CGameDataManager.Get.PlayerInfo.Gold);
         Run("key escape");
         Assert.False(UI<CUIOptionManager>("UIOptionManager").Visible);
+    }
+
+    [Fact]
+    public void SaveWhoseSavedGameFailsToOpenSaysItFailed()
+    {
+        BootToLobby();
+        CloudTests.OpenOptionsLoggedIn(Run);
+        Run("click UIOptionManager OnClickBtnSave");
+        Run("frames 4");
+        Run("click UISystemMessage OnOK");
+        string saved = File.ReadAllText(CloudFile(DataPath));
+
+        Run("click UIOptionManager OnClickBtnSave");
+        Run("frames 4");
+        PlayGamesPlatform.FailNextOpen();
+        Run("click UISystemMessage OnOK");
+        Run("frames 4");
+        Assert.Equal("Save failed", CloudTests.Message());
+        Assert.False(CGameDataManager.Get.CheckWaitingState);
+        Assert.Equal(saved, File.ReadAllText(CloudFile(DataPath)));
+    }
+
+    [Fact]
+    public void FailedSignInEndsTheSaveThatWaitedForIt()
+    {
+        BootToLobby();
+        Run("click UILobby/m_btnOption OnClick");
+        PlayGamesPlatform.FailNextSignIn("cancelled");
+        Run("click UIOptionManager OnClickBtnSave");
+        Run("frames 2");
+        Assert.Equal("Login failed. please try again.", CloudTests.Message());
+        Assert.False(CGameDataManager.Get.CheckWaitingState);
+        Run("click UISystemMessage OnOK");
+
+        // a later login saves nothing that the player did not ask for
+        Run("click UIOptionManager OnClickBtnLogIn");
+        Run("frames 6");
+        Assert.True(CGoogleLoginManager.Get.IsSignIn());
+        Assert.Null(CloudTests.Message());
+        Assert.False(File.Exists(CloudFile(DataPath)));
     }
 }

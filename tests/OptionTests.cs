@@ -97,7 +97,7 @@ public class OptionTests : GameTest
     }
 }
 
-// The rules under the jobs: the music of each scene, a switched-off channel, the effect limit, the pause menu's replay and click sound.
+// The rules under the jobs: the music of each scene and the music asked for, unused clips released, a switched-off channel, the effect limit, the pause menu's replay and click sound.
 public class SoundRuleTests : GameTest
 {
     static AudioSource[] Effects { get { return CSoundManager.Get.transform.Find("Effect").GetComponentsInChildren<AudioSource>(); } }
@@ -144,6 +144,31 @@ public class SoundRuleTests : GameTest
         Assert.Equal("InGame", OptionTests.Bgm.clip.name);
         Assert.Equal(1f, OptionTests.Bgm.volume);
         Assert.True(OptionTests.Bgm.isPlaying);
+    }
+
+    [Fact]
+    public void MusicAskedForIsTheMusicPlayed()
+    {
+        BootToLobby();
+        CSoundManager.Get.PlayBGM(1);
+        Run("wait 3");
+        Assert.Equal("InGame", OptionTests.Bgm.clip.name);
+        Assert.True(OptionTests.Bgm.isPlaying);
+    }
+
+    [Fact]
+    public void UnusedEffectClipsAreReleasedAfterTheMusicChanged()
+    {
+        BootToLobby();
+        CSoundManager.Get.PlaySound(Vector3.zero, "GetStar");
+        Assert.True(Clips.Contains("GetStar"));
+        Run("wait 45");
+        Assert.False(Clips.Contains("GetStar"));
+    }
+
+    static System.Collections.IDictionary Clips
+    {
+        get { return (System.Collections.IDictionary)typeof(CSoundManager).GetField("m_DicClipTable", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(CSoundManager.Get); }
     }
 
     [Fact]

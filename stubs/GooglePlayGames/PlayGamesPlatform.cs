@@ -1,4 +1,4 @@
-// Stand-in for Google Play Games plugin <= v10's PlayGamesPlatform (a sign-in service, not rebuilt): signs in a local player on the next frame; GetUserId() is "local_player" once signed in, "" otherwise.
+// Stand-in for Google Play Games plugin <= v10's PlayGamesPlatform (a sign-in service, not rebuilt): signs in a local player on the next frame unless a test called FailNextSignIn; GetUserId() is "local_player" once signed in, "" otherwise.
 using System;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
@@ -46,12 +46,25 @@ namespace GooglePlayGames
             return Instance;
         }
 
-        // stand-in hook for tests: signed out, no instance, Social.Active cleared
+        #region Stand-in hooks for tests
+        internal static string s_strFailSignIn;
+        internal static bool s_bFailOpen;
+
+        // the next sign-in fails with this message (e.g. a cancelled sign-in)
+        public static void FailNextSignIn(string message) { s_strFailSignIn = message; }
+
+        // the next saved game to open fails
+        public static void FailNextOpen() { s_bFailOpen = true; }
+
+        // signed out, no instance, Social.Active cleared, no failure pending
         public static void ResetForTests()
         {
             if (Social.Active == s_pInstance) Social.Active = null;
             s_pInstance = null;
+            s_strFailSignIn = null;
+            s_bFailOpen = false;
         }
+        #endregion
 
         public ILocalUser localUser { get { return m_pLocalUser; } }
         public ISavedGameClient SavedGame { get { return m_pSavedGame; } }
@@ -72,12 +85,19 @@ namespace GooglePlayGames
         public bool authenticated { get { return m_bAuthenticated; } }
         public string id { get { return m_bAuthenticated ? PlayGamesPlatform.LocalPlayerId : ""; } }
 
-        // succeeds on the next frame, like the plugin's asynchronous sign-in
+        // succeeds on the next frame, like the plugin's asynchronous sign-in, unless a test called FailNextSignIn
         public void Authenticate(Action<bool, string> callback)
         {
             Engine.CallNextFrame(() =>
             {
                 if (!m_pPlatform.IsAlive) return;
+                if (PlayGamesPlatform.s_strFailSignIn != null)
+                {
+                    string strMessage = PlayGamesPlatform.s_strFailSignIn;
+                    PlayGamesPlatform.s_strFailSignIn = null;
+                    if (callback != null) callback(false, strMessage);
+                    return;
+                }
                 m_bAuthenticated = true;
                 if (callback != null) callback(true, string.Empty);
             });

@@ -1,4 +1,4 @@
-// Stand-in for Google Play Games plugin <= v10's saved games (a service, not rebuilt): each saved game is a file Application.persistentDataPath/savedgames/<name>.bin; callbacks run on the next frame, like the plugin's.
+// Stand-in for Google Play Games plugin <= v10's saved games (a service, not rebuilt): each saved game is a file Application.persistentDataPath/savedgames/<name>.bin; callbacks run on the next frame, like the plugin's; an open fails after a test called PlayGamesPlatform.FailNextOpen.
 using System;
 using System.IO;
 using System.Text.RegularExpressions;
@@ -70,6 +70,8 @@ namespace GooglePlayGames.BasicApi.SavedGame
             if (!m_pPlatform.localUser.authenticated) eStatus = SavedGameRequestStatus.AuthenticationError;
             else if (!m_pPlatform.Configuration.EnableSavedGames) eStatus = SavedGameRequestStatus.InternalError;
             else if (filename == null || !s_regexName.IsMatch(filename)) eStatus = SavedGameRequestStatus.BadInputError;
+            else if (PlayGamesPlatform.s_bFailOpen) eStatus = SavedGameRequestStatus.InternalError;
+            PlayGamesPlatform.s_bFailOpen = false;
 
             ISavedGameMetadata metadata = eStatus == SavedGameRequestStatus.Success ? new LocalSavedGameMetadata(filename) : null;
             Later(() => completedCallback(eStatus, metadata));

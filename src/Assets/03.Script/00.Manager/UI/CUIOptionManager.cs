@@ -329,9 +329,7 @@ public sealed class CUIOptionManager : CUIBase
 
     public void StopCoroutineAll()
     {       
-        StopCoroutine(StartGoogleLoginSave());
-        StopCoroutine(StartGoogleLoginLoad());
-        StopCoroutine(StartGoogleLoginDataCheck());
+        StopAllCoroutines();
     }
 
     public void SetAdsRewardGoldState()
@@ -528,6 +526,7 @@ public sealed class CUIOptionManager : CUIBase
         else
         {
             Debug.Log("CGoogleLoginManager.Get.IsSignIn() : " + CGoogleLoginManager.Get.IsSignIn());
+            CUIManager.Get.RemoveWaitingUI();
         }
 
     }
@@ -608,7 +607,7 @@ public sealed class CUIOptionManager : CUIBase
 
         CStateManager.Get.InState(E_PositionState.eMessageBox);
 
-        CUISystemMessage.Get.SetText(CUISystemMessage.eState.OK, "Save succeed");
+        CUISystemMessage.Get.SetText(CUISystemMessage.eState.OK, result ? "Save succeed" : "Save failed");
 
         SetSavedateState();
 

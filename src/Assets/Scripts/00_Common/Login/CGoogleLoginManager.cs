@@ -125,6 +125,7 @@ public class CGoogleLoginManager : MonoBehaviour
                     {
                         CStateManager.Get.InState(E_PositionState.eMessageBox, E_PositionState.eNone, true);
                         CUISystemMessage.Get.SetText(CUISystemMessage.eState.OK, "Login failed. please try again.");
+                        StopOptionUICoroutine();   // the option screen's save, load or login waits no more for this sign-in
                     }
                 }
                 else
@@ -225,6 +226,10 @@ public class CGoogleLoginManager : MonoBehaviour
         else
         {
             CUIManager.Get.RemoveWaitingUI();
+            if (callback != null)
+            {
+                callback(false);
+            }
         }
     }
 
@@ -290,6 +295,11 @@ public class CGoogleLoginManager : MonoBehaviour
         else
         {
             UnityEngine.Debug.LogWarning("Error opening Saved Game" + _status);
+            // a save or load reports it; a check's false would read as "nothing saved" and save over the cloud data
+            if ((m_eDataStateType == E_DataStateType.eSaveState || m_eDataStateType == E_DataStateType.eLoadState) && callback != null)
+            {
+                callback(false);
+            }
             m_eDataStateType = E_DataStateType.eNone;
             CUIManager.Get.RemoveWaitingUI();
         }
