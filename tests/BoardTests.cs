@@ -330,4 +330,51 @@ public class BoardRuleTests : BoardTest
         Assert.Contains("[board] area 2/2\n", Run("show"));
         Assert.Equal(81 - 2, CMapInfoManager.Get.GetJewelEntityList(1).Count);
     }
+
+    [Fact]
+    public void FillFloorLineLeavesNoJewelOfItToMatchAgain()
+    {
+        // 37, 38 and 39 go; 6s fall onto 37 and 38 beside the fill floor at 36, and 38 heads a column of 6s that
+        // stays, as it does on a plain floor: 38 is in the cleared line and takes part in no second one
+        StartStage(8);
+        LayOnFiller(_, _, _, ". 6 6 . . . . . .", "6 1 1 3 1 . . . .", ". . 6 . . . . . .", ". . 6 . . . . . .");
+        CJewelEntity[] before = Jewels();
+        Run("swap 39 40");
+        Settle();
+        Assert.Same(before[47], Jewel(47));
+        Assert.Same(before[56], Jewel(56));
+        Assert.Equal("5/81", HudLabel("m_labelTargetCount"));
+    }
+
+    [Fact]
+    public void ClearingTheBoardKeepsItsJewelContainer()
+    {
+        StartStage(1);
+        Transform mng = Jewel(0).transform.parent;
+        Hud.Clear();
+        Run("frames 1");
+        Assert.True(mng != null);
+        Assert.Equal(0, mng.childCount);
+    }
+
+    [Fact]
+    public void TileOwnerResetWithACheckOnlyClearsThatOwner()
+    {
+        StartStage(1);
+        CMapInfoManager.Get.ResetTileOwner(1, 40, null, Jewel(40));   // stage 1 has no second area
+        CMapInfoManager.Get.ResetTileOwner(0, 41, null, Jewel(40));
+        Assert.Same(Jewel(41), CMapInfoManager.Get.GetTileEntity(0, 41).OwnerJewelEntity);
+        CMapInfoManager.Get.ResetTileOwner(0, 40, null, Jewel(40));
+        Assert.Null(CMapInfoManager.Get.GetTileEntity(0, 40).OwnerJewelEntity);
+    }
+
+    [Fact]
+    public void ReusedBreakEffectKeepsItsDirection()
+    {
+        StartStage(1);
+        CEffectEntity effect = CMapInfoManager.Get.GetEffectEntity();
+        for (int i = 0; i < 50; i++) effect.Reset();
+        foreach (CEffectParticle particle in effect.GetComponentsInChildren<CEffectParticle>())
+            Assert.InRange(particle.m_vEndMoveDirection.x, -0.15f, 0.15f);
+    }
 }

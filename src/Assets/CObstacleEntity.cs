@@ -101,7 +101,7 @@ public class CObstacleEntity : CEntityBase
         if (fStartScale != 1f)
         {
             m_bScaleChange = true;
-            m_fScaleTick = 0.5f;
+            m_fScaleTick = fStartScale;
         }
     }
 

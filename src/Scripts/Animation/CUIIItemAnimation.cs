@@ -252,6 +252,7 @@ public class CUIIItemAnimation : MonoBehaviour
                     (CSceneManager.Get.CurrentScene as CSceneInGame).UIInGameManager.SetConsumeItemCountInfo();
                     CGameDataManager.Get.SaveAccountData();
                 }
+                CallBackEvent();
                 Destroy(this.transform.gameObject);
             }
         }

@@ -30,6 +30,7 @@ public class CEffectParticle : MonoBehaviour
     //Move
     public Vector3 m_vStartMoveDirection = Vector3.up;
     public Vector3 m_vEndMoveDirection = Vector3.up;
+    private float m_fEndMoveDirectionX;   // the end direction's x before each reset's random offset
     public float m_fDirectionLerpTime = 1.0f;
     private float m_fDirectionLerpTick;
     private Vector3 m_vLerpMoveDicection = Vector3.zero;
@@ -41,6 +42,7 @@ public class CEffectParticle : MonoBehaviour
     {
         m_pParent = transform.parent.GetComponent<CEffectEntity>();
         m_vLocalPosition = transform.localPosition;
+        m_fEndMoveDirectionX = m_vEndMoveDirection.x;
         m_pSprite = transform.Find("Sprite").GetComponent<UISprite>();
 
         if(m_pSprite == null)
@@ -86,7 +88,7 @@ public class CEffectParticle : MonoBehaviour
 
         float f = Random.Range(-0.15f, 0.15f);
 
-        m_vEndMoveDirection.x += f;
+        m_vEndMoveDirection.x = m_fEndMoveDirectionX + f;
     }
 
     void SetRotateImage(Vector3 vRotate)
@@ -175,7 +177,7 @@ public class CEffectParticle : MonoBehaviour
         m_vLerpMoveDicection = Vector3.Lerp(m_vStartMoveDirection, m_vEndMoveDirection, m_fDirectionLerpTick);
         m_vLerpMoveDicection.Normalize();
 
-        transform.localPosition += m_vLerpMoveDicection * ((m_fMoveSpeed + fDownSpeed) * Time.deltaTime + m_fAddMoveSpeedTick);
+        transform.localPosition += m_vLerpMoveDicection * ((m_fMoveSpeed + fDownSpeed + m_fAddMoveSpeedTick) * Time.deltaTime);
     }
 
     void Update_ImageRotation()

@@ -1382,7 +1382,7 @@ public class CMapInfoManager : MonoBehaviour
         CTileEntity pTileEntity = CMapInfoManager.Get.GetTileEntity(nAreaIndex, nTileIndex);
         if (pEqualCheckEntity != null)
         {
-            if (pTileEntity == null || pTileEntity == pEqualCheckEntity)
+            if (pTileEntity != null && pTileEntity.OwnerJewelEntity == pEqualCheckEntity)
             {
                 pTileEntity.OwnerJewelEntity = pOwnerJewelEntity;
             }
@@ -1929,7 +1929,7 @@ public class CMapInfoManager : MonoBehaviour
     {
         int nStartIndex = nNextTile - nAccoundLength * m_nTileLength - nSizeX;
         int nEndIndex = nNextTile + nAccountEndLength * m_nTileLength + nSizeY;
-        if (nStartIndex < 0)
+        if (nStartIndex < 0 || nStartIndex % m_nTileLength == m_nTileLength - 1)   // the box would wrap to the other edge
         {
             return false;
         }
@@ -4598,7 +4598,6 @@ public class CMapInfoManager : MonoBehaviour
                 {
                     IsFillState = true;
                     m_fFillDelayTick = 0;
-                    break;
                 }
             }
             #endregion  
@@ -4614,7 +4613,6 @@ public class CMapInfoManager : MonoBehaviour
                 {
                     IsFillState = true;
                     m_fFillDelayTick = 0;
-                    break;
                 }
             }
             #endregion
@@ -5737,7 +5735,7 @@ public class CMapInfoManager : MonoBehaviour
         foreach(int item in m_lstSpiderWebbIndex)
         {
             int nDic = Mathf.Abs(nTileIndex - item);
-            if (nDic == 1 || nDic == m_nTileLength)
+            if ((nDic == 1 && nTileIndex / m_nTileLength == item / m_nTileLength) || nDic == m_nTileLength)
             {
                 return true;
             }

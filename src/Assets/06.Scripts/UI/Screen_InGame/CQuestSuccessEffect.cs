@@ -189,7 +189,7 @@ public class CQuestSuccessEffect : MonoBehaviour
                     {
                         m_fScaleTimeLerp = 0f;
                         m_nState = 2;
-                        m_fMaxScale = 1f;
+                        m_fMaxScale = m_fScale;   // the shrink starts from the grown size
                         m_fScale = 2f;
                     }
                 }

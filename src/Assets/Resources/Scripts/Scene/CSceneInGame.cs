@@ -185,7 +185,7 @@ public class CSceneInGame : CSceneBase {
         bool res = false;
         if (CGameDataManager.Get.LastSelectStage > 21) {
             int lastDigit = CGameDataManager.Get.LastSelectStage % 10;
-            if (lastDigit == 3 || lastDigit == 5 || lastDigit == 8 || lastDigit == 10) {
+            if (lastDigit == 3 || lastDigit == 5 || lastDigit == 8 || lastDigit == 0) {
                 res = true;
             }
         }
@@ -518,7 +518,7 @@ public class CSceneInGame : CSceneBase {
     }
 
     private IEnumerator FadeOutUI() {
-        StartCoroutine(m_pMainInGameUI.FadeOut(fadeInDelayForGUI));
+        StartCoroutine(m_pMainInGameUI.FadeOut(fadeOutDelayForGUI));
         yield return new WaitForSeconds(fadeOutDelayForGUI);
     }
 
@@ -2105,6 +2105,7 @@ public class CSceneInGame : CSceneBase {
 				foreach (CJewelEntity pJewelEntity in m_lstResult) {
                     pJewelEntity.SetUseScale(false);
                 }
+				m_lstResult.Clear();
 
 				int nIndex = 0;
 				foreach (CJewelEntity pJewelEntity in lstResult) {

@@ -161,7 +161,8 @@ public sealed class CUIInGameManager : CUIBase
 
 		foreach(Transform var in childs)
 		{
-			Destroy(var.gameObject);
+			if (var != m_pJewelEntityMng.transform)   // the container stays for the next jewels
+				Destroy(var.gameObject);
 		}
 	}
 

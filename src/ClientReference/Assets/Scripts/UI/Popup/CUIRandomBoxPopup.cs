@@ -270,6 +270,7 @@ public sealed class CUIRandomBoxPopup : CUIBase
 					E_EntityObjectType tempObjectType = CMapInfoManager.Get.ChangeNormalJewelToBombJewel( pJewelEntity1.EntityObjectType );
 					pJewelEntity1.ResetEntity( tempObjectType );
 				}
+				pJewelEntity1.PlayTwinkle();
 				break;
 		}
 	}

@@ -421,11 +421,10 @@ public class CProjectileEntity : CEntityBase
         CJewelEntity jewel = CMapInfoManager.Get.GetJewelEntity(nCheckArea, nCheckTile) as CJewelEntity;
         if (jewel == null)
         {
-            if (m_eProjectileKind == E_ProjectileKind.e3x3LineStraightBomb &&
-                m_bFillQuestStart && CMapInfoManager.Get.IsFillFloorToEqualLevelObstacle(m_nAreaIndex, m_nTileIndex) == false)
+            if (m_bFillQuestStart && CMapInfoManager.Get.IsFillFloorToEqualLevelObstacle(nCheckArea, nCheckTile) == false)
             {
                 CSceneInGame pScene = CSceneManager.Get.CurrentScene as CSceneInGame;
-                pScene.CreateObstacle(m_nAreaIndex, m_nTileIndex, E_EntityObjectType.eFillFloor);//필 생성
+                pScene.CreateObstacle(nCheckArea, nCheckTile, E_EntityObjectType.eFillFloor);//필 생성
             }
 
             return;
