@@ -281,6 +281,24 @@ public class ItemRuleTests : ItemTest
     }
 
     [Fact]
+    public void ChestWithoutRewardRowsGivesNothingAndStays()
+    {
+        BootToLobby();
+        Run("click UILobby OnClickBtnTest");
+        CDataScriptManager.Get.RandomRewardTable.GetDictionaryAllData().Clear();   // as with no RandomReward file
+        int nGold = Player.Gold;
+        Run("click UILobbyStageSlot#5 OnClickStageStart");
+        Run("click UIRewardRandomItemPopup OnClickOpen");
+        Run("wait 1");
+        Assert.Equal("", Label(UI<CUIRewardRandomItemPopup>("UIRewardRandomItemPopup").gameObject, "m_labelReceipt"));
+        Run("click m_pReceiptItemPopup OnClickReceiptItem");
+        Assert.Equal(E_PositionState.eStageStartPopup, CStateManager.Get.m_pPositionState.m_eNowState);
+        Assert.Equal(nGold, Player.Gold);
+        BootToLobby();
+        Assert.False(Player.FindStage(5).RandonRewardItemState);
+    }
+
+    [Fact]
     public void BoxMakesTheSpecialsItRolled()
     {
         BootToLobby();

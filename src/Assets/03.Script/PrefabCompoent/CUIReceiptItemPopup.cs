@@ -92,7 +92,7 @@ public sealed class CUIReceiptItemPopup : MonoBehaviour
 
         List<DRandomReward> listTargetData = new List<DRandomReward>();
 
-        if (m_dicRandomRewardTable != null)
+        if (m_dicRandomRewardTable != null && m_dicRandomRewardTable.Count > 0)
         {
             foreach (var item in m_dicRandomRewardTable.Values)
             {
@@ -171,8 +171,8 @@ public sealed class CUIReceiptItemPopup : MonoBehaviour
 
     public void SetDataInfoState()
     {
-        //지급 상태를 완료로 변경 시킨다!
-        CGameDataManager.Get.PlayerInfo.SetRandomItemReceiptState(CGameDataManager.Get.SelectRewardStage, true);
+        //지급 상태를 완료로 변경 시킨다! (보상이 없으면 상자는 남는다)
+        CGameDataManager.Get.PlayerInfo.SetRandomItemReceiptState(CGameDataManager.Get.SelectRewardStage, m_resultRewardData != null);
 
         //m_resultRewardData != null이면은 가능한 확률
         if (m_resultRewardData != null) 
@@ -207,7 +207,7 @@ public sealed class CUIReceiptItemPopup : MonoBehaviour
     {
         m_labelReceipt.text = string.Empty;
 
-        switch (m_resultRewardData.RandomRewardType)
+        switch (m_resultRewardData?.RandomRewardType)
         {
             //획득!
             case eRandomRewardType.eGold:
@@ -224,7 +224,7 @@ public sealed class CUIReceiptItemPopup : MonoBehaviour
     {
         m_labelGoldValue.text = string.Empty;
 
-        switch (m_resultRewardData.RandomRewardType)
+        switch (m_resultRewardData?.RandomRewardType)
         {
             //획득!
             case eRandomRewardType.eGold:
@@ -255,7 +255,7 @@ public sealed class CUIReceiptItemPopup : MonoBehaviour
                 {
                     pLobbyUI.ResetLobbyInfo();
 
-                    if (m_resultRewardData.RandomRewardType == eRandomRewardType.eGold)
+                    if (m_resultRewardData?.RandomRewardType == eRandomRewardType.eGold)
                     {
                         pLobbyUI.UpdateGoldTween();
                     }

@@ -209,12 +209,12 @@ public sealed class CUIShowAdsPopup : MonoBehaviour
 
 		if(CheckGetGold())
 		{
-			CGameDataManager.Get.PlayerInfo.AddGold(-m_consumeItemData.Rewardvalue);
 
 			ItemInfo itemInfo =  CGameDataManager.Get.PlayerInfo.GetConsumeItemInfoByIndex(m_consumeItemData.ItemNumber);
 
 			if(itemInfo !=null)
 			{
+				CGameDataManager.Get.PlayerInfo.AddGold(-m_consumeItemData.Rewardvalue);
 				itemInfo.ItemCount +=		m_consumeItemData.RewardCount;
 				Debug.Log("itemInfo.ItemCount : " +itemInfo.ItemCount);
 

@@ -71,7 +71,7 @@ public sealed class CUIResultStageSlot : MonoBehaviour
         else 
         {
             Debug.LogError("m_stageInfo == null");
-            NGUITools.SetActive(gameObject, true);
+            NGUITools.SetActive(gameObject, false);
         }
     }
 

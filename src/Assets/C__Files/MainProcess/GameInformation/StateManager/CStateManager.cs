@@ -681,6 +681,7 @@ public class CStateManager : MonoBehaviour
                                     pRewardRandomItemPopupUI.m_eItemOpenStateType = E_RandomItemOpenState.eNone;
                                     pRewardRandomItemPopupUI.m_pReceiptItemPopup.SetLobbyReset();
                                     Get.InState(E_PositionState.eStageStartPopup, E_PositionState.eNone, true);
+                                    return;
                                 }
                             }
                             else

@@ -85,7 +85,7 @@ public sealed class CUIRandomItemReceiptPopup : CUIBase
 
         List<DRandomReward> listRandomRewardTable = new List<DRandomReward>();
         
-        if (m_dicRandomRewardTable != null)
+        if (m_dicRandomRewardTable != null && m_dicRandomRewardTable.Count > 0)
         {
             foreach (DRandomReward data in m_dicRandomRewardTable.Values)
             {
@@ -103,7 +103,7 @@ public sealed class CUIRandomItemReceiptPopup : CUIBase
 
             if (findRandomDataList.Count >= 2)
             {
-                var range = Random.Range(0, 2);
+                var range = Random.Range(0, findRandomDataList.Count);
                 m_resultRewardData = findRandomDataList[range] as DRandomReward;
             }
             else
@@ -132,7 +132,7 @@ public sealed class CUIRandomItemReceiptPopup : CUIBase
         {
             var getDefaultRandomNumber = UnityEngine.Random.Range(0, listCount);            
 
-            if (UnityEngine.Random.Range(0, maxRandom) < listRandomRewardTable[0].ItemRate)
+            if (UnityEngine.Random.Range(0, maxRandom) < listRandomRewardTable[getDefaultRandomNumber].ItemRate)
             {
                 randomValue[i] = getDefaultRandomNumber;
                 ++i;
@@ -156,7 +156,7 @@ public sealed class CUIRandomItemReceiptPopup : CUIBase
 
     public void SetDataInfoState()
     {
-        CGameDataManager.Get.PlayerInfo.SetRandomItemReceiptState(CGameDataManager.Get.SelectRewardStage, true);
+        CGameDataManager.Get.PlayerInfo.SetRandomItemReceiptState(CGameDataManager.Get.SelectRewardStage, m_resultRewardData != null);
 
         if (m_resultRewardData != null)
         {
@@ -193,7 +193,7 @@ public sealed class CUIRandomItemReceiptPopup : CUIBase
                 {
                     pLobbyUI.ResetLobbyInfo();
 
-                    if (m_resultRewardData.RandomRewardType == eRandomRewardType.eGold)
+                    if (m_resultRewardData?.RandomRewardType == eRandomRewardType.eGold)
                     {
                         pLobbyUI.UpdateGoldTween();
                     }
