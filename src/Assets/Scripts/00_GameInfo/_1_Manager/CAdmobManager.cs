@@ -514,7 +514,9 @@ public sealed class CAdmobManager : MonoBehaviour
                 isFinishRewardAD = true;
                 break;
             case eAdmobType.eInterstitial:
-                m_fullScreenAd.LoadAd(m_request);
+                //한 번 보여준 전면광고는 다시 로드되지 않는다: 새로 만든다
+                m_fullScreenAd.Destroy();
+                RequestInterstitialAD();
                 break;
         }
 
@@ -528,6 +530,8 @@ public sealed class CAdmobManager : MonoBehaviour
         isRewardADShowClose = true;
         m_checkAdsOpenState = false;
 
+        //화면의 실패 처리는 요청한 보상형 광고의 로딩 실패일 때만
+        if (sender == m_rewardAd && m_eAdsType == eAdmobType.eReward)
         switch (CStateManager.Get.m_pPositionState.m_eNowState)
         {
             case E_PositionState.eInGame:
