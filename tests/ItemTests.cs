@@ -230,6 +230,22 @@ public class ItemRuleTests : ItemTest
     }
 
     [Fact]
+    public void ShopStaysOpenWhenTheNextAdFailsToLoadUnasked()
+    {
+        StartStage(12);
+        Player.Gold = 100;
+        ClickSlot(1);
+        Run("click m_uiShowAdsPopup OnClickBuyItem");
+        Run("click m_uiShowAdsPopup OnClickAdsShow");
+        Run("frames 1");                                               // closed and paid: the next ad is loading
+        GoogleMobileAds.Api.RewardBasedVideoAd.FailNextLoad("No fill");
+        ClickSlot(2);
+        Run("frames 2");
+        Assert.True(Hud.AdsPopupOpen);
+        Assert.Equal(3, Count(1));
+    }
+
+    [Fact]
     public void ChestPickFollowsTheRewardRates()
     {
         BootToLobby();
@@ -278,6 +294,24 @@ public class ItemRuleTests : ItemTest
         Assert.False(UI<CUIRewardRandomItemPopup>("UIRewardRandomItemPopup").Visible);
         Assert.Equal(nGold, Player.Gold);
         Assert.Equal(nItems, Count(0) + Count(1) + Count(2));
+    }
+
+    [Fact]
+    public void ChestWithoutRewardRowsGivesNothingAndStays()
+    {
+        BootToLobby();
+        Run("click UILobby OnClickBtnTest");
+        CDataScriptManager.Get.RandomRewardTable.GetDictionaryAllData().Clear();   // as with no RandomReward file
+        int nGold = Player.Gold;
+        Run("click UILobbyStageSlot#5 OnClickStageStart");
+        Run("click UIRewardRandomItemPopup OnClickOpen");
+        Run("wait 1");
+        Assert.Equal("", Label(UI<CUIRewardRandomItemPopup>("UIRewardRandomItemPopup").gameObject, "m_labelReceipt"));
+        Run("click m_pReceiptItemPopup OnClickReceiptItem");
+        Assert.Equal(E_PositionState.eStageStartPopup, CStateManager.Get.m_pPositionState.m_eNowState);
+        Assert.Equal(nGold, Player.Gold);
+        BootToLobby();
+        Assert.False(Player.FindStage(5).RandonRewardItemState);
     }
 
     [Fact]
