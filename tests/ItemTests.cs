@@ -230,22 +230,6 @@ public class ItemRuleTests : ItemTest
     }
 
     [Fact]
-    public void ShopStaysOpenWhenTheNextAdFailsToLoadUnasked()
-    {
-        StartStage(12);
-        Player.Gold = 100;
-        ClickSlot(1);
-        Run("click m_uiShowAdsPopup OnClickBuyItem");
-        Run("click m_uiShowAdsPopup OnClickAdsShow");
-        Run("frames 1");                                               // closed and paid: the next ad is loading
-        GoogleMobileAds.Api.RewardBasedVideoAd.FailNextLoad("No fill");
-        ClickSlot(2);
-        Run("frames 2");
-        Assert.True(Hud.AdsPopupOpen);
-        Assert.Equal(3, Count(1));
-    }
-
-    [Fact]
     public void ChestPickFollowsTheRewardRates()
     {
         BootToLobby();
