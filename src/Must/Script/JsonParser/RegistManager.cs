@@ -290,10 +290,6 @@ public class CRegistManager : MonoBehaviour
 					int.TryParse(strSplitValue[i] , out aryValue[i]);
 				}
 			
-				List<int> list = aryValue.ToList();
-
-				aryValue = list.ToArray();
-
 				value = aryValue;
 
 				break;

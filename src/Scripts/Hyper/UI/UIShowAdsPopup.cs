@@ -209,7 +209,6 @@ public sealed class CUIShowAdsPopup : MonoBehaviour
 
 		if(CheckGetGold())
 		{
-
 			ItemInfo itemInfo =  CGameDataManager.Get.PlayerInfo.GetConsumeItemInfoByIndex(m_consumeItemData.ItemNumber);
 
 			if(itemInfo !=null)
