@@ -12,7 +12,7 @@ public class CParse
         _Log = bLog;
     }
 
-    public virtual void LoadValue(string stKeyDatar)
+    public virtual void LoadValue(string strData)
     {
     }
 
@@ -159,34 +159,31 @@ public class CParse
             return Vector3.zero;
         }
 
-        Vector3 m_Vector3 = new Vector3(float.Parse( pParse[0]) , float.Parse(pParse[1]) , float.Parse(pParse[2]));
-        return m_Vector3;
+        return new Vector3(float.Parse( pParse[0]) , float.Parse(pParse[1]) , float.Parse(pParse[2]));
     }
     #endregion
 
     #region -클레스 파서-                                                      
     public string GetCheckNoneString( string strData )
     {
-        string strCheckure = strData.ToLower();
+        string strLower = strData.ToLower();
 
-        if( "none_data" == strCheckure || "nonedata" == strCheckure || "nodata" == strCheckure || "no_data" == strCheckure )
+        if( "none_data" == strLower || "nonedata" == strLower || "nodata" == strLower || "no_data" == strLower )
         {
             return string.Empty;
         }
 
-        if (strCheckure == "true")
+        if (strLower == "true")
         {
             strData = "1";
         }
-        else if (strCheckure == "false")
+        else if (strLower == "false")
         {
             strData = "0";
         }
 
         //구글에서 받아오는 형식은 //n을 \n으로 바꺼줘야함
-        string strResult = strData.Replace("'/n'", "\n");
-
-        return strResult;
+        return strData.Replace("'/n'", "\n");
     }
 
     public string GetTmpString(string strData)

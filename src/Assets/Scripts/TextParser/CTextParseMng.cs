@@ -4,14 +4,14 @@ using System;
 
 public class CTextParseMng
 {
-    public enum E_TextPaseFolderType
+    public enum E_TextParseFolderType
     {
         eResoures,
         eLoacal,
     }
 
     public string m_strTextDataFolder = "ProjectData\\DataScript\\";
-    public E_TextPaseFolderType m_eParseFolderType = E_TextPaseFolderType.eLoacal;
+    public E_TextParseFolderType m_eParseFolderType = E_TextParseFolderType.eLoacal;
 
     private Dictionary<int, string> m_Key;          // 분류
 
@@ -171,7 +171,7 @@ public class CTextParseMng
 
         strResultLoad = string.Empty;
 
-        if (m_eParseFolderType == E_TextPaseFolderType.eLoacal)
+        if (m_eParseFolderType == E_TextParseFolderType.eLoacal)
         {
             temptext = (TextAsset)CResourceManager.Get.GetResData(strTextData, eResFileType.Text);
         }
@@ -192,7 +192,7 @@ public class CTextParseMng
         return bResult;
     }
 
-    bool IsExsitsFile(string strTextData,  out string strPathResult)
+    bool IsExistsFile(string strTextData,  out string strPathResult)
     {
         string strFilePath = strTextData;
 
@@ -220,13 +220,11 @@ public class CTextParseMng
 
         string strFilePath;
 
-        if (IsExsitsFile(strTextData, out strFilePath) == true)
+        if (IsExistsFile(strTextData, out strFilePath) == true)
         {
             var file = new System.IO.StreamReader(strFilePath);
 
-            var fileStream = file;
-            strResultLoad = fileStream.ReadToEnd();
-            fileStream.Close();
+            strResultLoad = file.ReadToEnd();
 
             file.Close();
         }
@@ -252,7 +250,7 @@ public class CTextParseMng
             if (!GetTextAssetString(strTextData, out strResultLoad))
                 return;
 
-            if (m_eParseFolderType == E_TextPaseFolderType.eLoacal)
+            if (m_eParseFolderType == E_TextParseFolderType.eLoacal)
             {
                 temptext = (TextAsset)CResourceManager.Get.GetResData(strTextData, eResFileType.Text);
             }
@@ -306,9 +304,8 @@ public class CTextParseMng
             }
         }
 
-        var lines = strResultLoad;
         // 줄 단위로 구분자를 통해 분리한다.
-        string[] Line = lines.Split(new char[] { '\n' });
+        string[] Line = strResultLoad.Split(new char[] { '\n' });
 
         // 라인이 하나도 없다는것은 테이블에 아무 정보도 없다는 이야기
         if( Line.Length < 1 )
@@ -354,8 +351,7 @@ public class CTextParseMng
                         LoadData += ";";
                     else
                     {
-                        int Key = (LoadIndex++);
-                        m_Key[Key] = LoadData;
+                        m_Key[LoadIndex++] = LoadData;
                     }
                 }
             }

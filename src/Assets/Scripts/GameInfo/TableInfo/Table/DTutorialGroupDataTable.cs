@@ -29,7 +29,7 @@ public class DTutorialGroupDataTable
 			return null;
 
 		foreach (DTutorialGroupData aData in m_dicTable[Key])
-			if ((int)aData.GeneralTypeCode == SubKey)
+			if (aData.GeneralTypeCode == SubKey)
 				return aData;
 
 		return null;
