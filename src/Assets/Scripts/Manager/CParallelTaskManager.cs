@@ -20,10 +20,10 @@ public sealed class CParallelTaskManager
         m_qRegisteredTasks = new Queue<IEnumerator>();
     }
 
-    public CParallelTaskManager(Action pCcompleteCallback)
+    public CParallelTaskManager(Action pCompleteCallback)
         : this()
     {
-        m_pCallbackOnComplete = pCcompleteCallback;
+        m_pCallbackOnComplete = pCompleteCallback;
     }
 
     //  작업 종료 여부

@@ -20,10 +20,10 @@ public class CSequencialTaskManager
         m_pTasks = new List<CTask>();
     }
 
-    public CSequencialTaskManager(Action pCcompleteCallback)
+    public CSequencialTaskManager(Action pCompleteCallback)
         : this()
     {
-        m_pCallbackOnComplete = pCcompleteCallback;
+        m_pCallbackOnComplete = pCompleteCallback;
     }
 
     public Action CallbackOnComplete

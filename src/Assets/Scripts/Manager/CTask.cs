@@ -19,7 +19,7 @@ public sealed class CTask : IEnumerator
     // 이 시점이 없으므로 시작한 시간 + 수행시간 = 수행종료시간이 나옴
     float m_fStartTime;
 
-    public float ExcutionTime
+    public float ExecutionTime
     {
         get
         {
