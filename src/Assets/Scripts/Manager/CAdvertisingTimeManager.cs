@@ -36,7 +36,7 @@ public sealed class CAdvertisingTimeManager : MonoBehaviour
     //---------------------------------------------------------------------------------------------------
     /// <summary> 광고 시간 매니저 접근 포인터 </summary>
     //---------------------------------------------------------------------------------------------------
-    public static CAdvertisingTimeManager Get { get { return CProjectManager.Get.AdvertsingTimeManager; } }
+    public static CAdvertisingTimeManager Get { get { return CProjectManager.Get.AdvertisingTimeManager; } }
 
     public string LastSaveTime
     {

@@ -180,13 +180,10 @@ public class CDataScriptManager : MonoBehaviour
         var table = TextDataTable.GetDictionaryAllData();
         if (table.Count == 0) return null;
 
-        List<DTextData> listData = null;
         var data = from item in table.Values
                    where item.TextKey >= nCheckKeyStart && item.TextKey <= CheckKeyEnd
                    select item;
-        listData = data.ToList<DTextData>();
-
-        return listData;
+        return data.ToList<DTextData>();
     }
 
 

@@ -12,7 +12,7 @@ public sealed class CGameBackTime : MonoBehaviour
     int m_nowBackMinute;
     int m_nowBackSecond;
 
-    float m_fNowEleapseTime;
+    float m_fNowElapseTime;
 
     DateTime m_nowUpdateDataTime;
     DateTime m_backUpdateDataTime;
@@ -109,12 +109,12 @@ public sealed class CGameBackTime : MonoBehaviour
         }
         set
         {
-            m_nowBackYear = (int)value.Year;
-            m_nowBackMonth = (int)value.Month;
-            m_nowBackDay = (int)value.Day;
-            m_nowBackHour = (int)value.Hour;
-            m_nowBackMinute = (int)value.Minute;
-            m_nowBackSecond = (int)value.Second;
+            m_nowBackYear = value.Year;
+            m_nowBackMonth = value.Month;
+            m_nowBackDay = value.Day;
+            m_nowBackHour = value.Hour;
+            m_nowBackMinute = value.Minute;
+            m_nowBackSecond = value.Second;
             m_nowUpdateDataTime = value;
         }
     }

@@ -32,7 +32,7 @@ public class CGameDataManager : MonoBehaviour
 
     public bool m_checkEditSaveData = false;            // 저장된 유저 데이터가 수정이 되었다
     public bool m_checkBGMSoundState = true;
-    public bool m_checkEffctSoundState = true;
+    public bool m_checkEffectSoundState = true;
     public bool m_checkInGameContinueState = true;
 
     public PlayerInfo m_PlayerInfo;
@@ -123,8 +123,8 @@ public class CGameDataManager : MonoBehaviour
     }
     public bool EffectSoundState
     {
-        get { return m_checkEffctSoundState; }
-        set { m_checkEffctSoundState = value; }
+        get { return m_checkEffectSoundState; }
+        set { m_checkEffectSoundState = value; }
     }
 
     public bool InGameContinueState

@@ -114,9 +114,9 @@ public sealed class CProjectManager : MonoBehaviour
         get { return m_pGoogleLoginManager; }
     }
 
-    public CAdvertisingTimeManager AdvertsingTimeManager
+    public CAdvertisingTimeManager AdvertisingTimeManager
     {
-        get { return m_pAdvertsingTimeManager; }
+        get { return m_pAdvertisingTimeManager; }
     }
 
     public CAdmobManager AdmobManager
@@ -146,7 +146,7 @@ public sealed class CProjectManager : MonoBehaviour
     private        CSoundManager          m_pSoundManager;
     private        CRegistManager         m_pRegistManager;
     private        CGoogleLoginManager    m_pGoogleLoginManager;
-    private        CAdvertisingTimeManager m_pAdvertsingTimeManager;
+    private        CAdvertisingTimeManager m_pAdvertisingTimeManager;
     private        CAdmobManager            m_pAdmobManager;
     private        CTutorialManager         m_pTutorialManager;
     private        CLogManager              m_pLogManager;
@@ -194,7 +194,7 @@ public sealed class CProjectManager : MonoBehaviour
         m_pSoundManager              = transform.Find("SoundManager").GetComponent<CSoundManager>();
         m_pRegistManager             = transform.Find("RegistManager").GetComponent<CRegistManager>();
         m_pGoogleLoginManager        = transform.Find("GoogleLoginManager").GetComponent<CGoogleLoginManager>();
-        m_pAdvertsingTimeManager     = transform.Find("AdvertisingTimeManager").GetComponent<CAdvertisingTimeManager>();
+        m_pAdvertisingTimeManager     = transform.Find("AdvertisingTimeManager").GetComponent<CAdvertisingTimeManager>();
         m_pAdmobManager              = transform.Find("AdmobManager").GetComponent<CAdmobManager>();
         m_pTutorialManager           = transform.Find("TutorialManager").GetComponent<CTutorialManager>();
         m_pLogManager            = transform.Find("LogManager").GetComponent<CLogManager>();
@@ -215,14 +215,14 @@ public sealed class CProjectManager : MonoBehaviour
         m_pMapInfoManager.Initialize();
         m_pGameDataManager.Initialize();
         m_pSoundManager.Initialize();
-        m_pAdvertsingTimeManager.Initialize();
+        m_pAdvertisingTimeManager.Initialize();
         m_pAdmobManager.Initialize();
         TutorialManager.Initialize();
     }
 
     private void MakeVersion()
     {
-        m_Version = (int)Version.Major + "." + (int)Version.Minor + "." + (int)Version.Build;
+        m_Version = Version.Major + "." + Version.Minor + "." + Version.Build;
     }
 
     public void HackingQuitApplication()
@@ -280,7 +280,7 @@ public sealed class CProjectManager : MonoBehaviour
         }
     }
 
-    public  void InititializeScene()
+    public  void InitializeScene()
     {
         CAdmobManager.Get.TopBannerDestroy();
         CAdmobManager.Get.BottomBannerDestroy();

@@ -18,7 +18,7 @@ public class CProjectSettingManager : MonoBehaviour
     [SerializeField] private bool m_bLogBuildMode = false;
     public int m_nFramePerSecondMax = 70;
 
-    public string m_strAdroidDownLoadHttp = string.Empty;
+    public string m_strAndroidDownLoadHttp = string.Empty;
     public string m_strIOSDownLoadHttp = string.Empty;
   
     private int m_nLastHeight;

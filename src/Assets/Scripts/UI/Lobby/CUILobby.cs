@@ -626,9 +626,9 @@ public sealed class CUILobby : CUIBase
 
     private void OpenURL()
     {
-        if (CProjectSettingManager.Get.m_strAdroidDownLoadHttp != string.Empty)
+        if (CProjectSettingManager.Get.m_strAndroidDownLoadHttp != string.Empty)
         {
-            Application.OpenURL(CProjectSettingManager.Get.m_strAdroidDownLoadHttp);
+            Application.OpenURL(CProjectSettingManager.Get.m_strAndroidDownLoadHttp);
         }
     }
 
