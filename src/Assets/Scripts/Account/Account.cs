@@ -83,8 +83,7 @@ namespace GameAccount.Data
         {
             get
             {
-                 string path = Application.persistentDataPath + "/" + strSaveFileName;
-                return path;
+                return Application.persistentDataPath + "/" + strSaveFileName;
             }
         }
 
@@ -92,8 +91,7 @@ namespace GameAccount.Data
         {
             get
             {
-                string path = Application.persistentDataPath + "/" + strSaveGoogleFileName;
-                return path;
+                return Application.persistentDataPath + "/" + strSaveGoogleFileName;
             }
         }
 

@@ -45,45 +45,45 @@ public class CRegistManager : MonoBehaviour
     #region [#. SaveReg]
     public  void SaveReg_Value(E_RegID eID  , int value)
 	{
-		 string strClassName = value.ToString();
+		 string strValue = value.ToString();
 
 		 string strRegKeyID = eID.ToString();
 
-        PlayerPrefs.SetString(strRegKeyID, strClassName);
+        PlayerPrefs.SetString(strRegKeyID, strValue);
 	}
 
 	public  void SaveReg_Value(E_RegID eID , float value)
 	{
-		string strClassName = value.ToString();
+		string strValue = value.ToString();
 		
 		string strRegKeyID = eID.ToString();
 
-        PlayerPrefs.SetString(strRegKeyID, strClassName);
+        PlayerPrefs.SetString(strRegKeyID, strValue);
 	}
 
 	public  void SaveReg_Value(E_RegID eID ,  string value)
 	{
-		 string strClassName = value;
+		 string strValue = value;
 
 		 string strRegKeyID = eID.ToString();
 
-        PlayerPrefs.SetString(strRegKeyID, strClassName);
+        PlayerPrefs.SetString(strRegKeyID, strValue);
 	}
 
 	public  void SaveReg_Value(E_RegID eID , bool value)
 	{
-		string strClassName = value.ToString();
+		string strValue = value.ToString();
 
 		 string strRegKeyID = eID.ToString();
 
-        PlayerPrefs.SetString(strRegKeyID, strClassName);
+        PlayerPrefs.SetString(strRegKeyID, strValue);
 	}
 
 	public  void SaveReg_Class(E_RegID eID , object value, E_Class characterClassType = E_Class.eNone)
 	{
 		string strValue = string.Empty;
 
-		string strSpliteText = ";";
+		string strSplitText = ";";
 
 		string strTypeName = value.GetType().ToString();
 		string strClassSplitName = characterClassType == E_Class.eNone ? string.Empty : "_" + characterClassType.ToString();
@@ -108,7 +108,7 @@ public class CRegistManager : MonoBehaviour
 		{
 			if(nCount + 1 == nFieldCount)
 			{
-				strSpliteText = string.Empty;
+				strSplitText = string.Empty;
 			}
 
 			switch(pFieldInfo.FieldType.ToString())
@@ -131,14 +131,14 @@ public class CRegistManager : MonoBehaviour
 					}
 				}
 
-				strValue += strSpliteText;
+				strValue += strSplitText;
 
 				nCount++;
 				break;
 
 				default:
 				
-				strValue += pFieldInfo.GetValue(value) + strSpliteText;   // a null field is saved empty
+				strValue += pFieldInfo.GetValue(value) + strSplitText;   // a null field is saved empty
 
 				nCount++;
 				break;
@@ -228,10 +228,10 @@ public class CRegistManager : MonoBehaviour
 		
 		string strValue = string.Empty;
 		
-		string strPlayerID = ((object)classObject.GetType()).ToString();
+		string strTypeName = classObject.GetType().ToString();
 		string strClassSplitName = characterClassType == E_Class.eNone ? string.Empty : "_" + characterClassType.ToString();
 
-        string strKeyValue = eID.ToString() + "_" + strPlayerID + strClassSplitName;
+        string strKeyValue = eID.ToString() + "_" + strTypeName + strClassSplitName;
 
 		int nCount = 0;
 
@@ -316,10 +316,10 @@ public class CRegistManager : MonoBehaviour
 
 	public  void DeleteReg_Class(E_RegID eID , object classObject, E_Class characterClassType = E_Class.eNone)
 	{
-		 string strPlayerID = ((object)classObject.GetType()).ToString();
+		 string strTypeName = classObject.GetType().ToString();
 		 string strClassSplitName = characterClassType == E_Class.eNone ? string.Empty : "_" + characterClassType.ToString();
 
-         string strKeyValue = eID.ToString() + "_" + strPlayerID + strClassSplitName;
+         string strKeyValue = eID.ToString() + "_" + strTypeName + strClassSplitName;
 
          PlayerPrefs.DeleteKey(strKeyValue);
 	}

@@ -90,7 +90,7 @@ public class CResourceManager : MonoBehaviour
 		}
 	}
 
-	public bool BundleListDwonLoadState
+	public bool BundleListDownLoadState
 	{
 		get { return bBundleListDownLoadState; }
 		set { bBundleListDownLoadState = value; }
@@ -255,7 +255,7 @@ public class CResourceManager : MonoBehaviour
 			return null;
 		}
 		
-		GameObject pObj = Object.Instantiate(GoRetData) as GameObject;
+		GameObject pObj = Object.Instantiate(GoRetData);
 		
 		if(trParent != null)
 		{
@@ -275,16 +275,12 @@ public class CResourceManager : MonoBehaviour
 
 	public AudioClip LoadSoundClip(string path)
 	{
-		AudioClip pAudioClip    = GetResData(path, eResFileType.Sound) as AudioClip;
-
-		return pAudioClip;
+		return GetResData(path, eResFileType.Sound) as AudioClip;
 	}
 
 	public Texture LoadTexture(string path)
 	{
-		Texture pRetTexture = GetResData(path, eResFileType.Texture) as Texture;
-		
-		return pRetTexture;
+		return GetResData(path, eResFileType.Texture) as Texture;
 	}
 
 	public Object LoadCacheResData(string path)
@@ -298,7 +294,7 @@ public class CResourceManager : MonoBehaviour
 		
 		if(resRetData == null)
 		{
-			resRetData = Resources.Load(path) as Object;
+			resRetData = Resources.Load(path);
 		}
 		
 		if(resRetData != null)
@@ -320,7 +316,7 @@ public class CResourceManager : MonoBehaviour
 		
 		if(resRetData == null)
 		{
-			resRetData = Resources.Load(path) as Object;
+			resRetData = Resources.Load(path);
 		}
 		
 		if(resRetData != null)
@@ -361,7 +357,7 @@ public class CResourceManager : MonoBehaviour
 	}
 
 
-	#region [#. Destrory]
+	#region [#. Destroy]
 	public void DestroyRes()
 	{
 		resTable.Clear();
