@@ -492,15 +492,15 @@ public class CStateManager : MonoBehaviour
                 //------------------------------------------------------------------------------------------------------- 
                 if (CUIManager.Get.ExistUIUnit("UIMissionFailPopup"))
                 {
-                    CUIMissionFailPopup pLobbyUI = CUIManager.Get.GetUIUnit("UIMissionFailPopup") as CUIMissionFailPopup;
+                    CUIMissionFailPopup pMissionFailPopupUI = CUIManager.Get.GetUIUnit("UIMissionFailPopup") as CUIMissionFailPopup;
 
-                    if (pLobbyUI != null)
+                    if (pMissionFailPopupUI != null)
                     {
-                        pLobbyUI.SetVisible(false);
+                        pMissionFailPopupUI.SetVisible(false);
                     }
                     else
                     {
-                        Debug.LogError("pLobbyUI == null");
+                        Debug.LogError("pMissionFailPopupUI == null");
                     }
                 }
 

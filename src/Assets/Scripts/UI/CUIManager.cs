@@ -42,7 +42,7 @@ public class CUIManager : MonoBehaviour {
     private float screenResolutionRateUnity;
     public float ScreenResolutionRatioUnity { get { return screenResolutionRateUnity; } }
 
-    public float UIRootHight
+    public float UIRootHeight
     {
         get
         {

@@ -19,7 +19,7 @@ public class CSceneBase : MonoBehaviour {
 	}
 
 	protected bool						m_bCompletedLoad		= false;
-	protected AsyncOperation			m_pAsyc					= null;
+	protected AsyncOperation			m_pAsync					= null;
 	protected CSequencialTaskManager	m_pLoadingTaskManager	= null;
 	private E_SceneType					m_eSceneType;
 	protected CUIBaseLoading 			m_pLoadingGUI			= null;
@@ -42,7 +42,7 @@ public class CSceneBase : MonoBehaviour {
 	[SerializeField] public int m_nCheckArea;
 	[SerializeField] public int m_ncheckTile;
 	[SerializeField] public int m_nJewelCount;
-    public AsyncOperation Asyc { get { return m_pAsyc; } }
+    public AsyncOperation Async { get { return m_pAsync; } }
     public E_SceneType SceneType { get { return m_eSceneType; } set { m_eSceneType = value; } }
 	public bool AutoHide { get { return m_bAutoHide; } set { m_bAutoHide = value; } }
 
@@ -185,7 +185,7 @@ public class CSceneBase : MonoBehaviour {
         return 0;
     }
 
-	public void MapFileParseGenerTypeCode()
+	public void MapFileParseGeneralTypeCode()
 	{
         if (m_dicTable.Count <= 0) return;
 

@@ -210,8 +210,8 @@ public class CSceneInGame : CSceneBase {
 		}
 
         if (!string.IsNullOrEmpty(m_pMap.FileName)) {
-            m_pAsyc = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(m_pMap.FileName);
-            while (!m_pAsyc.isDone) {
+            m_pAsync = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(m_pMap.FileName);
+            while (!m_pAsync.isDone) {
                 yield return new WaitForFixedUpdate();
             }
         }

@@ -16,12 +16,12 @@ public class CSceneLobby : CSceneBase
 
         CSceneLobby pScene = null;
 
-        GameObject gameObject = CProjectManager.Get.ResourceManager.GetResData("ProjectData/ScenePrefab/SceneLobby", eResFileType.Prefab) as GameObject;
-        GameObject obj = Instantiate(gameObject) as GameObject;
-        obj.name = "SceneLobby";
-        obj.transform.parent = parent;
-        obj.transform.localPosition = Vector3.zero;
-        pScene = obj.GetComponent<CSceneLobby>();
+        GameObject pPrefab = CProjectManager.Get.ResourceManager.GetResData("ProjectData/ScenePrefab/SceneLobby", eResFileType.Prefab) as GameObject;
+        GameObject pNodeObject = Instantiate(pPrefab);
+        pNodeObject.name = "SceneLobby";
+        pNodeObject.transform.parent = parent;
+        pNodeObject.transform.localPosition = Vector3.zero;
+        pScene = pNodeObject.GetComponent<CSceneLobby>();
 
         if (pScene == null)
         {
@@ -61,7 +61,7 @@ public class CSceneLobby : CSceneBase
     {
         CGameDataManager.Get.InitSaveDataInfo();
 
-        m_pMap = CDataScriptManager.Get.MapTable.GetData(MapGeneralTypeCode) as DMap;
+        m_pMap = CDataScriptManager.Get.MapTable.GetData(MapGeneralTypeCode);
         if (m_pMap == null)
         {
             Debug.LogError("m_pMap == null : MapGeneralTypeCode = " + MapGeneralTypeCode);

@@ -16,12 +16,12 @@ public class CSceneLogo : CSceneBase
 
         CSceneLogo pScene = null;
 
-        GameObject gameObject = CProjectManager.Get.ResourceManager.GetResData("ProjectData/ScenePrefab/SceneLogo", eResFileType.Prefab) as GameObject;
-        GameObject obj = Instantiate(gameObject) as GameObject;
-        obj.name = "SceneLogo";
-        obj.transform.parent = parent;
-        obj.transform.localPosition = Vector3.zero;
-        pScene = obj.GetComponent<CSceneLogo>();
+        GameObject pPrefab = CProjectManager.Get.ResourceManager.GetResData("ProjectData/ScenePrefab/SceneLogo", eResFileType.Prefab) as GameObject;
+        GameObject pNodeObject = Instantiate(pPrefab);
+        pNodeObject.name = "SceneLogo";
+        pNodeObject.transform.parent = parent;
+        pNodeObject.transform.localPosition = Vector3.zero;
+        pScene = pNodeObject.GetComponent<CSceneLogo>();
 
         if (pScene == null)
         {
@@ -49,7 +49,7 @@ public class CSceneLogo : CSceneBase
 
     private IEnumerator Initialize()
     {
-        m_pMap = CDataScriptManager.Get.MapTable.GetData(MapGeneralTypeCode) as DMap;
+        m_pMap = CDataScriptManager.Get.MapTable.GetData(MapGeneralTypeCode);
         if (m_pMap == null)
         {
             Debug.LogError("m_pMap == null : MapGeneralTypeCode = " + MapGeneralTypeCode);

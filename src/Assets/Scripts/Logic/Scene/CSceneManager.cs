@@ -45,7 +45,7 @@ public class CSceneManager : MonoBehaviour
     /// <summary>
     /// 씬별 Ambient 라이트 정보.
     /// </summary>
-    Dictionary<E_SceneType, Color> m_lstAmbientLightColors = new Dictionary<E_SceneType, Color>();
+    Dictionary<E_SceneType, Color> m_dicAmbientLightColors = new Dictionary<E_SceneType, Color>();
 	#endregion
 
 	#region Property
@@ -187,9 +187,9 @@ public class CSceneManager : MonoBehaviour
     /// </summary>
     public Color GetAmbientLightColor(E_SceneType eSceneType)
     {
-        if (m_lstAmbientLightColors.ContainsKey(eSceneType) == false) { return Color.black; }
+        if (m_dicAmbientLightColors.ContainsKey(eSceneType) == false) { return Color.black; }
 
-        return m_lstAmbientLightColors[eSceneType];
+        return m_dicAmbientLightColors[eSceneType];
     }
 
     /// <summary>
@@ -198,14 +198,14 @@ public class CSceneManager : MonoBehaviour
     public void SetAmbientLightColor(E_SceneType eSceneType, Color color)
     {
         // 없는 경우.
-        if (m_lstAmbientLightColors.ContainsKey(eSceneType) == false)
+        if (m_dicAmbientLightColors.ContainsKey(eSceneType) == false)
         {
-            m_lstAmbientLightColors.Add(eSceneType, color);
+            m_dicAmbientLightColors.Add(eSceneType, color);
         }
         // 있는 경우.
         else
         {
-            m_lstAmbientLightColors[eSceneType] = color;
+            m_dicAmbientLightColors[eSceneType] = color;
         }
     }
 
@@ -214,7 +214,7 @@ public class CSceneManager : MonoBehaviour
     /// </summary>
     public bool ExistAmbientLightColor(E_SceneType eSceneType)
     {
-        return m_lstAmbientLightColors.ContainsKey(eSceneType);
+        return m_dicAmbientLightColors.ContainsKey(eSceneType);
     }
 
     /// <summary>

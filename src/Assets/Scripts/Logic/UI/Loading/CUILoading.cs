@@ -5,7 +5,7 @@ public class CUILoading : CUIBaseLoading
     public Transform m_trLoadingImage;
 
     //  회전 값
-    private float m_fRoateAngle;
+    private float m_fRotateAngle;
 
     public bool m_CompleteLoading = true;
 
@@ -25,10 +25,10 @@ public class CUILoading : CUIBaseLoading
         if (m_trLoadingImage != null)
         {
             //  회전수치..
-            m_fRoateAngle = Time.deltaTime * 200.0f;
+            m_fRotateAngle = Time.deltaTime * 200.0f;
 
             //  Z 축으로 회전        
-            m_trLoadingImage.Rotate(new Vector3(0.0f, 0.0f, 1.0f), m_fRoateAngle);
+            m_trLoadingImage.Rotate(new Vector3(0.0f, 0.0f, 1.0f), m_fRotateAngle);
         }
     }
 

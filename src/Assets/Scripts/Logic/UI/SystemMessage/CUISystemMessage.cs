@@ -17,7 +17,7 @@ public sealed class CUISystemMessage : CUIBase
         {
             if (instance == null)
             {
-                CUISystemMessage pSystemMessage = (CUIManager.Get.GenerateUIUnit("UISystemMessage", null) as CUISystemMessage);
+                CUIManager.Get.GenerateUIUnit("UISystemMessage", null);
             }
             return instance;
         }
