@@ -165,7 +165,7 @@ public class CDataScriptManager : MonoBehaviour
                 break;
 
             case E_Language.eOther:
-                strResult = textData.TextChinease;
+                strResult = textData.TextChinese;
                 break;
         }
 

@@ -4,7 +4,7 @@ public class DTextData : CParse
     public int TextKey { get; private set; }
     public string TextKorean { get; private set; }
     public string TextEnglish { get; private set; }
-    public string TextChinease { get; private set; }
+    public string TextChinese { get; private set; }
 
     public override void LoadValue(string strData)
     {
@@ -12,6 +12,6 @@ public class DTextData : CParse
         TextKey = int.Parse(arrValue[0]);
         TextKorean = GetCheckNoneString(arrValue[1]);
         TextEnglish = GetCheckNoneString(arrValue[2]);
-        TextChinease = GetCheckNoneString(arrValue[3]);
+        TextChinese = GetCheckNoneString(arrValue[3]);
     }
 }
