@@ -87,7 +87,6 @@ namespace UnityEngine
 
         #region Coroutines
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-        public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutine(this, routine); }
         public void StopAllCoroutines() { Engine.StopCoroutinesOf(this); }
         #endregion
 

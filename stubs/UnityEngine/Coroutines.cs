@@ -27,7 +27,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour m_pOwner;
-        internal IEnumerator m_pRoutine;
         internal Stack<IEnumerator> m_stackRoutine = new Stack<IEnumerator>();
         internal object m_pWait;
         internal int m_nResumeFrame;
@@ -37,7 +36,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour pOwner, IEnumerator pRoutine)
         {
             m_pOwner = pOwner;
-            m_pRoutine = pRoutine;
             m_stackRoutine.Push(pRoutine);
         }
 

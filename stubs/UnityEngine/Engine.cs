@@ -40,7 +40,6 @@ namespace UnityEngine
             s_listDestroy.Clear();
             s_listNextFrame = new List<Action>();
             s_nFrame = 0;
-            Time.timeScale = 1f;
             Random.InitState(12345);
             Input.Clear();
             GUI.DrawnLabels.Clear();
@@ -230,13 +229,6 @@ namespace UnityEngine
             }
         }
 
-        internal static void StopCoroutine(MonoBehaviour mb, IEnumerator routine)
-        {
-            foreach (Coroutine c in s_listCoroutine)
-                if (c.m_pOwner == mb && c.m_pRoutine == routine) c.m_bDone = true;
-        }
-
-
         internal static void StopCoroutinesOf(MonoBehaviour mb)
         {
             foreach (Coroutine c in s_listCoroutine)
@@ -290,7 +282,6 @@ namespace UnityEngine
         public static float time { get { return (float)(Engine.s_nFrame * (1.0 / 30.0)); } }
         public static float realtimeSinceStartup { get { return time; } }
         public static int frameCount { get { return Engine.s_nFrame; } }
-        public static float timeScale { get; set; } = 1f;
     }
 
     public static class Random

@@ -10,7 +10,6 @@ namespace UnityEngine
         internal Transform m_pTransform;
         internal bool m_bActiveSelf = true;
         internal bool m_bAsset = false;                 // a template loaded by Resources: outside the scene, no lifecycle
-        internal bool m_bDontDestroyOnLoad = false;
         internal bool m_bInScene = false;               // a root of the scene (Engine.SceneRoots)
         internal int m_nLayer = 0;
 

@@ -93,10 +93,9 @@ namespace UnityEngine
             DestroyNow(obj);
         }
 
+        // no scene is unloaded here: every object stays
         public static void DontDestroyOnLoad(Object target)
         {
-            GameObject pObj = target is GameObject ? (GameObject)target : target is Component ? ((Component)target).gameObject : null;
-            if (pObj != null) pObj.m_bDontDestroyOnLoad = true;
         }
 
         internal static void DestroyNow(Object obj)
