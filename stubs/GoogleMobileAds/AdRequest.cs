@@ -26,10 +26,7 @@ namespace GoogleMobileAds.Api
         public static readonly AdSize MediumRectangle = new AdSize(300, 250);
         public static readonly AdSize SmartBanner = new AdSize(-1, -2);
 
-        public AdSize(int width, int height) { Width = width; Height = height; }
-
-        public int Width { get; private set; }
-        public int Height { get; private set; }
+        public AdSize(int width, int height) { }
     }
 
     public enum AdPosition { Top, Bottom }
@@ -41,7 +38,5 @@ namespace GoogleMobileAds.Api
 
     public class Reward : EventArgs
     {
-        public string Type { get; set; }
-        public double Amount { get; set; }
     }
 }

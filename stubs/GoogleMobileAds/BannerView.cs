@@ -8,14 +8,8 @@ namespace GoogleMobileAds.Api
     {
         public BannerView(string adUnitId, AdSize adSize, AdPosition position)
         {
-            AdUnitId = adUnitId;
-            Size = adSize;
-            Position = position;
         }
 
-        public string AdUnitId { get; private set; }
-        public AdSize Size { get; private set; }
-        public AdPosition Position { get; private set; }
         public bool IsShown { get; private set; }
         public bool IsDestroyed { get; private set; }
 
@@ -28,7 +22,6 @@ namespace GoogleMobileAds.Api
 
     public class InterstitialAd
     {
-        public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
         public event EventHandler<EventArgs> OnAdOpening;
         public event EventHandler<EventArgs> OnAdClosed;
@@ -36,9 +29,7 @@ namespace GoogleMobileAds.Api
         private bool m_bLoaded = false;
         private bool m_bDestroyed = false;
 
-        public InterstitialAd(string adUnitId) { AdUnitId = adUnitId; }
-
-        public string AdUnitId { get; private set; }
+        public InterstitialAd(string adUnitId) { }
 
         public void LoadAd(AdRequest request)
         {
@@ -46,7 +37,6 @@ namespace GoogleMobileAds.Api
             {
                 if (m_bDestroyed) return;
                 m_bLoaded = true;
-                if (OnAdLoaded != null) OnAdLoaded(this, EventArgs.Empty);
             });
         }
 

@@ -71,7 +71,7 @@ namespace GoogleMobileAds.Api
             Engine.CallNextFrame(() =>
             {
                 if (s_pInstance != this) return;
-                if (OnAdRewarded != null) OnAdRewarded(this, new Reward { Type = "coins", Amount = 1 });
+                if (OnAdRewarded != null) OnAdRewarded(this, new Reward());
                 Engine.CallNextFrame(() =>
                 {
                     if (s_pInstance == this && OnAdClosed != null) OnAdClosed(this, EventArgs.Empty);
