@@ -29,8 +29,8 @@ public class GameHost
             case "frames": Engine.RunFrames(int.Parse(p[1])); return "";
             case "wait": Engine.RunSeconds(float.Parse(p[1], System.Globalization.CultureInfo.InvariantCulture)); return "";
             case "click": return Click(p[1], p[2]);
-            case "touch": return Touch(F(p[1]), F(p[2]));
-            case "drag": return Drag(F(p[1]), F(p[2]), F(p[3]), F(p[4]));
+            case "touch": return Touch(ParseFloat(p[1]), ParseFloat(p[2]));
+            case "drag": return Drag(ParseFloat(p[1]), ParseFloat(p[2]), ParseFloat(p[3]), ParseFloat(p[4]));
             case "swap": return Swap(int.Parse(p[1]), int.Parse(p[2]));
             case "key": Input.PressKey(KeyCode.Escape); Engine.RunFrames(3); return "";
             case "pause": Engine.ApplicationPause(true); Engine.Step(); return "";
@@ -40,7 +40,7 @@ public class GameHost
         }
     }
 
-    static float F(string s) { return float.Parse(s, System.Globalization.CultureInfo.InvariantCulture); }
+    static float ParseFloat(string s) { return float.Parse(s, System.Globalization.CultureInfo.InvariantCulture); }
 
     // A tap at a screen point: mouse down, held a frame, up.
     public string Touch(float x, float y)
