@@ -5,9 +5,7 @@ namespace UnityEngine
 {
     public class GUIStyle
     {
-        public string name = "";
-
-        public GUIStyle(string strName) { name = strName; }
+        public GUIStyle(string strName) { }
 
         public static implicit operator GUIStyle(string str) { return new GUIStyle(str); }
     }

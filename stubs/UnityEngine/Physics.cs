@@ -21,14 +21,11 @@ namespace UnityEngine
 
         public Vector3 origin { get { return m_vOrigin; } set { m_vOrigin = value; } }
         public Vector3 direction { get { return m_vDirection; } set { m_vDirection = value.normalized; } }
-        public Vector3 GetPoint(float distance) { return m_vOrigin + m_vDirection * distance; }
     }
 
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
     }
 
     public class Collider : Component
@@ -64,8 +61,6 @@ namespace UnityEngine
                 if (!HitBox(ray, c, new Vector3(Math.Abs(s.x), Math.Abs(s.y), Math.Abs(s.z)), out t) || t > maxDistance || t >= fBest) continue;
                 fBest = t;
                 hitInfo.collider = box;
-                hitInfo.distance = t;
-                hitInfo.point = ray.GetPoint(t);
             }
             return hitInfo.collider != null;
         }

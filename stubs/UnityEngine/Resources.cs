@@ -350,7 +350,6 @@ namespace UnityEngine
             float[] f = Floats(s);
             if (t == typeof(Vector2)) return new Vector2(At(f, 0, 0f), At(f, 1, 0f));
             if (t == typeof(Vector3)) return new Vector3(At(f, 0, 0f), At(f, 1, 0f), At(f, 2, 0f));
-            if (t == typeof(Vector4)) return new Vector4(At(f, 0, 0f), At(f, 1, 0f), At(f, 2, 0f), At(f, 3, 0f));
             if (t == typeof(Quaternion)) return Quaternion.Euler(At(f, 0, 0f), At(f, 1, 0f), At(f, 2, 0f));
             if (t == typeof(Color)) return new Color(At(f, 0, 0f), At(f, 1, 0f), At(f, 2, 0f), At(f, 3, 1f));
             if (t == typeof(Rect)) return new Rect(At(f, 0, 0f), At(f, 1, 0f), At(f, 2, 0f), At(f, 3, 0f));
