@@ -255,7 +255,7 @@ public sealed class CUIOptionManager : CUIBase
     {
         Debug.Log("StartGoogleLoginSave()");
 
-        CGoogleLoginManager.Get.SingIn();
+        CGoogleLoginManager.Get.SignIn();
 
         yield return true;
 
@@ -276,7 +276,7 @@ public sealed class CUIOptionManager : CUIBase
     {
         Debug.Log("StartGoogleLoginLoad()");
 
-        CGoogleLoginManager.Get.SingIn();
+        CGoogleLoginManager.Get.SignIn();
 
         yield return true;
 
@@ -296,7 +296,7 @@ public sealed class CUIOptionManager : CUIBase
     {
         Debug.Log("StartGoogleLoginDataCheck()");
 
-        CGoogleLoginManager.Get.SingIn();
+        CGoogleLoginManager.Get.SignIn();
 
         yield return true;
 
@@ -314,7 +314,7 @@ public sealed class CUIOptionManager : CUIBase
     {
         Debug.Log("StartGoogleLogin()");
 
-        CGoogleLoginManager.Get.SingIn();
+        CGoogleLoginManager.Get.SignIn();
 
         yield return true;
 
@@ -485,7 +485,7 @@ public sealed class CUIOptionManager : CUIBase
             return;
         }
 
-        CGoogleLoginManager.Get.SingOut();
+        CGoogleLoginManager.Get.SignOut();
         InitGoogleUserID();
         InitLastSaveTime();
 

@@ -60,10 +60,10 @@ public class CGoogleLoginManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Function : OnDestory
+    /// Function : OnDestroy
     /// Description : 으용 종료시 리소스 정리
     /// </summary>
-    private void OnDestory()
+    private void OnDestroy()
     {
 
     }
@@ -84,7 +84,7 @@ public class CGoogleLoginManager : MonoBehaviour
         {
 
             UnityEngine.Debug.Log("구글 로그인 레지스트리에 저장되어 있습니다.");
-            SingIn();
+            SignIn();
         }
     }
 
@@ -92,14 +92,14 @@ public class CGoogleLoginManager : MonoBehaviour
     {
         if (CUIManager.Get.ExistUIUnit("UIOptionManager") == true)
         {
-            CUIOptionManager pMissionFailPopupUI = CUIManager.Get.GetUIUnit("UIOptionManager") as CUIOptionManager;
-            if (pMissionFailPopupUI != null)
+            CUIOptionManager pOptionManagerUI = CUIManager.Get.GetUIUnit("UIOptionManager") as CUIOptionManager;
+            if (pOptionManagerUI != null)
             {
-                pMissionFailPopupUI.StopCoroutineAll();
+                pOptionManagerUI.StopCoroutineAll();
             }
             else
             {
-                UnityEngine.Debug.LogError("pMissionFailPopupUI == null");
+                UnityEngine.Debug.LogError("pOptionManagerUI == null");
             }
         }
         else
@@ -108,11 +108,11 @@ public class CGoogleLoginManager : MonoBehaviour
         }
     }
 
-    public void SingIn()//로그인 시키기
+    public void SignIn()//로그인 시키기
     {
         if(Social.localUser.authenticated == false)
         {
-            UnityEngine.Debug.Log("SingIn() : " + Social.localUser.authenticated);
+            UnityEngine.Debug.Log("SignIn() : " + Social.localUser.authenticated);
             Social.localUser.Authenticate((bool _success, string _errorMsg) =>
             {
                 if (_success == false)
@@ -149,7 +149,7 @@ public class CGoogleLoginManager : MonoBehaviour
         }
     }
 
-    public void SingOut()
+    public void SignOut()
     {
         PlayGamesPlatform.Instance.SignOut();
         CRegistManager.Get.SaveReg_Value(CRegistManager.E_RegID.eGoogleLoginState, false);
@@ -162,10 +162,10 @@ public class CGoogleLoginManager : MonoBehaviour
 
     public string GetGoogleId()
     {
-        string strUiserID = string.Empty;
-        strUiserID = PlayGamesPlatform.Instance.GetUserId();
-        UnityEngine.Debug.Log("strUiserID : " + strUiserID);
-        return strUiserID;
+        string strUserID = string.Empty;
+        strUserID = PlayGamesPlatform.Instance.GetUserId();
+        UnityEngine.Debug.Log("strUserID : " + strUserID);
+        return strUserID;
     }
 
     public void DeleteToSaveData()
@@ -418,10 +418,10 @@ public class CGoogleLoginManager : MonoBehaviour
             CUIOptionManager pOptionManagerUI = CUIManager.Get.GetUIUnit("UIOptionManager") as CUIOptionManager;
             if (pOptionManagerUI != null)
             {
-                string strUiserID = string.Empty;
-                UnityEngine.Debug.Log("strUiserID : " + strUiserID);
-                strUiserID = PlayGamesPlatform.Instance.GetUserId();
-                pOptionManagerUI.SetGoogleID(strUiserID);
+                string strUserID = string.Empty;
+                UnityEngine.Debug.Log("strUserID : " + strUserID);
+                strUserID = PlayGamesPlatform.Instance.GetUserId();
+                pOptionManagerUI.SetGoogleID(strUserID);
             }
             else
             {
