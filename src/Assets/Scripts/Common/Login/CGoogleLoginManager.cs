@@ -281,9 +281,6 @@ public class CGoogleLoginManager : MonoBehaviour
                     break;
                 case E_DataStateType.eCheckData:
                     UnityEngine.Debug.Log("m_eDataStateType : " + m_eDataStateType);
-                    byte[] _buff = StringToBytes(JsonUtility.ToJson(CGameDataManager.Get.PlayerInfo)); //데이터를 Binary형식으로 저장하기 위해 변환
-                    SavedGameMetadataUpdate.Builder _nextBuilder = new SavedGameMetadataUpdate.Builder();
-                    SavedGameMetadataUpdate _lastMetadata = _nextBuilder.Build();
 
                     ((PlayGamesPlatform)Social.Active).SavedGame.ReadBinaryData(_metaData, OnGameLoad);
                     break;
@@ -377,7 +374,6 @@ public class CGoogleLoginManager : MonoBehaviour
     {
         string strData = System.Text.Encoding.Default.GetString(_cloudData);
         UnityEngine.Debug.Log("strData : " + strData);
-        byte[] _buff = _cloudData;
         if (_cloudData == null || _cloudData.Length == 0)
         {
             UnityEngine.Debug.Log("No Data saved to the Cloud!");
