@@ -52,7 +52,7 @@ public class CSoundManager : MonoBehaviour
     /// <summary>
     /// UI전용 버튼사운드.
     /// </summary>
-    AudioSource m_UiButtionSource;
+    AudioSource m_UiButtonSource;
     /// <summary>
     /// 효과음이 들리는 최대 거리.
     /// </summary>
@@ -135,7 +135,7 @@ public class CSoundManager : MonoBehaviour
     void Awake()
     {
         cachedTransform = transform;
-        Transform fxNode = transform.Find("Effect");
+        Transform fxNode = transform.Find(ObjectName.FXEffect);
         if (fxNode == null)
         {
             Debug.LogError("EodSoundManager has not " + ObjectName.FXEffect + " Node. ");
@@ -144,8 +144,8 @@ public class CSoundManager : MonoBehaviour
         m_pAudioSourceArray = fxNode.GetComponentsInChildren<AudioSource>();
         m_fSoundFXMaxDistanceSQR = m_fSoundFXMaxDistance * m_fSoundFXMaxDistance;
 
-        Transform buttionNode = transform.Find("UiButton");
-        m_UiButtionSource = buttionNode.GetComponentInChildren<AudioSource>();
+        Transform buttonNode = transform.Find(ObjectName.UiButton);
+        m_UiButtonSource = buttonNode.GetComponentInChildren<AudioSource>();
     }
 
     /// <summary>
@@ -174,18 +174,18 @@ public class CSoundManager : MonoBehaviour
 
     public void PlayUiButton(bool bState)
     {
-        float fVolum = 0;
+        float fVolume = 0;
         if (bState == true)
         {
-            fVolum = 1.0f;
+            fVolume = 1.0f;
         }
-        Debug.Log("bState = " + bState + ", fVolum = " + fVolum);
-        m_UiButtionSource.clip = m_pUiButtonClips;
-        m_UiButtionSource.volume = fVolum;
-        m_UiButtionSource.Play();
+        Debug.Log("bState = " + bState + ", fVolume = " + fVolume);
+        m_UiButtonSource.clip = m_pUiButtonClips;
+        m_UiButtonSource.volume = fVolume;
+        m_UiButtonSource.Play();
     }
 
-    public void PlaySound(Vector3 position, string key, float fAddVolum = 0)
+    public void PlaySound(Vector3 position, string key, float fAddVolume = 0)
     {
         AudioSource targetAudioSource = GetUsableAudioSource();
         if (targetAudioSource == null)
@@ -209,7 +209,7 @@ public class CSoundManager : MonoBehaviour
         targetAudioSource.transform.position = position;
         targetAudioSource.clip = ClipEntity.clip;
         
-        targetAudioSource.volume = m_fFxVolume * (ClipEntity.m_fVolume + fAddVolum) * fVolScale;
+        targetAudioSource.volume = m_fFxVolume * (ClipEntity.m_fVolume + fAddVolume) * fVolScale;
         targetAudioSource.Play();
     }
 
