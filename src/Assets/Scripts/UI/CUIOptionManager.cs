@@ -461,7 +461,7 @@ public sealed class CUIOptionManager : CUIBase
 
         CStateManager.Get.InState(E_PositionState.eMessageBox);
 
-        CUISystemMessage.Get.SetText(CUISystemMessage.eState.OKCancel, CDataScriptManager.Get.GetText(1010), OnMessageDattaLoadOK, null);
+        CUISystemMessage.Get.SetText(CUISystemMessage.eState.OKCancel, CDataScriptManager.Get.GetText(1010), OnMessageDataLoadOK, null);
     }
 
     public void OnClickBtnCustomerCenter()
@@ -670,9 +670,9 @@ public sealed class CUIOptionManager : CUIBase
 
 
     #region 확인 리스너
-    public void OnMessageDattaLoadOK()
+    public void OnMessageDataLoadOK()
     {
-        Debug.Log("OnMessageDattaLoadOK()");
+        Debug.Log("OnMessageDataLoadOK()");
 
         CUIManager.Get.CreateWaitingUI(true, true);
 

@@ -5,7 +5,7 @@ public sealed class CUIPauseManager : CUIBase
 	//---------------------------------------------------
 	//SerializeField
 	[SerializeField] private UIButton m_btnBGMSound;
-	[SerializeField] private UIButton m_btnEfeectSound;
+	[SerializeField] private UIButton m_btnEffectSound;
 
 	[SerializeField] private UIButton m_btnGameQuit;
 	[SerializeField] private UIButton m_btnSuccession;
@@ -97,11 +97,11 @@ public sealed class CUIPauseManager : CUIBase
 
 				if ( checkSound == true )
 				{
-					m_btnEfeectSound.normalSprite = m_btnEfeectSound.hoverSprite;
+					m_btnEffectSound.normalSprite = m_btnEffectSound.hoverSprite;
 				}
 				else
 				{
-					m_btnEfeectSound.normalSprite = m_btnEfeectSound.disabledSprite;
+					m_btnEffectSound.normalSprite = m_btnEffectSound.disabledSprite;
 				}
 
 				CSoundManager.Get.SetSwichEffectSound( checkSound );
