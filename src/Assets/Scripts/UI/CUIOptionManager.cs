@@ -255,7 +255,7 @@ public sealed class CUIOptionManager : CUIBase
     {
         Debug.Log("StartGoogleLoginSave()");
 
-        CGoogleLoginManager.Get.SingIn();
+        CGoogleLoginManager.Get.SignIn();
 
         yield return true;
 
@@ -276,7 +276,7 @@ public sealed class CUIOptionManager : CUIBase
     {
         Debug.Log("StartGoogleLoginLoad()");
 
-        CGoogleLoginManager.Get.SingIn();
+        CGoogleLoginManager.Get.SignIn();
 
         yield return true;
 
@@ -296,7 +296,7 @@ public sealed class CUIOptionManager : CUIBase
     {
         Debug.Log("StartGoogleLoginDataCheck()");
 
-        CGoogleLoginManager.Get.SingIn();
+        CGoogleLoginManager.Get.SignIn();
 
         yield return true;
 
@@ -314,7 +314,7 @@ public sealed class CUIOptionManager : CUIBase
     {
         Debug.Log("StartGoogleLogin()");
 
-        CGoogleLoginManager.Get.SingIn();
+        CGoogleLoginManager.Get.SignIn();
 
         yield return true;
 
@@ -461,7 +461,7 @@ public sealed class CUIOptionManager : CUIBase
 
         CStateManager.Get.InState(E_PositionState.eMessageBox);
 
-        CUISystemMessage.Get.SetText(CUISystemMessage.eState.OKCancel, CDataScriptManager.Get.GetText(1010), OnMessageDattaLoadOK, null);
+        CUISystemMessage.Get.SetText(CUISystemMessage.eState.OKCancel, CDataScriptManager.Get.GetText(1010), OnMessageDataLoadOK, null);
     }
 
     public void OnClickBtnCustomerCenter()
@@ -485,7 +485,7 @@ public sealed class CUIOptionManager : CUIBase
             return;
         }
 
-        CGoogleLoginManager.Get.SingOut();
+        CGoogleLoginManager.Get.SignOut();
         InitGoogleUserID();
         InitLastSaveTime();
 
@@ -670,9 +670,9 @@ public sealed class CUIOptionManager : CUIBase
 
 
     #region 확인 리스너
-    public void OnMessageDattaLoadOK()
+    public void OnMessageDataLoadOK()
     {
-        Debug.Log("OnMessageDattaLoadOK()");
+        Debug.Log("OnMessageDataLoadOK()");
 
         CUIManager.Get.CreateWaitingUI(true, true);
 
