@@ -26,7 +26,7 @@ public sealed class CAdvertisingTimeManager : MonoBehaviour
     /// <summary> 광고 보상 재시청 대기 시간(분) </summary>
     public int m_rewardGetTime;
 
-    private float m_fNowEleapseTime;
+    private float m_fNowElapseTime;
     private bool m_checkAdsTimeState;
 
     private DateTime m_nowUpdateDataTime;
@@ -138,10 +138,10 @@ public sealed class CAdvertisingTimeManager : MonoBehaviour
     /// <summary> 1초마다 현재 시간을 갱신한다. </summary>
     public void UpdateAdsTime()
     {
-        m_fNowEleapseTime += Time.deltaTime;
-        if (m_fNowEleapseTime >= 1f)
+        m_fNowElapseTime += Time.deltaTime;
+        if (m_fNowElapseTime >= 1f)
         {
-            m_fNowEleapseTime -= 1f;
+            m_fNowElapseTime -= 1f;
             NowUpdateDataTime = NowUpdateDataTime.AddSeconds(1d);
         }
 

@@ -117,10 +117,10 @@ public sealed class CAdmobManager : MonoBehaviour
             if (m_nowADLoadingtime >= m_maxADLoadingtime)
             {
                 CUIManager.Get.RemoveWaitingUI();
-                InitAdRoadingState();
+                InitAdLoadingState();
 
                 CStateManager.Get.InState(E_PositionState.eMessageBox, E_PositionState.eNone, true);
-                CUISystemMessage.Get.SetText(CUISystemMessage.eState.OK, "Ads is not loaded. Please try again", OnMessageFailAdConneting, null, null);
+                CUISystemMessage.Get.SetText(CUISystemMessage.eState.OK, "Ads is not loaded. Please try again", OnMessageFailAdConnecting, null, null);
             }
         }
     }
@@ -151,7 +151,7 @@ public sealed class CAdmobManager : MonoBehaviour
         RequestBottomBannerAD();
     }
     #region 광고 로딩 시간 초기화
-    public void InitAdRoadingState()
+    public void InitAdLoadingState()
     {
         m_checkADLoading = false;
         m_nowADLoadingtime = 0;
@@ -160,7 +160,7 @@ public sealed class CAdmobManager : MonoBehaviour
     #endregion
 
     //테스트 네트워크 딜레이 함수
-    public void InitTestNetworkDealay()
+    public void InitTestNetworkDelay()
     {
         CUIManager.Get.CreateWaitingUI(true, true);
         m_checkADLoading = true;
@@ -323,7 +323,7 @@ public sealed class CAdmobManager : MonoBehaviour
         Debug.Log("CGameDataManager.Get.PlayerInfo = " + CGameDataManager.Get.PlayerInfo);
 
         CUIManager.Get.RemoveWaitingUI();
-        InitAdRoadingState();
+        InitAdLoadingState();
     }
     //보상형 비디오가 열릴 때
     private void OnAdOpening(object sender, EventArgs args)
@@ -334,14 +334,14 @@ public sealed class CAdmobManager : MonoBehaviour
     private void OnAdStarted(object sender, EventArgs args)
     {
         Debug.Log("OnAdStarted()");
-        InitAdRoadingState();
+        InitAdLoadingState();
         CUIManager.Get.RemoveWaitingUI();
     }
     //보상 지급 순간
     private void OnAdRewarded(object sender, Reward args)
     {
         Debug.Log("OnAdRewarded()");
-        InitAdRoadingState();
+        InitAdLoadingState();
 
         isFinishRewardAD = true;
         isEndRewardAD = true;
@@ -643,9 +643,9 @@ public sealed class CAdmobManager : MonoBehaviour
         m_eAdsType = eAdmobType.eNone;
     }
 
-    private void OnMessageFailAdConneting()
+    private void OnMessageFailAdConnecting()
     {
-        Debug.Log("OnMessageFailAdConneting()");
+        Debug.Log("OnMessageFailAdConnecting()");
 
         isRewardADShowClose = false;
     }
