@@ -58,7 +58,7 @@ public class SystemTests : GameTest
         Console.SetOut(output);
         try
         {
-            Run("click UILobby/m_btnMoveMaket OnClick");
+            Run("click UILobby/m_btnMoveMarket OnClick");
             Run("click UILobby/m_btnGameMore OnClick");
         }
         finally { Console.SetOut(stdout); }

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 //2018-07-25 추가. 
 public sealed class CUILobbyStageSlot : MonoBehaviour
 {
-    public enum E_RewarRandomItemStage
+    public enum E_RewardRandomItemStage
     {
         eNone = -1,             //값 설정 전 초기화
         eNormalStage = 0,         //일묜 스테이지(보상 items) - 싱글스타팝업 오픈
@@ -57,7 +57,7 @@ public sealed class CUILobbyStageSlot : MonoBehaviour
     private CQuestData      m_questData;
 
     [SerializeField]
-    private E_RewarRandomItemStage m_RewardStageState;
+    private E_RewardRandomItemStage m_RewardStageState;
 
     //2021-08-20
     [SerializeField]
@@ -81,7 +81,7 @@ public sealed class CUILobbyStageSlot : MonoBehaviour
     {
         InitializeText();
         m_checkRewardItem = true;
-        m_RewardStageState = E_RewarRandomItemStage.eNone;
+        m_RewardStageState = E_RewardRandomItemStage.eNone;
 
         m_stageInfo = null;
     }
@@ -93,7 +93,7 @@ public sealed class CUILobbyStageSlot : MonoBehaviour
     {
         SetStageInfo();
     }
-    public void SetLobbyStageSloeInfo(CUILobby pParent, int nIndex, int nNodeIndex)
+    public void SetLobbyStageSlotInfo(CUILobby pParent, int nIndex, int nNodeIndex)
     {
         Initialize();//우선 조각조각을 만들어줄건데
 
@@ -590,7 +590,7 @@ public sealed class CUILobbyStageSlot : MonoBehaviour
             if (m_StageNumber % 5 == 0) //스테이지가 5의 배수일 때 
             {
                 m_checkRewardItem = false;
-                m_RewardStageState = E_RewarRandomItemStage.eRandomItemStage;
+                m_RewardStageState = E_RewardRandomItemStage.eRandomItemStage;
                 if (m_stageInfo.CompletionState && !m_stageInfo.RandonRewardItemState)  //스테이지 완료 && 보상 사용하지 않은 상태
                 {
                     NGUITools.SetActive(m_objTreasure, true);                           //상자 상태를 오픈 상태로 바꾼다.
@@ -602,7 +602,7 @@ public sealed class CUILobbyStageSlot : MonoBehaviour
             }
             else
             {
-                m_RewardStageState = E_RewarRandomItemStage.eNormalStage;
+                m_RewardStageState = E_RewardRandomItemStage.eNormalStage;
                 NGUITools.SetActive(m_objTreasure, false);
             }
         }
@@ -692,11 +692,11 @@ public sealed class CUILobbyStageSlot : MonoBehaviour
             switch (m_RewardStageState)
             {
                 
-                case E_RewarRandomItemStage.eNormalStage:      //스테이지별로 타입이 다름
+                case E_RewardRandomItemStage.eNormalStage:      //스테이지별로 타입이 다름
                     m_mainParent.SetStageStartPopup(m_StageNumber); //각 이 곳으로 호출이 오면 팝업을 열어준다.
                     break;
 
-                case E_RewarRandomItemStage.eRandomItemStage:
+                case E_RewardRandomItemStage.eRandomItemStage:
                     if (m_stageInfo != null)
                     {
                         if(m_stageInfo.RandonRewardItemState)

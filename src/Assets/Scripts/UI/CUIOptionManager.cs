@@ -219,7 +219,7 @@ public sealed class CUIOptionManager : CUIBase
             CUILobby pLobbyUI = CUIManager.Get.GetUIUnit("UILobby") as CUILobby;
             if(pLobbyUI != null)
             {
-                pLobbyUI.ResetInitinize();
+                pLobbyUI.ResetInitialize();
             }
         }
     }

@@ -14,7 +14,7 @@ public sealed class CUILobby : CUIBase
     [SerializeField]
     private UIButton            m_btnGold;
     [SerializeField]
-    private UIButton            m_btnMoveMaket;
+    private UIButton            m_btnMoveMarket;
     [SerializeField]
     private UIButton            m_btnOption;
     [SerializeField]
@@ -37,7 +37,7 @@ public sealed class CUILobby : CUIBase
     private UIGrid              m_gridObject;
 
     [SerializeField]
-    private List<CUILobbyStageSlot>     m_listRankSlot;
+    private List<CUILobbyStageSlot>     m_listStageSlot;
 
     public Vector2              m_listPanelPosition; 
     public Vector2              m_listPanelOffset; 
@@ -174,7 +174,7 @@ public sealed class CUILobby : CUIBase
     {
         int nValue = 0;
 
-        foreach (CUILobbyStageSlot item in m_listRankSlot)
+        foreach (CUILobbyStageSlot item in m_listStageSlot)
         {
             nValue = item.m_nodeIndex;
 
@@ -258,13 +258,13 @@ public sealed class CUILobby : CUIBase
 
         UpdateGoldTween();
 
-        ClearRankSlotList();
-        CreateRankSlot();
+        ClearStageSlotList();
+        CreateStageSlot();
     }
 
-    public void ResetInitinize()
+    public void ResetInitialize()
     {
-        Debug.Log("ResetInitinize()");
+        Debug.Log("ResetInitialize()");
 
         CAdmobManager.Get.TopBannerHide();
         CAdmobManager.Get.BottomBannerHide();
@@ -305,7 +305,7 @@ public sealed class CUILobby : CUIBase
             Debug.LogError("m_listTable == null");
     }
 
-    private void InitRankSlotPanelPostion()
+    private void InitStageSlotPanelPosition()
     {
         float pixelValue = GetPanelHeight();
 
@@ -332,25 +332,25 @@ public sealed class CUILobby : CUIBase
         }
     }
 
-    private void ClearRankSlotList()
+    private void ClearStageSlotList()
     {
-        foreach (CUILobbyStageSlot item in m_listRankSlot)
+        foreach (CUILobbyStageSlot item in m_listStageSlot)
         {
             DestroyImmediate(item.gameObject);
         }
 
-        m_listRankSlot.Clear();
+        m_listStageSlot.Clear();
     }
 
     public void ResetLobbyInfo()
     {
         ResetLobbySlotInfo();
-        InitRankSlotPanelPostion();
+        InitStageSlotPanelPosition();
     }
 
     public void ResetLobbySlotInfo()
     {
-        foreach (CUILobbyStageSlot item in m_listRankSlot)
+        foreach (CUILobbyStageSlot item in m_listStageSlot)
         {
             item.ResetLobbySlot();
         }
@@ -473,52 +473,44 @@ public sealed class CUILobby : CUIBase
 
     public float GetPanelHeight()
     {
-        float fCellHeight = 0;
-
         if (m_lastPlayStage > m_stageCount)
         {
             m_lastPlayStage = m_stageCount;
         }
 
-        fCellHeight = m_gridObject.cellHeight * GetStageIndex();
-
-        return fCellHeight;
+        return m_gridObject.cellHeight * GetStageIndex();
     }
 
     public int GetNodePanelHeight()
     {
-        int fCellHeight = 0;
-
-        fCellHeight = (int)(m_gridObject.cellHeight * 4);
-
-        return fCellHeight;
+        return (int)(m_gridObject.cellHeight * 4);
     }
 
-    public void CreateRankSlot()
+    public void CreateStageSlot()
     {
-        Debug.Log("CreateRankSlot()");
+        Debug.Log("CreateStageSlot()");
 
-        GameObject _RankSlotPrefab = CUIManager.Get.CreateSubUI("UILobbyStageSlot");
-        if (_RankSlotPrefab == null)
-            Debug.LogError("_RankSlotPrefab is null");
+        GameObject _StageSlotPrefab = CUIManager.Get.CreateSubUI("UILobbyStageSlot");
+        if (_StageSlotPrefab == null)
+            Debug.LogError("_StageSlotPrefab is null");
 
         int nIndexNode = 0;
         for (int i = 0; i < m_stageCount; i++)
         {
-            GameObject _Slot = NGUITools.AddChild(m_listTable.gameObject, _RankSlotPrefab);
+            GameObject _Slot = NGUITools.AddChild(m_listTable.gameObject, _StageSlotPrefab);
             CUILobbyStageSlot Slot = _Slot.GetComponent<CUILobbyStageSlot>();
             Slot.transform.localPosition = Vector3.zero;
             Slot.transform.localRotation = Quaternion.identity;
             Slot.transform.localScale = Vector3.one;
 
-            Slot.SetLobbyStageSloeInfo(this, (i + 1), nIndexNode);
+            Slot.SetLobbyStageSlotInfo(this, (i + 1), nIndexNode);
 
             if ((i % 16) == 15)
             {
                 nIndexNode++;
             }
 
-            m_listRankSlot.Add(Slot);
+            m_listStageSlot.Add(Slot);
 
             m_listTable.repositionNow = true;
         }
@@ -527,7 +519,7 @@ public sealed class CUILobby : CUIBase
 
         m_listTable.repositionNow = true;
 
-        InitRankSlotPanelPostion();
+        InitStageSlotPanelPosition();
 
         CUIManager.Get.RemoveWaitingUI();
     }
@@ -554,9 +546,9 @@ public sealed class CUILobby : CUIBase
 
     }
 
-    public void OnClickBtnMoveMaket()
+    public void OnClickBtnMoveMarket()
     {
-        Debug.Log("OnClickBtnMoveMaket()");
+        Debug.Log("OnClickBtnMoveMarket()");
 
         if (Input.touchCount > 1)
             return;
