@@ -154,9 +154,9 @@ public class AdsRuleTests : GameTest
         // tapped while that load fails: the popup's notice, then OK
         RewardBasedVideoAd.FailNextLoad("No fill");
         Run("click UIAdvertisingRewardPopup OnClickShowAdvertising");
-        Assert.True(Active(popup, "m_objAdivertisingPopup"));
+        Assert.True(Active(popup, "m_objAdvertisingPopup"));
         Run("click UIAdvertisingRewardPopup OnClickOK");
-        Assert.False(Active(popup, "m_objAdivertisingPopup"));
+        Assert.False(Active(popup, "m_objAdvertisingPopup"));
         Assert.Equal(1, CGameDataManager.Get.PlayerInfo.AdsRewardCountInfo.NowAdsRewardCount);
 
         // no ad loaded when tapped: after 20 s the message box

@@ -27,7 +27,7 @@ public sealed class CUIAdvertisingRewardPopup : CUIBase
     [SerializeField] UILabel m_labelRewardAddGold_10;
     [SerializeField] UILabel m_labelRewardAddGold_20;
 
-    [SerializeField] UILabel m_labelTestAdmobDessc;
+    [SerializeField] UILabel m_labelTestAdmobDesc;
 
     [SerializeField] UIProgressBar m_progressbarAdsCount;
 
@@ -36,14 +36,14 @@ public sealed class CUIAdvertisingRewardPopup : CUIBase
     [SerializeField]
     TweenScale m_MainTweenScale;
     [SerializeField]
-    TweenScale m_Adivertising;
+    TweenScale m_Advertising;
     [SerializeField]
-    TweenScale m_goldReceipTweenScale;
+    TweenScale m_goldReceiptTweenScale;
     [SerializeField]
     TweenScale[] m_tweenScaleAdsReward;
 
     [SerializeField]
-    GameObject m_objAdivertisingPopup;
+    GameObject m_objAdvertisingPopup;
 
     [SerializeField]
     Dictionary<int, DAdsCountReward> m_dicAdsCountRewardData;
@@ -62,16 +62,16 @@ public sealed class CUIAdvertisingRewardPopup : CUIBase
     [SerializeField]
     float m_maxAdsRewardTime;
     [SerializeField]
-    float m_nowFinishGoldReceipTime;
+    float m_nowFinishGoldReceiptTime;
     [SerializeField]
-    float m_maxFinishGoldReceipTime;
+    float m_maxFinishGoldReceiptTime;
 
     [SerializeField]
     bool m_checkIndexState;
     [SerializeField]
-    bool m_checkFinishGoldReceipTime;
+    bool m_checkFinishGoldReceiptTime;
 
-    public enum E_RewarGoldType
+    public enum E_RewardGoldType
     {
         eNone = -1,
 
@@ -79,7 +79,7 @@ public sealed class CUIAdvertisingRewardPopup : CUIBase
         eAdsFree
     }
     [SerializeField]
-    E_RewarGoldType m_eRewarGoldType = E_RewarGoldType.eNone;
+    E_RewardGoldType m_eRewardGoldType = E_RewardGoldType.eNone;
 
     void Awake()
     {
@@ -96,14 +96,14 @@ public sealed class CUIAdvertisingRewardPopup : CUIBase
             UpdateAdsRewardTime();
         }
 
-        if (m_checkFinishGoldReceipTime == true)
+        if (m_checkFinishGoldReceiptTime == true)
         {
-            m_nowFinishGoldReceipTime += Time.deltaTime;
-            if (m_nowFinishGoldReceipTime >= m_maxFinishGoldReceipTime)
+            m_nowFinishGoldReceiptTime += Time.deltaTime;
+            if (m_nowFinishGoldReceiptTime >= m_maxFinishGoldReceiptTime)
             {
-                m_checkFinishGoldReceipTime = false;
+                m_checkFinishGoldReceiptTime = false;
 
-                m_nowFinishGoldReceipTime = 0f;
+                m_nowFinishGoldReceiptTime = 0f;
             }
         }
     }
@@ -178,7 +178,7 @@ public sealed class CUIAdvertisingRewardPopup : CUIBase
 
         SetAdsRewardAlarmState(false, -1);
 
-        SetGoldReceipTweenScaleState(false);
+        SetGoldReceiptTweenScaleState(false);
 
         m_progressbarAdsCount.value = 0f;
 
@@ -189,12 +189,12 @@ public sealed class CUIAdvertisingRewardPopup : CUIBase
 
         m_maxAdsRewardTime = 5f;
 
-        m_nowFinishGoldReceipTime = 0f;
-        m_maxFinishGoldReceipTime = 2f;
+        m_nowFinishGoldReceiptTime = 0f;
+        m_maxFinishGoldReceiptTime = 2f;
 
-        m_checkFinishGoldReceipTime = false;
+        m_checkFinishGoldReceiptTime = false;
 
-        m_eRewarGoldType = E_RewarGoldType.eNone;
+        m_eRewardGoldType = E_RewardGoldType.eNone;
 
         if (CGameDataManager.Get.NetworkConnect == true)
         {
@@ -227,7 +227,7 @@ public sealed class CUIAdvertisingRewardPopup : CUIBase
         m_labelRewardAddGold_10.text = string.Empty;
         m_labelRewardAddGold_20.text = string.Empty;
 
-        m_labelTestAdmobDessc.text = string.Empty;
+        m_labelTestAdmobDesc.text = string.Empty;
     }
 
     public void InitSpineTwinkle()
@@ -256,11 +256,11 @@ public sealed class CUIAdvertisingRewardPopup : CUIBase
     {
         if (bCheck == true)
         {
-            m_Adivertising.PlayForward();
-            m_Adivertising.ResetToBeginning();
+            m_Advertising.PlayForward();
+            m_Advertising.ResetToBeginning();
         }
 
-        NGUITools.SetActive(m_objAdivertisingPopup, bCheck);
+        NGUITools.SetActive(m_objAdvertisingPopup, bCheck);
     }
 
     public void SetAdvertisingRewardPopupInfo()
@@ -332,61 +332,61 @@ public sealed class CUIAdvertisingRewardPopup : CUIBase
         {
             List<DAdsCountReward> listAdsCountReward_Value = m_dicAdsCountRewardData.Values.ToList<DAdsCountReward>();
 
-            for (int mmm = 0; mmm < listAdsCountReward_Value.Count; mmm++)
+            for (int i = 0; i < listAdsCountReward_Value.Count; i++)
             {
-                switch (mmm)
+                switch (i)
                 {
                     case 0:
                         {
-                            m_labelRewardGold_1.text = listAdsCountReward_Value[mmm].Rewardvalue.ToString();
+                            m_labelRewardGold_1.text = listAdsCountReward_Value[i].Rewardvalue.ToString();
 
-                            if (listAdsCountReward_Value[mmm].AddRewardvalue > 0)
+                            if (listAdsCountReward_Value[i].AddRewardvalue > 0)
                             {
-                                m_labelRewardAddGold_1.text = string.Format("+{0}", listAdsCountReward_Value[mmm].AddRewardvalue);
+                                m_labelRewardAddGold_1.text = string.Format("+{0}", listAdsCountReward_Value[i].AddRewardvalue);
                             }
                         }
                         break;
 
                     case 1:
                         {
-                            m_labelRewardGold_3.text = listAdsCountReward_Value[mmm].Rewardvalue.ToString();
+                            m_labelRewardGold_3.text = listAdsCountReward_Value[i].Rewardvalue.ToString();
 
-                            if (listAdsCountReward_Value[mmm].AddRewardvalue > 0)
+                            if (listAdsCountReward_Value[i].AddRewardvalue > 0)
                             {
-                                m_labelRewardAddGold_3.text = string.Format("+{0}", listAdsCountReward_Value[mmm].AddRewardvalue);
+                                m_labelRewardAddGold_3.text = string.Format("+{0}", listAdsCountReward_Value[i].AddRewardvalue);
                             }
                         }
                         break;
 
                     case 2:
                         {
-                            m_labelRewardGold_5.text = listAdsCountReward_Value[mmm].Rewardvalue.ToString();
+                            m_labelRewardGold_5.text = listAdsCountReward_Value[i].Rewardvalue.ToString();
 
-                            if (listAdsCountReward_Value[mmm].AddRewardvalue > 0)
+                            if (listAdsCountReward_Value[i].AddRewardvalue > 0)
                             {
-                                m_labelRewardAddGold_5.text = string.Format("+{0}", listAdsCountReward_Value[mmm].AddRewardvalue);
+                                m_labelRewardAddGold_5.text = string.Format("+{0}", listAdsCountReward_Value[i].AddRewardvalue);
                             }
                         }
                         break;
 
                     case 3:
                         {
-                            m_labelRewardGold_10.text = listAdsCountReward_Value[mmm].Rewardvalue.ToString();
+                            m_labelRewardGold_10.text = listAdsCountReward_Value[i].Rewardvalue.ToString();
 
-                            if (listAdsCountReward_Value[mmm].AddRewardvalue > 0)
+                            if (listAdsCountReward_Value[i].AddRewardvalue > 0)
                             {
-                                m_labelRewardAddGold_10.text = string.Format("+{0}", listAdsCountReward_Value[mmm].AddRewardvalue);
+                                m_labelRewardAddGold_10.text = string.Format("+{0}", listAdsCountReward_Value[i].AddRewardvalue);
                             }
                         }
                         break;
 
                     case 4:
                         {
-                            m_labelRewardGold_20.text = listAdsCountReward_Value[mmm].Rewardvalue.ToString();
+                            m_labelRewardGold_20.text = listAdsCountReward_Value[i].Rewardvalue.ToString();
 
-                            if (listAdsCountReward_Value[mmm].AddRewardvalue > 0)
+                            if (listAdsCountReward_Value[i].AddRewardvalue > 0)
                             {
-                                m_labelRewardAddGold_20.text = string.Format("+{0}", listAdsCountReward_Value[mmm].AddRewardvalue);
+                                m_labelRewardAddGold_20.text = string.Format("+{0}", listAdsCountReward_Value[i].AddRewardvalue);
                             }
                         }
                         break;
@@ -532,22 +532,22 @@ public sealed class CUIAdvertisingRewardPopup : CUIBase
         }
     }
 
-    public void SetGoldReceipTweenScaleState(bool bCheck)
+    public void SetGoldReceiptTweenScaleState(bool bCheck)
     {
         if (bCheck == true)
         {
-            m_goldReceipTweenScale.enabled = bCheck;
-            m_goldReceipTweenScale.from = new Vector3(1f, 1f, 1f);
-            m_goldReceipTweenScale.to = new Vector3(1.2f, 1.2f, 1f);
-            m_goldReceipTweenScale.PlayForward();
-            m_goldReceipTweenScale.ResetToBeginning();
+            m_goldReceiptTweenScale.enabled = bCheck;
+            m_goldReceiptTweenScale.from = new Vector3(1f, 1f, 1f);
+            m_goldReceiptTweenScale.to = new Vector3(1.2f, 1.2f, 1f);
+            m_goldReceiptTweenScale.PlayForward();
+            m_goldReceiptTweenScale.ResetToBeginning();
         }
         else
         {
-            m_goldReceipTweenScale.enabled = bCheck;
-            m_goldReceipTweenScale.from = new Vector3(1f, 1f, 1f);
-            m_goldReceipTweenScale.to = new Vector3(1.2f, 1.2f, 1f);
-            m_goldReceipTweenScale.gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
+            m_goldReceiptTweenScale.enabled = bCheck;
+            m_goldReceiptTweenScale.from = new Vector3(1f, 1f, 1f);
+            m_goldReceiptTweenScale.to = new Vector3(1.2f, 1.2f, 1f);
+            m_goldReceiptTweenScale.gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
         }
     }
 
@@ -555,15 +555,15 @@ public sealed class CUIAdvertisingRewardPopup : CUIBase
     {
         Debug.Log("SetResultAdmobReward()");
 
-        switch (m_eRewarGoldType)
+        switch (m_eRewardGoldType)
         {
-            case E_RewarGoldType.eAdsRepeit:
+            case E_RewardGoldType.eAdsRepeit:
                 {
                     AddAdsRewardCount(1);
                 }
                 break;
 
-            case E_RewarGoldType.eAdsFree:
+            case E_RewardGoldType.eAdsFree:
                 {
                     ActiveAdsGoldReceipt(false);
                     CGameDataManager.Get.PlayerInfo.AddGold(m_adsTimeLimitRewardValue);
@@ -595,7 +595,7 @@ public sealed class CUIAdvertisingRewardPopup : CUIBase
         }
 
         SetGetGoldState();
-        m_eRewarGoldType = E_RewarGoldType.eNone;
+        m_eRewardGoldType = E_RewardGoldType.eNone;
 
         CGameDataManager.Get.SaveAccountData();
 
@@ -616,15 +616,15 @@ public sealed class CUIAdvertisingRewardPopup : CUIBase
     {
         Debug.Log("FaileAdmobReward()");
 
-        switch (m_eRewarGoldType)
+        switch (m_eRewardGoldType)
         {
-            case E_RewarGoldType.eAdsRepeit:
+            case E_RewardGoldType.eAdsRepeit:
                 {
                     SetAdvertisingPopup(true);
                 }
                 break;
 
-            case E_RewarGoldType.eAdsFree:
+            case E_RewardGoldType.eAdsFree:
                 {
                     
                 }
@@ -634,7 +634,7 @@ public sealed class CUIAdvertisingRewardPopup : CUIBase
                 break;
         }
 
-        m_eRewarGoldType = E_RewarGoldType.eNone;
+        m_eRewardGoldType = E_RewardGoldType.eNone;
     }
 
     public void AddAdsRewardCount(int addCount)
@@ -728,7 +728,7 @@ public sealed class CUIAdvertisingRewardPopup : CUIBase
 
             PlaySpineTwinkle();
 
-            SetGoldReceipTweenScaleState(true);
+            SetGoldReceiptTweenScaleState(true);
 
             CSoundManager.Get.PlaySound(Vector3.zero, "GoldReceipt", 0f);
         }
@@ -760,7 +760,7 @@ public sealed class CUIAdvertisingRewardPopup : CUIBase
             return;
         }
 
-        m_eRewarGoldType = E_RewarGoldType.eAdsRepeit;
+        m_eRewardGoldType = E_RewardGoldType.eAdsRepeit;
         CAdmobManager.Get.RewardShow();
     }
 
@@ -785,15 +785,15 @@ public sealed class CUIAdvertisingRewardPopup : CUIBase
             return;
         }
 
-        m_eRewarGoldType = E_RewarGoldType.eAdsFree;
+        m_eRewardGoldType = E_RewardGoldType.eAdsFree;
         CAdmobManager.Get.RewardShow();
     }
 
-    public void OnEventFinishGoldReceip()
+    public void OnEventFinishGoldReceipt()
     {
-        Debug.Log("OnEventFinishGoldReceip()");
+        Debug.Log("OnEventFinishGoldReceipt()");
 
-        m_checkFinishGoldReceipTime = true;
-        SetGoldReceipTweenScaleState(false);
+        m_checkFinishGoldReceiptTime = true;
+        SetGoldReceiptTweenScaleState(false);
     }
 }
