@@ -105,8 +105,6 @@ public sealed class CUIReceiptItemPopup : MonoBehaviour
 
             int nRandom = UnityEngine.Random.Range(0, maxRandom);
 
-            int iType = listTargetData[randomValue[nRandom]].ItemRate;
-
             Debug.Log("nRandom : " + nRandom);
             Debug.Log("randomValue[nRandom] : " + randomValue[nRandom]);
 
@@ -163,9 +161,9 @@ public sealed class CUIReceiptItemPopup : MonoBehaviour
 
         if (m_resultRewardData != null)
         {
-            int iType = m_resultRewardData.ItemNumber - 1;
+            int itemIndex = m_resultRewardData.ItemNumber - 1;
 
-            NGUITools.SetActive(m_objItemIcon[iType], true);
+            NGUITools.SetActive(m_objItemIcon[itemIndex], true);
         }
     }
 
@@ -238,9 +236,9 @@ public sealed class CUIReceiptItemPopup : MonoBehaviour
 
         if (m_resultRewardData != null)
         {
-            int iType = m_resultRewardData.ItemNumber - 1;
+            int itemIndex = m_resultRewardData.ItemNumber - 1;
 
-            NGUITools.SetActive(m_objItemIcon[iType], true);
+            NGUITools.SetActive(m_objItemIcon[itemIndex], true);
         }
     }
 

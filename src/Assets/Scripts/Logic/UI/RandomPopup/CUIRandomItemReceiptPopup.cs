@@ -81,7 +81,7 @@ public sealed class CUIRandomItemReceiptPopup : CUIBase
     {
         Debug.Log("SetRandomItemRate()");
         
-        m_dicRandomRewardTable = CDataScriptManager.Get.RandomRewardTable.GetDictionaryAllData() as Dictionary<int, DRandomReward>;
+        m_dicRandomRewardTable = CDataScriptManager.Get.RandomRewardTable.GetDictionaryAllData();
 
         List<DRandomReward> listRandomRewardTable = new List<DRandomReward>();
         
@@ -98,21 +98,21 @@ public sealed class CUIRandomItemReceiptPopup : CUIBase
 
             //	최대 숫자 안에서 무작위 숫자 뽑기
             var random = UnityEngine.Random.Range(0, maxRandom);            
-            var randomValueTable = listRandomRewardTable[randomValue[random]].ItemRate;            
-            var findRandomDataList = m_dicRandomRewardTable.Values.Where(data => data.ItemRate == randomValueTable).ToList();
+            var randomItemRate = listRandomRewardTable[randomValue[random]].ItemRate;            
+            var findRandomDataList = m_dicRandomRewardTable.Values.Where(data => data.ItemRate == randomItemRate).ToList();
 
             if (findRandomDataList.Count >= 2)
             {
                 var range = Random.Range(0, findRandomDataList.Count);
-                m_resultRewardData = findRandomDataList[range] as DRandomReward;
+                m_resultRewardData = findRandomDataList[range];
             }
             else
             {
                 foreach (DRandomReward data in m_dicRandomRewardTable.Values)
                 {                    
-                    if (data.ItemRate == randomValueTable)
+                    if (data.ItemRate == randomItemRate)
                     {
-                        m_resultRewardData = data as DRandomReward;
+                        m_resultRewardData = data;
                         return;
                     }
                 }
