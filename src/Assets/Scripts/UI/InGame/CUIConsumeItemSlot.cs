@@ -14,7 +14,7 @@ public sealed class CUIConsumeItemSlot : MonoBehaviour
 	[SerializeField] private TweenAlpha					m_tweenAlphaMain =			null;
 
 	[SerializeField] public int							m_itemIndex = 				0;
-	[SerializeField] public bool						m_checkConsumeItemAlram =	false;
+	[SerializeField] public bool						m_checkConsumeItemAlarm =	false;
 
 	void Awake()
 	{
@@ -41,7 +41,7 @@ public sealed class CUIConsumeItemSlot : MonoBehaviour
 
 		m_consumeItemCountValue =		0;
 
-		m_checkConsumeItemAlram =		false;
+		m_checkConsumeItemAlarm =		false;
 	}
 
 	private void InitializeText()
@@ -59,7 +59,7 @@ public sealed class CUIConsumeItemSlot : MonoBehaviour
 		Debug.LogWarning("------------------> SetConsumeItemSlot()");
 
 		Initialize();
-		SetConsumeItemAlarmState(m_checkConsumeItemAlram);
+		SetConsumeItemAlarmState(m_checkConsumeItemAlarm);
 		SetConsumeItem();
 	}
 
@@ -126,9 +126,9 @@ public sealed class CUIConsumeItemSlot : MonoBehaviour
 		{
 			m_mainParent.StopConsumeItemTweenAlpha(m_itemIndex);
 
-			m_checkConsumeItemAlram = !m_checkConsumeItemAlram;
-			SetConsumeItemAlarmState(m_checkConsumeItemAlram);
-			if(m_checkConsumeItemAlram)
+			m_checkConsumeItemAlarm = !m_checkConsumeItemAlarm;
+			SetConsumeItemAlarmState(m_checkConsumeItemAlarm);
+			if(m_checkConsumeItemAlarm)
 			{
 				(CSceneManager.Get.CurrentScene as CSceneInGame).ItemUseState =	m_itemIndex;
 			}

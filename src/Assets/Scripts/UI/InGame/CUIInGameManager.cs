@@ -673,7 +673,7 @@ public sealed class CUIInGameManager : CUIBase
 		{
 			if (var.m_itemIndex != nIndex)
 			{
-				var.m_checkConsumeItemAlram = false;
+				var.m_checkConsumeItemAlarm = false;
 				var.SetConsumeItemAlarmState(false);
 			}
 		}
@@ -684,7 +684,7 @@ public sealed class CUIInGameManager : CUIBase
 	{
 		foreach (var var in m_listConsumeItemSlot)
 		{
-			var.m_checkConsumeItemAlram = false;
+			var.m_checkConsumeItemAlarm = false;
 			var.SetConsumeItemAlarmState(false);
 		}
 	}

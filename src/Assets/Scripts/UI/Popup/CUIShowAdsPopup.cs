@@ -53,7 +53,7 @@ public sealed class CUIShowAdsPopup : MonoBehaviour
 		}
 	}
 
-	public void AllActiveAdsConsumeItem()
+	public void DeactivateAllAdsConsumeItem()
 	{
 		for(int i=0; i < m_consumeItem.Length; i++)
 		{
@@ -63,7 +63,7 @@ public sealed class CUIShowAdsPopup : MonoBehaviour
 
 	public void ActiveAdsConsumeItem(int nIndex)
 	{
-		AllActiveAdsConsumeItem();
+		DeactivateAllAdsConsumeItem();
 
 		if(nIndex ==0 || nIndex ==1 || nIndex ==2)
 		{
@@ -105,7 +105,7 @@ public sealed class CUIShowAdsPopup : MonoBehaviour
 	public void SetShowAdsPopupInfo(int nIndex)
 	{
 		m_consumeItemData = null;
-		AllActiveAdsConsumeItem();
+		DeactivateAllAdsConsumeItem();
 		ActiveShowAdsButton(false);
 		ActiveBuyItemButton(false);
 		ActiveAdsLoadFail(false);

@@ -23,7 +23,7 @@ public sealed class CUIStageStartPopup : CUIBase
     [SerializeField]
     public bool m_checkInterstitialReward;
 
-    public E_RandomItemOpenState m_eRandonItemState = E_RandomItemOpenState.eNone;
+    public E_RandomItemOpenState m_eRandomItemState = E_RandomItemOpenState.eNone;
 
     public bool InterstitialReward
     {
@@ -91,7 +91,7 @@ public sealed class CUIStageStartPopup : CUIBase
             ActiveKeyImage(true);
         }
 
-        m_eRandonItemState = E_RandomItemOpenState.eNone;
+        m_eRandomItemState = E_RandomItemOpenState.eNone;
 
         m_stageNumber = CGameDataManager.Get.LastSelectStage;
     }
@@ -138,7 +138,7 @@ public sealed class CUIStageStartPopup : CUIBase
 
     public void SetResultAdmobReward()
     {
-        switch(m_eRandonItemState)
+        switch(m_eRandomItemState)
         {
             case E_RandomItemOpenState.eRandomItemOpen:
                 CGameDataManager.Get.InGameRewardItem = true;
@@ -160,7 +160,7 @@ public sealed class CUIStageStartPopup : CUIBase
             }
         }
 
-        m_eRandonItemState = E_RandomItemOpenState.eNone;
+        m_eRandomItemState = E_RandomItemOpenState.eNone;
 
         CUIManager.Get.GenerateUIUnit("UILoading");
         CUIManager.Get.RemoveUI("UIResultManager");
@@ -174,7 +174,7 @@ public sealed class CUIStageStartPopup : CUIBase
         InterstitialReward = false;
         CGameDataManager.Get.InGameRewardItem = false;
 
-        m_eRandonItemState = E_RandomItemOpenState.eNone;
+        m_eRandomItemState = E_RandomItemOpenState.eNone;
     }
 
     //===============================================================
@@ -214,7 +214,7 @@ public sealed class CUIStageStartPopup : CUIBase
         //=================================================
         if (CGameDataManager.Get.LastSelectStage <= CMapInfoManager.Get.StageFileCount)
         {
-            m_eRandonItemState = E_RandomItemOpenState.eRandomItemClose;
+            m_eRandomItemState = E_RandomItemOpenState.eRandomItemClose;
             if (CGameDataManager.Get.LastSelectStage < 21)
             {
                 CGameDataManager.Get.StagePlayCount++;
@@ -263,7 +263,7 @@ public sealed class CUIStageStartPopup : CUIBase
 
         //=================================================
 
-        m_eRandonItemState = E_RandomItemOpenState.eRandomItemOpen;
+        m_eRandomItemState = E_RandomItemOpenState.eRandomItemOpen;
 
         if (CGameDataManager.Get.NetworkConnect)
         {

@@ -162,7 +162,7 @@ public sealed class CUIResultManager : CUIBase
 	{
 		foreach(CUIResultStageSlot stageSlot in m_listResultStageSlot)
 		{
-			stageSlot.SetResultSgageSlot();
+			stageSlot.SetResultStageSlot();
 		}
 	}
 

@@ -53,7 +53,7 @@ public sealed class CUIResultStageSlot : MonoBehaviour
         m_labelStageNo.text = string.Empty;
     }
 
-    public void SetResultSgageSlot()
+    public void SetResultStageSlot()
     {
         Initialize();
 
@@ -90,8 +90,8 @@ public sealed class CUIResultStageSlot : MonoBehaviour
     {
         NGUITools.SetActive(m_iconTreasure, false);
 
-        int nTemp = m_nowSelectStageNo % 5;
-        Debug.Log("nTemp : " + nTemp);
+        int nRemainder = m_nowSelectStageNo % 5;
+        Debug.Log("nRemainder : " + nRemainder);
 
         if (( m_nowSelectStageNo % 5 ) == 0)
         {
