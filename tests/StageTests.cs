@@ -119,15 +119,15 @@ public class StageRuleTests : InGameTest
         StartStage(6);
         CStageData data = CMapInfoManager.Get.CurrentStageData;
         Assert.Equal(25, data.m_nActCount);
-        Assert.Equal(new[] { 1500, 3000, 5000 }, new[] { data.m_nStart1_Score, data.m_nStart2_Score, data.m_nStart3_Score });
+        Assert.Equal(new[] { 1500, 3000, 5000 }, new[] { data.m_nStar1_Score, data.m_nStar2_Score, data.m_nStar3_Score });
         Assert.Equal(5, data.m_pRandomCreateMng.m_lstRandomJewel.Count);
         // two areas, the second below the first; inactive corners in the second
         Assert.Equal(2, data.m_lstAreaBlock.Count);
         Assert.False(data.m_lstAreaBlock[1].m_lstTile[72].m_bIsActive);
         Assert.True(data.m_lstAreaBlock[0].m_lstTile[72].m_bIsActive);
         // creators along each area's top row; the moving item is a jewel, the goal an obstacle
-        Assert.Equal(9, data.JeselCreatroList(0).Count);
-        Assert.Equal(9, data.JeselCreatroList(1).Count);
+        Assert.Equal(9, data.JewelCreatorList(0).Count);
+        Assert.Equal(9, data.JewelCreatorList(1).Count);
         Assert.Equal(E_EntityObjectType.eMovingItem, Type(49));
         Assert.Equal(E_EntityObjectType.eGoalInPoint, CMapInfoManager.Get.GetAreaObstaclEntityList(0).Find(o => o.TileIndex == 76).CreateEntityObjectType);
         CQuestData quest = CMapInfoManager.Get.m_pNowQuest;
@@ -141,10 +141,10 @@ public class StageRuleTests : InGameTest
         Assert.Equal(2, star.m_lstObstacleListData[1].Level);
         Assert.Equal(10, star.m_lstObstacleListData[1].Depth);
         CStageData stage4 = CMapInfoManager.Get.InitializeStageInfo(4);
-        CJewelCreator timer = stage4.FirstJeselCreatroList.Find(c => c.TileIndex == 2);
+        CJewelCreator timer = stage4.FirstJewelCreatorList.Find(c => c.TileIndex == 2);
         Assert.Equal(E_EntityObjectType.eJewel_TB1, timer.CreateEntityObjectType);
         Assert.Equal(30, timer.TurnCount);
-        Assert.Equal(E_EntityObjectType.eJewel_SB, stage4.FirstJeselCreatroList.Find(c => c.TileIndex == 22).CreateEntityObjectType);
+        Assert.Equal(E_EntityObjectType.eJewel_SB, stage4.FirstJewelCreatorList.Find(c => c.TileIndex == 22).CreateEntityObjectType);
     }
 
     [Fact]

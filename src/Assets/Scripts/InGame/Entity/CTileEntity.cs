@@ -62,7 +62,7 @@ public class CTileEntity : CEntityBase
             m_lstDirect.Add(item);
         }
 
-        m_pTileAreaInfo = pTileData.m_pPotal;
+        m_pTileAreaInfo = pTileData.m_pPortal;
 
         InitSprite();
 
@@ -84,7 +84,7 @@ public class CTileEntity : CEntityBase
                     m_pMainSprite.alpha = 0.1f;
                 else
                 {
-                    Vector3 vRotate = new Vector3(0f, 0f, pTileData.m_fEctImageAngel);
+                    Vector3 vRotate = new Vector3(0f, 0f, pTileData.m_fEtcImageAngle);
                     SetRotateImage(vRotate);
                 }
             }

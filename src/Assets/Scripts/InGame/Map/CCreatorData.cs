@@ -38,7 +38,7 @@ public class CObstacleCreator
     public int TileIndex { get; private set; }
     public Vector3 CreatorWorldPos { get; set; }
 
-    public void AddInitObjtacle(E_EntityObjectType eType, int nDepth, int nLevel)
+    public void AddInitObstacle(E_EntityObjectType eType, int nDepth, int nLevel)
     {
         CObstacleListData pData = new CObstacleListData();
         pData.CreateEntityObjectType = eType;

@@ -426,17 +426,17 @@ public class CMapInfoManager : MonoBehaviour
         float fResult = 0.0f;
         nStartCount = 0;
         int nPoint = nTotalScore;
-        if(nPoint > m_StageData.m_nStart3_Score)
+        if(nPoint > m_StageData.m_nStar3_Score)
         {
-            nPoint = m_StageData.m_nStart3_Score;
+            nPoint = m_StageData.m_nStar3_Score;
         }
         if(nPoint == 0)
         {
             return 0;
         }
-        int nStart_1_Score = m_StageData.m_nStart1_Score;
-        int nStart_2_Score = m_StageData.m_nStart2_Score;
-        int nStart_3_Score = m_StageData.m_nStart3_Score;
+        int nStart_1_Score = m_StageData.m_nStar1_Score;
+        int nStart_2_Score = m_StageData.m_nStar2_Score;
+        int nStart_3_Score = m_StageData.m_nStar3_Score;
         float fPoint = 0;
         float fLength = 0;
         float fMaxRate = 0;
@@ -1647,7 +1647,7 @@ public class CMapInfoManager : MonoBehaviour
         E_EntityObjectType ePrevJewel = E_EntityObjectType.eNone;
         while (nCnt < 2000)
         {
-            eResult = m_StageData.m_pRandomCreateMng.GetAliveRandomeJewel(ePrevJewel);
+            eResult = m_StageData.m_pRandomCreateMng.GetAliveRandomJewel(ePrevJewel);
             ePrevJewel = eResult;
 
             eSuccess = IsLineStraightSuccess_H(E_JewelSuccessType.eLine5Length, nAreaBlock, nTileIndex, eResult, 3);
@@ -2359,9 +2359,9 @@ public class CMapInfoManager : MonoBehaviour
         // 3.2 스테이지 정보 읽기
         m_StageData.m_nStage = int.Parse(pStateNode["Info"]["Stage"].Value);
         m_StageData.m_nActCount = int.Parse(pStateNode["Info"]["MoveCount"].Value);
-        m_StageData.m_nStart1_Score = int.Parse(pStateNode["Info"]["StarCondition"]["Star_1"].Value);
-        m_StageData.m_nStart2_Score = int.Parse(pStateNode["Info"]["StarCondition"]["Star_2"].Value);
-        m_StageData.m_nStart3_Score = int.Parse(pStateNode["Info"]["StarCondition"]["Star_3"].Value);
+        m_StageData.m_nStar1_Score = int.Parse(pStateNode["Info"]["StarCondition"]["Star_1"].Value);
+        m_StageData.m_nStar2_Score = int.Parse(pStateNode["Info"]["StarCondition"]["Star_2"].Value);
+        m_StageData.m_nStar3_Score = int.Parse(pStateNode["Info"]["StarCondition"]["Star_3"].Value);
         // [Jewel] -> 스테이지 제이엄 정보 읽기
         int nGachalength = pStateNode["Info"]["Gacha"].Count;
         int nGachaOrder = 0;
@@ -2449,17 +2449,17 @@ public class CMapInfoManager : MonoBehaviour
 
                         nPortalAreaIndex = 0;
                     }
-                    pTileData.m_pPotal = new CAreaInfo();
-                    pTileData.m_pPotal.m_nAreaIndex = nPortalAreaIndex;
-                    pTileData.m_pPotal.m_nTileIndex = nPortalTileIndex;
+                    pTileData.m_pPortal = new CAreaInfo();
+                    pTileData.m_pPortal.m_nAreaIndex = nPortalAreaIndex;
+                    pTileData.m_pPortal.m_nTileIndex = nPortalTileIndex;
                     if(pTileData.m_lstObjectMoveDirection[0] != E_Direction.eNone)
                     {
-                        pTileData.m_pPotal.m_eDirection = pTileData.m_lstObjectMoveDirection[0];
+                        pTileData.m_pPortal.m_eDirection = pTileData.m_lstObjectMoveDirection[0];
 
                     }
                     else if(pTileData.m_lstObjectMoveDirection[1] != E_Direction.eNone)
                     {
-                        pTileData.m_pPotal.m_eDirection = pTileData.m_lstObjectMoveDirection[1];
+                        pTileData.m_pPortal.m_eDirection = pTileData.m_lstObjectMoveDirection[1];
                     }
                 }
                 string strDirection_Create = pStateNode["Block"][nBlockIndex][strTileKey]["Direc_Create"].Value;
@@ -2478,7 +2478,7 @@ public class CMapInfoManager : MonoBehaviour
                     int nEtcImageIndex = GetImageNameToIndex(pStateNode["Block"][nBlockIndex][strTileKey]["Etc"]["Type"].Value);
                     float fAngle = float.Parse(pStateNode["Block"][nBlockIndex][strTileKey]["Etc"]["Angle"].Value);
                     pTileData.m_nImageIndex = nEtcImageIndex;
-                    pTileData.m_fEctImageAngel = fAngle;
+                    pTileData.m_fEtcImageAngle = fAngle;
                 }
                 // 시작 아이템 생성
                 if (pStateNode["Block"][nBlockIndex][strTileKey]["Block"].Count > 0)
@@ -2501,7 +2501,7 @@ public class CMapInfoManager : MonoBehaviour
 
                     int nLevel = 0;
                     IsObstacleLevel(strObstaclType, out nLevel);
-                    pObstacleCreate.AddInitObjtacle(GetStringToCreatEntity(strObstaclType), nDepth, nLevel);
+                    pObstacleCreate.AddInitObstacle(GetStringToCreatEntity(strObstaclType), nDepth, nLevel);
 
                     if (pStateNode["Block"][nBlockIndex][strTileKey]["Obstacle_1"].Count > 0)
                     {
@@ -2509,7 +2509,7 @@ public class CMapInfoManager : MonoBehaviour
                         nDepth = int.Parse(pStateNode["Block"][nBlockIndex][strTileKey]["Obstacle_1"]["Depth"].Value);
                         nLevel = 0;
                         IsObstacleLevel(strObstaclType, out nLevel);
-                        pObstacleCreate.AddInitObjtacle(GetStringToCreatEntity(strObstaclType), nDepth, nLevel);
+                        pObstacleCreate.AddInitObstacle(GetStringToCreatEntity(strObstaclType), nDepth, nLevel);
 
                         if (pStateNode["Block"][nBlockIndex][strTileKey]["Obstacle_2"].Count > 0)
                         {
@@ -2517,7 +2517,7 @@ public class CMapInfoManager : MonoBehaviour
                             nDepth = int.Parse(pStateNode["Block"][nBlockIndex][strTileKey]["Obstacle_2"]["Depth"].Value);
                             nLevel = 0;
                             IsObstacleLevel(strObstaclType, out nLevel);
-                            pObstacleCreate.AddInitObjtacle(GetStringToCreatEntity(strObstaclType), nDepth, nLevel);
+                            pObstacleCreate.AddInitObstacle(GetStringToCreatEntity(strObstaclType), nDepth, nLevel);
                         }
                     }
                     m_StageData.AddFirstObstacleCreator(pObstacleCreate);
@@ -6215,7 +6215,7 @@ public class CMapInfoManager : MonoBehaviour
                 bReturnChecking = true;
                 m_eSpecialRemoveState = E_SpecialRemoveState.eNone;
                 GamePlayEvent = E_GamePlayEvent.eProjectTilePlaying;
-                CBombCreateInof pInfo = ((CSceneInGame)CSceneManager.Get.CurrentScene).BombCreateInfo;
+                CBombCreateInfo pInfo = ((CSceneInGame)CSceneManager.Get.CurrentScene).BombCreateInfo;
                 if(pInfo != null)
                 {
                     if(pInfo.m_nState == 3)
@@ -6239,7 +6239,7 @@ public class CMapInfoManager : MonoBehaviour
                 m_eSpecialRemoveState = E_SpecialRemoveState.eNone;
                 GamePlayEvent = E_GamePlayEvent.eNone;
 
-                CBombCreateInof pInfo = ((CSceneInGame)CSceneManager.Get.CurrentScene).BombCreateInfo;
+                CBombCreateInfo pInfo = ((CSceneInGame)CSceneManager.Get.CurrentScene).BombCreateInfo;
                 if (pInfo != null)
                 {
                     bool bAreaFillCheckLine_H = CMapInfoManager.Get.IsFillFloorLineH(pInfo.m_nAreaIndex, pInfo.m_nTileIndex);
@@ -6282,7 +6282,7 @@ public class CMapInfoManager : MonoBehaviour
                 bReturnChecking = true;
                 m_eSpecialRemoveState = E_SpecialRemoveState.eNone;
                 GamePlayEvent = E_GamePlayEvent.eNone;
-                CBombCreateInof pInfo = ((CSceneInGame)CSceneManager.Get.CurrentScene).BombCreateInfo;
+                CBombCreateInfo pInfo = ((CSceneInGame)CSceneManager.Get.CurrentScene).BombCreateInfo;
                 if (pInfo != null)
                 {
                    ((CSceneInGame)CSceneManager.Get.CurrentScene).CreateBombAndBombCross(pInfo.m_nAreaIndex, pInfo.m_nTileIndex, pInfo.m_vStart);

@@ -8,9 +8,9 @@ public class CStageData
     public int m_nActCount = 0;
 
     // 별 조건 점수
-    public int m_nStart1_Score = 0;
-    public int m_nStart2_Score = 0;
-    public int m_nStart3_Score = 0;
+    public int m_nStar1_Score = 0;
+    public int m_nStar2_Score = 0;
+    public int m_nStar3_Score = 0;
 
     // 진행 중인 구역, 구역 수
     public int m_nNowPlayBlock = 0;
@@ -31,7 +31,7 @@ public class CStageData
     public bool IsJewelCreatorActive { get; set; }
     public bool IsPlay { get; set; }
 
-    public List<CJewelCreator> FirstJeselCreatroList
+    public List<CJewelCreator> FirstJewelCreatorList
     {
         get { return m_lstFirstJewelCreator; }
     }
@@ -66,7 +66,7 @@ public class CStageData
     }
 
     // 구역의 보석 생성기 (없으면 null)
-    public List<CJewelCreator> JeselCreatroList(int nAreaIndex)
+    public List<CJewelCreator> JewelCreatorList(int nAreaIndex)
     {
         if (m_dicJewelCreator.ContainsKey(nAreaIndex) == false)
         {
@@ -78,7 +78,7 @@ public class CStageData
     // 구역이 스스로 보석을 생성하는지
     public bool IsAliveNowAreaCreator(int nAreaIndex)
     {
-        List<CJewelCreator> lstCreator = JeselCreatroList(nAreaIndex);
+        List<CJewelCreator> lstCreator = JewelCreatorList(nAreaIndex);
         return lstCreator != null && lstCreator.Count > 0;
     }
 }
@@ -98,11 +98,11 @@ public class CRandomCreateMng
 
     public E_EntityObjectType GetRandomJewel()
     {
-        return GetAliveRandomeJewel(E_EntityObjectType.eNone);
+        return GetAliveRandomJewel(E_EntityObjectType.eNone);
     }
 
     // eExceptType 이 아닌 보석 뽑기 (그것밖에 없으면 그것)
-    public E_EntityObjectType GetAliveRandomeJewel(E_EntityObjectType eExceptType)
+    public E_EntityObjectType GetAliveRandomJewel(E_EntityObjectType eExceptType)
     {
         if (m_lstRandomJewel.Count <= 0)
         {

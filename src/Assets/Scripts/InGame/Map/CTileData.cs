@@ -24,13 +24,13 @@ public class CTileData
     // 이동 방향 (1st, 2nd)
     public List<E_Direction> m_lstObjectMoveDirection = new List<E_Direction>();
     // 포탈 출구 (없으면 null)
-    public CAreaInfo m_pPotal = null;
+    public CAreaInfo m_pPortal = null;
     // 보석 생성기가 있는 타일
     public bool m_bDirectCreateOwner = false;
 
     // 장식 이미지
     public bool m_bUseEtc = false;
-    public float m_fEctImageAngel = 0;
+    public float m_fEtcImageAngle = 0;
 
     public CTileData(Vector3 vAreaPosition, int nTileIndex)
     {

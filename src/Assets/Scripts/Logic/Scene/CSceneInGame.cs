@@ -36,7 +36,7 @@ public class CSceneInGame : CSceneBase {
     private int m_nPickingAreaMask;
     private bool m_bIsActDown = false;
     private bool m_bTimerEnd = false;
-    private CBombCreateInof m_pBombCreateInfo = null;
+    private CBombCreateInfo m_pBombCreateInfo = null;
     public bool m_bCameraMoving = false;
     public bool m_checkProcessComplete = false;
     private float m_fFirstResultCheckTick = 0.0f;
@@ -86,7 +86,7 @@ public class CSceneInGame : CSceneBase {
     public CUIInGameManager UIInGameManager {
         get { return m_pMainInGameUI; }
     }
-    public CBombCreateInof BombCreateInfo {
+    public CBombCreateInfo BombCreateInfo {
         get { return m_pBombCreateInfo; }
     }
     private int m_nItemUseState = -1;
@@ -304,7 +304,7 @@ public class CSceneInGame : CSceneBase {
     }
 
 	private IEnumerator LoadInGameFirstJewelUIs() {
-        foreach (CJewelCreator pJewelCreator in m_pStageData.FirstJeselCreatroList) {
+        foreach (CJewelCreator pJewelCreator in m_pStageData.FirstJewelCreatorList) {
             GameObject pParent = CUIManager.Get.CreateSubUI("UISpecialEntitySlot");
             GameObject pCreateObject = m_pMainInGameUI.AddInGameEntityUI(E_EntityKind.eJewel, pParent, pJewelCreator.CreatorWorldPos);
 
@@ -1229,7 +1229,7 @@ public class CSceneInGame : CSceneBase {
             return;
         }
 
-        List<CJewelCreator> lstJewelCreator = CMapInfoManager.Get.CurrentStageData.JeselCreatroList(CMapInfoManager.Get.CurrentStageData.m_nNowPlayBlock);
+        List<CJewelCreator> lstJewelCreator = CMapInfoManager.Get.CurrentStageData.JewelCreatorList(CMapInfoManager.Get.CurrentStageData.m_nNowPlayBlock);
         if (lstJewelCreator == null) {
             return;
         }
@@ -1605,7 +1605,7 @@ public class CSceneInGame : CSceneBase {
             case 2:
             case 3:
                 m_pBombCreateInfo = null;
-                m_pBombCreateInfo = new CBombCreateInof();
+                m_pBombCreateInfo = new CBombCreateInfo();
                 CMapInfoManager.Get.m_eSpecialRemoveState = E_SpecialRemoveState.eEqualJewelRemove;
                 m_pBombCreateInfo.m_nAreaIndex = CMapInfoManager.Get.CurrentStageData.m_nNowPlayBlock;
                 m_pBombCreateInfo.m_nTileIndex = nTileIndex;
@@ -1615,7 +1615,7 @@ public class CSceneInGame : CSceneBase {
                 break;
             case 4:
                 m_pBombCreateInfo = null;
-                m_pBombCreateInfo = new CBombCreateInof();
+                m_pBombCreateInfo = new CBombCreateInfo();
                 CMapInfoManager.Get.m_eSpecialRemoveState = E_SpecialRemoveState.eCrossRemove;
                 m_pBombCreateInfo.m_nAreaIndex = m_GameKeyState.m_pNextJewel.AreaIndex;
                 m_pBombCreateInfo.m_nTileIndex = m_GameKeyState.m_pNextJewel.TileIndex;
@@ -1628,7 +1628,7 @@ public class CSceneInGame : CSceneBase {
             case 5:
             case 6:
                 m_pBombCreateInfo = null;
-                m_pBombCreateInfo = new CBombCreateInof();
+                m_pBombCreateInfo = new CBombCreateInfo();
                 CMapInfoManager.Get.m_eSpecialRemoveState = E_SpecialRemoveState.eLineBombRemove;
                 m_pBombCreateInfo.m_nAreaIndex = nAreaIndex;
                 m_pBombCreateInfo.m_nTileIndex = nTileIndex;
@@ -1644,7 +1644,7 @@ public class CSceneInGame : CSceneBase {
                 break;
             case 7:
                 m_pBombCreateInfo = null;
-                m_pBombCreateInfo = new CBombCreateInof();
+                m_pBombCreateInfo = new CBombCreateInfo();
                 CMapInfoManager.Get.m_eSpecialRemoveState = E_SpecialRemoveState.eBombAndBombRemove;
                 m_pBombCreateInfo.m_nAreaIndex = m_GameKeyState.m_pNextJewel.AreaIndex;
                 m_pBombCreateInfo.m_nTileIndex = m_GameKeyState.m_pNextJewel.TileIndex;

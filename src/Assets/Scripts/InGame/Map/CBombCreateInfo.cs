@@ -1,7 +1,7 @@
 using UnityEngine;
 
 // 특수 보석끼리 바꿨을 때의 폭발 정보 (CSceneInGame.Update_SpecialChangeJewel)
-public class CBombCreateInof
+public class CBombCreateInfo
 {
     public int m_nState = 0;
     public int m_nAreaIndex = 0;
