@@ -171,7 +171,7 @@ public class GameHost
         CMapInfoManager map = CMapInfoManager.Get;
         if (scene == null || map == null || map.CurrentStageData == null || map.GetTileEntity(map.CurrentStageData.m_nNowPlayBlock, 0) == null) return;
         int nArea = map.CurrentStageData.m_nNowPlayBlock, nLength = map.TileLength;
-        List<CObstacleEntity> listObstacle = map.GetAreaObstaclEntityList(nArea);
+        List<CObstacleEntity> listObstacle = map.GetAreaObstacleEntityList(nArea);
         string[] arrCell = new string[nLength * nLength];
         int nWidth = 1;
         for (int i = 0; i < arrCell.Length; i++)

@@ -238,15 +238,15 @@ public class BoardRuleTests : BoardTest
         Run("swap 22 31");
         Settle();
         Assert.Equal("1/9", HudLabel("m_labelTargetCount"));
-        Assert.Empty(CMapInfoManager.Get.GetAreaObstaclEntityList(0).FindAll(o => o.TileIndex == 30));
-        CObstacleEntity low = CMapInfoManager.Get.GetAreaObstaclEntityList(0).Find(o => o.TileIndex == 31);
+        Assert.Empty(CMapInfoManager.Get.GetAreaObstacleEntityList(0).FindAll(o => o.TileIndex == 30));
+        CObstacleEntity low = CMapInfoManager.Get.GetAreaObstacleEntityList(0).Find(o => o.TileIndex == 31);
         Assert.Equal(1, low.GetImageIndex() % 100);
 
         // a match beside the blocking floor at 27 breaks it (level 1), and a jewel falls onto its tile
         LayOnFiller(_, _, ". . . 6 . . . . .", ". 6 6 . . . . . .");
         Run("swap 21 30");
         Settle();
-        Assert.Empty(CMapInfoManager.Get.GetAreaObstaclEntityList(0).FindAll(o => o.TileIndex == 27));
+        Assert.Empty(CMapInfoManager.Get.GetAreaObstacleEntityList(0).FindAll(o => o.TileIndex == 27));
         Assert.NotNull(Jewel(27));
         Assert.Equal("1/9", HudLabel("m_labelTargetCount"));
     }
@@ -268,7 +268,7 @@ public class BoardRuleTests : BoardTest
         Run("swap 66 75");
         Settle();
         Assert.Equal("11", HudLabel("m_labelTargetCount"));
-        Assert.Equal(11, CMapInfoManager.Get.GetAreaObstaclEntityList(0).FindAll(o => o.CreateEntityObjectType == E_EntityObjectType.eInfectionIceFloor).Count);
+        Assert.Equal(11, CMapInfoManager.Get.GetAreaObstacleEntityList(0).FindAll(o => o.CreateEntityObjectType == E_EntityObjectType.eInfectionIceFloor).Count);
         LayOnFiller(_, _, _, ". . . 6 . . . . .", ". 6 6 3 . . . . .");
         Run("swap 30 39");
         Settle();

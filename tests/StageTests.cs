@@ -103,7 +103,7 @@ public class StageTests : InGameTest
         // a jewel on every tile but the map's 4 blocking floors, with no line of three; low floors under the middle 3x3
         Assert.Equal(77, CMapInfoManager.Get.GetJewelEntityList(0).Count);
         Assert.False(HasLineOfThree());
-        Assert.Equal(9, CMapInfoManager.Get.GetAreaObstaclEntityList(0).FindAll(o => o.CreateEntityObjectType == E_EntityObjectType.eLowFloor).Count);
+        Assert.Equal(9, CMapInfoManager.Get.GetAreaObstacleEntityList(0).FindAll(o => o.CreateEntityObjectType == E_EntityObjectType.eLowFloor).Count);
         string board = Run("show");
         Assert.Contains("[board] area 1/1\n", board);
         Assert.Contains("/o1.3", board);
@@ -129,7 +129,7 @@ public class StageRuleTests : InGameTest
         Assert.Equal(9, data.JewelCreatorList(0).Count);
         Assert.Equal(9, data.JewelCreatorList(1).Count);
         Assert.Equal(E_EntityObjectType.eMovingItem, Type(49));
-        Assert.Equal(E_EntityObjectType.eGoalInPoint, CMapInfoManager.Get.GetAreaObstaclEntityList(0).Find(o => o.TileIndex == 76).CreateEntityObjectType);
+        Assert.Equal(E_EntityObjectType.eGoalInPoint, CMapInfoManager.Get.GetAreaObstacleEntityList(0).Find(o => o.TileIndex == 76).CreateEntityObjectType);
         CQuestData quest = CMapInfoManager.Get.m_pNowQuest;
         Assert.Equal(E_QuestCondition.eObstacleMove, quest.QuestCondition);
         Assert.Equal(2, quest.SuccessMaxValue);
@@ -157,7 +157,7 @@ public class StageRuleTests : InGameTest
         System.Console.SetError(log);
         try
         {
-            Assert.Null(CMapInfoManager.Get.GetStateNode(nUnknown));
+            Assert.Null(CMapInfoManager.Get.GetStageNode(nUnknown));
             Run("click UILobbyStageSlot#1 OnClickStageStart");
             CGameDataManager.Get.LastSelectStage = nUnknown;
             Run("click UIStageStartPopup OnClickPlay");

@@ -83,7 +83,7 @@ public class CUIIItemAnimation : MonoBehaviour
         if (CMapInfoManager.Get.GetTileInObstacleList(
             m_pClickTileEntity.AreaIndex, m_pClickTileEntity.TileIndex).Count > 0)
         {
-            if(CMapInfoManager.Get.IsLastCheckObstacleToGreateThanKind(
+            if(CMapInfoManager.Get.IsLastCheckObstacleToGreatThanKind(
                 E_EntityObjectType.eBlockingFloor, E_EqualState.eGreatThanEqual, E_EntityObjectType.eNone))
             {
                 isFloor = true;

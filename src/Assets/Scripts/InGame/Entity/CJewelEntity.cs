@@ -1242,7 +1242,7 @@ public class CJewelEntity : CEntityBase
 				CMapInfoManager.Get.SetNowTileFill(m_nAreaIndex, m_nTileIndex);
 			}
 
-			CMapInfoManager.Get.CheckDestroyObejctForQuest(CMapInfoManager.Get.ChangeEntityObjectTypeToEntityDestroyKind(m_eCreateEntityObjectType), this);
+			CMapInfoManager.Get.CheckDestroyObjectForQuest(CMapInfoManager.Get.ChangeEntityObjectTypeToEntityDestroyKind(m_eCreateEntityObjectType), this);
 
 			for(int i = 0; i < 2; i++)
 			{
@@ -1362,7 +1362,7 @@ public class CJewelEntity : CEntityBase
 				{		
 					bool bSkipState = false;
 
-					if(CMapInfoManager.Get.IsLastCheckObstacleToGreateThanKind(E_EntityObjectType.eBlockingFloor, E_EqualState.eGreatThanEqual, E_EntityObjectType.eNone))
+					if(CMapInfoManager.Get.IsLastCheckObstacleToGreatThanKind(E_EntityObjectType.eBlockingFloor, E_EqualState.eGreatThanEqual, E_EntityObjectType.eNone))
 					{
 						bSkipState = true;
 					}
@@ -2091,7 +2091,7 @@ public class CJewelEntity : CEntityBase
 					}
 					else
 					{
-						CMapInfoManager.Get.CheckDestroyObejctForQuest(CMapInfoManager.Get.ChangeEntityObjectTypeToEntityDestroyKind(m_eGroupEntityObjectType), this);
+						CMapInfoManager.Get.CheckDestroyObjectForQuest(CMapInfoManager.Get.ChangeEntityObjectTypeToEntityDestroyKind(m_eGroupEntityObjectType), this);
 					}
 				}
 				else if(CMapInfoManager.Get.IsNormalJewel(m_eGroupEntityObjectType) == true)
@@ -2102,12 +2102,12 @@ public class CJewelEntity : CEntityBase
 						
 						CreateLineBombCheck(m_eCreateEntityObjectType);
 
-						CMapInfoManager.Get.CheckDestroyObejctForQuest(CMapInfoManager.Get.ChangeEntityObjectTypeToEntityDestroyKind(m_eGroupEntityObjectType), this);
+						CMapInfoManager.Get.CheckDestroyObjectForQuest(CMapInfoManager.Get.ChangeEntityObjectTypeToEntityDestroyKind(m_eGroupEntityObjectType), this);
 					}
 					else
 					{
 
-						CMapInfoManager.Get.CheckDestroyObejctForQuest(CMapInfoManager.Get.ChangeEntityObjectTypeToEntityDestroyKind(m_eGroupEntityObjectType), this);
+						CMapInfoManager.Get.CheckDestroyObjectForQuest(CMapInfoManager.Get.ChangeEntityObjectTypeToEntityDestroyKind(m_eGroupEntityObjectType), this);
 					}
 				}
 

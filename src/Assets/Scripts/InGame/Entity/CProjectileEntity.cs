@@ -130,14 +130,14 @@ public class CProjectileEntity : CEntityBase
                     {
                         if (CMapInfoManager.Get.IsLine4_H(eType))
                         {
-                            eType = CMapInfoManager.Get.RandomCnangeLine_HV(eType, false);
+                            eType = CMapInfoManager.Get.RandomChangeLine_HV(eType, false);
                         }
                     }
                     else
                     {
                         if (CMapInfoManager.Get.IsLine4_V(eType))
                         {
-                            eType = CMapInfoManager.Get.RandomCnangeLine_HV(eType, false);
+                            eType = CMapInfoManager.Get.RandomChangeLine_HV(eType, false);
                         }
                     }
                     //라인3*3에서 BombCreateInfo기준
@@ -352,7 +352,7 @@ public class CProjectileEntity : CEntityBase
 
         if (CMapInfoManager.Get.GetTileInObstacleList(nCheckArea, nCheckTile).Count > 0)
         {
-            if (CMapInfoManager.Get.IsLastCheckObstacleToGreateThanKind(E_EntityObjectType.eBlockingFloor, E_EqualState.eGreatThanEqual))
+            if (CMapInfoManager.Get.IsLastCheckObstacleToGreatThanKind(E_EntityObjectType.eBlockingFloor, E_EqualState.eGreatThanEqual))
             {
                 bBlockingOver = true;//삭제불가 체크
             }
@@ -771,10 +771,10 @@ public class CProjectileEntity : CEntityBase
                             //슈퍼폭탄 카운팅
                             if (m_eLastBombJewelType == E_EntityObjectType.eJewel_SB)
                             {
-                                CMapInfoManager.Get.CheckDestroyObejctForQuest(E_EntityDestroyKind.eSuperBomb, null);
+                                CMapInfoManager.Get.CheckDestroyObjectForQuest(E_EntityDestroyKind.eSuperBomb, null);
                             }
                             //날라가는 폭탄 카운팅
-                            CMapInfoManager.Get.CheckDestroyObejctForQuest(E_EntityDestroyKind.eFlyingBomb, null);
+                            CMapInfoManager.Get.CheckDestroyObjectForQuest(E_EntityDestroyKind.eFlyingBomb, null);
                         }
 
                         CMapInfoManager.Get.RemoveEntity(m_nAreaIndex, this);
@@ -929,7 +929,7 @@ public class CProjectileEntity : CEntityBase
                                 foreach (int value in vSideInexes)
                                 {
                                     //거미줄인데 근처에 장애물이 있다면 삭제 패스
-                                    if (CMapInfoManager.Get.IsNearSpiderWebb(value))
+                                    if (CMapInfoManager.Get.IsNearSpiderWeb(value))
                                     {
                                         continue;
                                     }
@@ -976,7 +976,7 @@ public class CProjectileEntity : CEntityBase
 
                     if (m_eLastBombJewelType == E_EntityObjectType.eJewel_SB)
                     {
-                        CMapInfoManager.Get.CheckDestroyObejctForQuest(E_EntityDestroyKind.eSuperBomb, null);
+                        CMapInfoManager.Get.CheckDestroyObjectForQuest(E_EntityDestroyKind.eSuperBomb, null);
                         CGameDataManager.Get.m_pScoreInfo.AddLevel();
                     }
 

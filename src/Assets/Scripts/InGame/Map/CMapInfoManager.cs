@@ -60,7 +60,7 @@ public class CMapInfoManager : MonoBehaviour
     public E_GamePlayEvent m_eGamePlayEvent = E_GamePlayEvent.eNone;
 
     private Dictionary<int, List<CEntityBase>> m_dicEntitys = new Dictionary<int, List<CEntityBase>>();
-    private List<CEntityBase> m_dicJewelEntity = new List<CEntityBase>();
+    private List<CEntityBase> m_lstJewelEntity = new List<CEntityBase>();
     private List<CJewelEntity> m_lstBlockingMoveAbleStoneJewelEntity = new List<CJewelEntity>();
 
     // key : areaIndex, value : obstacle
@@ -73,7 +73,7 @@ public class CMapInfoManager : MonoBehaviour
     private List<CObstacleEntity> m_pLastCheckingObstacleEntity = new List<CObstacleEntity>();
 
     [SerializeField] private List<CEntityBase> m_lstActEntity = new List<CEntityBase>();
-    private List<CEntityBase> m_lstAddArctEnttity = new List<CEntityBase>();
+    private List<CEntityBase> m_lstAddActEntity = new List<CEntityBase>();
 
     private List<CJewelEntity> lstSuccessLine_H = new List<CJewelEntity>();
     private List<CJewelEntity> lstSuccessLine_V = new List<CJewelEntity>();
@@ -81,9 +81,9 @@ public class CMapInfoManager : MonoBehaviour
 
     private List<int> m_lstAllInSuccess = new List<int>();
     private List<int> m_lstSideSuccess = new List<int>();
-    private int m_CopulSuccesMainIndex = -1;
+    private int m_CopulSuccessMainIndex = -1;
     // 성공 타일 중에 주변에 스파이더가 있는 타일 리스트
-    private List<int> m_lstSpiderWebbIndex = new List<int>();
+    private List<int> m_lstSpiderWebIndex = new List<int>();
 
     private bool m_bOneTimeFillState = false;
     private bool m_bFillState = false;
@@ -359,7 +359,7 @@ public class CMapInfoManager : MonoBehaviour
             m_StageData = null;
         }
         m_dicEntitys.Clear();
-        m_dicJewelEntity.Clear();
+        m_lstJewelEntity.Clear();
         ClearActEntity();
         lstSuccessLine_H.Clear();
         lstSuccessLine_V.Clear();
@@ -399,7 +399,7 @@ public class CMapInfoManager : MonoBehaviour
         m_lstActEntity.Clear();
     }
 
-    public JSONNode GetStateNode(int nIndex)
+    public JSONNode GetStageNode(int nIndex)
     {
         if(m_dicAllStageInfo_list.ContainsKey(nIndex) == false)
         {
@@ -421,10 +421,10 @@ public class CMapInfoManager : MonoBehaviour
     }
 
     // 최대 점수당 프로그래스 비율 계산
-    public float GetStarPrograssRate(int nTotalScore, out int nStartCount)
+    public float GetStarProgressRate(int nTotalScore, out int nStarCount)
     {
         float fResult = 0.0f;
-        nStartCount = 0;
+        nStarCount = 0;
         int nPoint = nTotalScore;
         if(nPoint > m_StageData.m_nStar3_Score)
         {
@@ -434,40 +434,40 @@ public class CMapInfoManager : MonoBehaviour
         {
             return 0;
         }
-        int nStart_1_Score = m_StageData.m_nStar1_Score;
-        int nStart_2_Score = m_StageData.m_nStar2_Score;
-        int nStart_3_Score = m_StageData.m_nStar3_Score;
+        int nStar_1_Score = m_StageData.m_nStar1_Score;
+        int nStar_2_Score = m_StageData.m_nStar2_Score;
+        int nStar_3_Score = m_StageData.m_nStar3_Score;
         float fPoint = 0;
         float fLength = 0;
         float fMaxRate = 0;
-        if (nTotalScore >= 0 && nTotalScore < nStart_1_Score)
+        if (nTotalScore >= 0 && nTotalScore < nStar_1_Score)
         {
             fMaxRate = 0;
             fPoint = nTotalScore - fMaxRate;
-            fLength = nStart_1_Score- fMaxRate;
+            fLength = nStar_1_Score- fMaxRate;
             fResult = (fPoint / fLength) * 0.333f;
-            nStartCount = 0;
+            nStarCount = 0;
         }
-        else if (nTotalScore >= nStart_1_Score && nTotalScore < nStart_2_Score)
+        else if (nTotalScore >= nStar_1_Score && nTotalScore < nStar_2_Score)
         {
-            fMaxRate = nStart_1_Score;
+            fMaxRate = nStar_1_Score;
             fPoint = nTotalScore - fMaxRate;
-            fLength = nStart_2_Score - fMaxRate;
+            fLength = nStar_2_Score - fMaxRate;
             fResult = (fPoint / fLength) * 0.333f + 0.333f;
-            nStartCount = 1;
+            nStarCount = 1;
         }
-        else if (nTotalScore >= nStart_2_Score && nTotalScore < nStart_3_Score)
+        else if (nTotalScore >= nStar_2_Score && nTotalScore < nStar_3_Score)
         {
-            fMaxRate = nStart_2_Score;
+            fMaxRate = nStar_2_Score;
             fPoint = nTotalScore - fMaxRate;
-            fLength = nStart_3_Score - fMaxRate;
+            fLength = nStar_3_Score - fMaxRate;
             fResult = (fPoint / fLength) * 0.334f + 0.666f;
-            nStartCount = 2;
+            nStarCount = 2;
         }
-        else if (nTotalScore >= nStart_3_Score)
+        else if (nTotalScore >= nStar_3_Score)
         {
             fResult = 1.0f;
-            nStartCount = 3;
+            nStarCount = 3;
         }
         return fResult;
     }
@@ -579,7 +579,7 @@ public class CMapInfoManager : MonoBehaviour
             }
         }
 
-        foreach (CEntityBase pEntity in m_dicJewelEntity)
+        foreach (CEntityBase pEntity in m_lstJewelEntity)
         {
             pEntity.transform.localPosition += vMovePos;
         }
@@ -606,11 +606,11 @@ public class CMapInfoManager : MonoBehaviour
         }
     }
 
-    public void AllAreaHide(int nACheckrea)
+    public void AllAreaHide(int nCheckArea)
     {
         foreach (CAreaMoveInfo pAreaInfo in m_lstAreaMoveInfo)
         {
-            if(pAreaInfo.m_nAreaIndex == nACheckrea)
+            if(pAreaInfo.m_nAreaIndex == nCheckArea)
             {
                 continue;
             }
@@ -678,11 +678,11 @@ public class CMapInfoManager : MonoBehaviour
     // jewelEntity 제거
     public void RemoveJewelEntity(int nBlockArea, int nTileIndex)
     {
-        foreach (CEntityBase pEntityBase in m_dicJewelEntity)
+        foreach (CEntityBase pEntityBase in m_lstJewelEntity)
         {
             if (pEntityBase.AreaIndex == nBlockArea && pEntityBase.TileIndex == nTileIndex)
             {
-                m_dicJewelEntity.Remove(pEntityBase);
+                m_lstJewelEntity.Remove(pEntityBase);
                 Destroy(pEntityBase.transform.gameObject);
                 break;
             }
@@ -691,7 +691,7 @@ public class CMapInfoManager : MonoBehaviour
 
     public void RemoveJewelEntity(int nBlockArea, CEntityBase pEntity)
     {
-        m_dicJewelEntity.Remove(pEntity);
+        m_lstJewelEntity.Remove(pEntity);
         Destroy(pEntity.transform.gameObject);
         List<CEntityBase> pEntityBaseList = Get.GetJewelEntityAllList();
     }
@@ -728,22 +728,22 @@ public class CMapInfoManager : MonoBehaviour
     {
         int nArea = -1;
         int nTile = -1;
-        foreach (CEntityBase pEntityBase in m_dicJewelEntity)
+        foreach (CEntityBase pEntityBase in m_lstJewelEntity)
         {
             nArea = (pEntityBase as CJewelEntity).AreaIndex;
             nTile = (pEntityBase as CJewelEntity).TileIndex;
 
             if (nArea == nBlockArea && nTile == nTileIndex)
             {
-                UnityEngine.Debug.LogError("Remove Success : m_dicJewelEntity.Count = " + m_dicJewelEntity.Count);
-                m_dicJewelEntity.Remove(pEntityBase);
-                UnityEngine.Debug.LogError("m_dicJewelEntity.Count = " + m_dicJewelEntity.Count);
+                UnityEngine.Debug.LogError("Remove Success : m_lstJewelEntity.Count = " + m_lstJewelEntity.Count);
+                m_lstJewelEntity.Remove(pEntityBase);
+                UnityEngine.Debug.LogError("m_lstJewelEntity.Count = " + m_lstJewelEntity.Count);
                 return;
             }
         }
     }
 
-    public List<CObstacleEntity> GetObstaclEntityList()
+    public List<CObstacleEntity> GetObstacleEntityList()
     {
         List<CObstacleEntity> pResult = new List<CObstacleEntity>();
         foreach (Dictionary<int, List<CObstacleEntity>> pAreaObstacle in m_dicObstacleEntitys.Values)
@@ -759,7 +759,7 @@ public class CMapInfoManager : MonoBehaviour
         return pResult;
     }
 
-    public List<CObstacleEntity> GetAreaObstaclEntityList(int nAreaIndex)
+    public List<CObstacleEntity> GetAreaObstacleEntityList(int nAreaIndex)
     {
         List<CObstacleEntity> pResult = new List<CObstacleEntity>();
 
@@ -853,7 +853,7 @@ public class CMapInfoManager : MonoBehaviour
         {
             UnityEngine.Debug.LogError("(pEntity as CJewelEntity) == null");
         }
-        m_dicJewelEntity.Add(pEntity);
+        m_lstJewelEntity.Add(pEntity);
     }
 
     public void AddEntity(int nBlockArea, CEntityBase pEntity)
@@ -872,7 +872,7 @@ public class CMapInfoManager : MonoBehaviour
         }
     }
 
-    public void AddObstacleEntity(int nBlockArea, int nTileEntity, CObstacleEntity pObstacleEntity)
+    public void AddObstacleEntity(int nBlockArea, int nTileIndex, CObstacleEntity pObstacleEntity)
     {
         Dictionary<int, List<CObstacleEntity>> pAreaObstacleInfo = null;
         List<CObstacleEntity> pTileObstacleInfo = null;
@@ -881,21 +881,21 @@ public class CMapInfoManager : MonoBehaviour
             pAreaObstacleInfo = new Dictionary<int, List<CObstacleEntity>>();
             pTileObstacleInfo = new List<CObstacleEntity>();
             pTileObstacleInfo.Add(pObstacleEntity);
-            pAreaObstacleInfo[nTileEntity] = pTileObstacleInfo;
+            pAreaObstacleInfo[nTileIndex] = pTileObstacleInfo;
             m_dicObstacleEntitys[nBlockArea] = pAreaObstacleInfo;
         }
         else
         {
             pAreaObstacleInfo = m_dicObstacleEntitys[nBlockArea];
-            if (pAreaObstacleInfo.ContainsKey(nTileEntity) == false)
+            if (pAreaObstacleInfo.ContainsKey(nTileIndex) == false)
             {
                 pTileObstacleInfo = new List<CObstacleEntity>();
                 pTileObstacleInfo.Add(pObstacleEntity);
-                m_dicObstacleEntitys[nBlockArea][nTileEntity] = pTileObstacleInfo;
+                m_dicObstacleEntitys[nBlockArea][nTileIndex] = pTileObstacleInfo;
             }
             else
             {
-                pTileObstacleInfo = pAreaObstacleInfo[nTileEntity];
+                pTileObstacleInfo = pAreaObstacleInfo[nTileIndex];
                 pTileObstacleInfo.Add(pObstacleEntity);
             }
         }
@@ -914,7 +914,7 @@ public class CMapInfoManager : MonoBehaviour
     public List<CEntityBase> GetJewelEntityList(int nBlockArea)
     {
         List<CEntityBase> pListReturn = new List<CEntityBase>();
-        foreach (CEntityBase pEntityBase in m_dicJewelEntity)
+        foreach (CEntityBase pEntityBase in m_lstJewelEntity)
         {
             if (pEntityBase.AreaIndex == nBlockArea)
             {
@@ -989,7 +989,7 @@ public class CMapInfoManager : MonoBehaviour
         }
         else
         {
-            List<CObstacleEntity> lstEntities = GetAreaObstaclEntityList(nAreaIndex);
+            List<CObstacleEntity> lstEntities = GetAreaObstacleEntityList(nAreaIndex);
             if (lstEntities.Count <= 0)
             {
                 return GetActiveRandomTile(nAreaIndex, nTileIndex);
@@ -1011,8 +1011,8 @@ public class CMapInfoManager : MonoBehaviour
                     // 2중 지형의 갯수 다름으로 검사!
                     if (m_pNowQuest.TargetEntityObjType == E_EntityObjectType.eStarItem)
                     {
-                        int nStarEntityCout = CMapInfoManager.Get.GetTileInObstacleList(pObstacle.AreaIndex, pObstacle.TileIndex).Count;
-                        if (nStarEntityCout > 0)
+                        int nStarEntityCount = CMapInfoManager.Get.GetTileInObstacleList(pObstacle.AreaIndex, pObstacle.TileIndex).Count;
+                        if (nStarEntityCount > 0)
                         {
                             CObstacleEntity pCheckObstacle = CMapInfoManager.Get.GetLastCheckingObstacleToHigher(false, E_EntityObjectType.eStarItem);
                             if (pCheckObstacle != null)
@@ -1198,7 +1198,7 @@ public class CMapInfoManager : MonoBehaviour
 
     public List<CEntityBase> GetJewelEntityAllList()
     {
-        return m_dicJewelEntity;
+        return m_lstJewelEntity;
     }
 
     public List<CEntityBase> GetEntityList(E_EntityKind eEntityKind)
@@ -1256,7 +1256,7 @@ public class CMapInfoManager : MonoBehaviour
     public CEntityBase GetJewelEntity(int nArea, int nTile)
     {
         CEntityBase pResultEntityBase = null;
-        foreach (CEntityBase pEntityBase in m_dicJewelEntity)
+        foreach (CEntityBase pEntityBase in m_lstJewelEntity)
         {
             if (pEntityBase.AreaIndex == nArea && pEntityBase.TileIndex == nTile)
             {
@@ -1396,7 +1396,7 @@ public class CMapInfoManager : MonoBehaviour
     public bool IsTileInJewel(int nBlockArea, int nTileIndex)
     {
         m_pLastCheckingEntity = null;
-        foreach (CEntityBase pEntityBase in m_dicJewelEntity)
+        foreach (CEntityBase pEntityBase in m_lstJewelEntity)
         {
             CJewelEntity pJewelEntity = pEntityBase as CJewelEntity;
             if (pJewelEntity == null)
@@ -1560,7 +1560,7 @@ public class CMapInfoManager : MonoBehaviour
         return false;
     }
 
-    public bool IsLastCheckObstacleToGreateThanKind(E_EntityObjectType eCheckEntityType, E_EqualState eCheckState, E_EntityObjectType eIgnoreType = E_EntityObjectType.eNone)
+    public bool IsLastCheckObstacleToGreatThanKind(E_EntityObjectType eCheckEntityType, E_EqualState eCheckState, E_EntityObjectType eIgnoreType = E_EntityObjectType.eNone)
     {
         if (m_pLastCheckingObstacleEntity.Count <= 0)
         {
@@ -1629,7 +1629,7 @@ public class CMapInfoManager : MonoBehaviour
 
     private void AddNextActEntity(CEntityBase pEntityBase)
     {
-        m_lstAddArctEnttity.Add(pEntityBase);
+        m_lstAddActEntity.Add(pEntityBase);
     }
 
     public E_EntityObjectType GetStageRandomJewel()
@@ -1665,7 +1665,7 @@ public class CMapInfoManager : MonoBehaviour
             }
 
             bool b2x2Success = false;
-            int nAccoundLength = 1;
+            int nAccountLength = 1;
             int nAccountEndLength = 0;
             int nSizeX = 1;
             int nSizeY = 0;
@@ -1675,7 +1675,7 @@ public class CMapInfoManager : MonoBehaviour
                 {
                     case 0:
                         {
-                            nAccoundLength = 1;
+                            nAccountLength = 1;
                             nAccountEndLength = 0;
                             nSizeX = 1;
                             nSizeY = 0;
@@ -1683,7 +1683,7 @@ public class CMapInfoManager : MonoBehaviour
                         break;
                     case 1:
                         {
-                            nAccoundLength = 1;
+                            nAccountLength = 1;
                             nAccountEndLength = 0;
                             nSizeX = 0;
                             nSizeY = 1;
@@ -1691,7 +1691,7 @@ public class CMapInfoManager : MonoBehaviour
                         break;
                     case 2:
                         {
-                            nAccoundLength = 0;
+                            nAccountLength = 0;
                             nAccountEndLength = 1;
                             nSizeX = 1;
                             nSizeY = 0;
@@ -1699,14 +1699,14 @@ public class CMapInfoManager : MonoBehaviour
                         break;
                     case 3:
                         {
-                            nAccoundLength = 0;
+                            nAccountLength = 0;
                             nAccountEndLength = 1;
                             nSizeX = 0;
                             nSizeY = 1;
                         }
                         break;
                 }
-                b2x2Success = IsSuccess2x2Line(eResult, nAreaBlock, nTileIndex, nAccoundLength, nAccountEndLength, nSizeX, nSizeY, bAliveJewel);
+                b2x2Success = IsSuccess2x2Line(eResult, nAreaBlock, nTileIndex, nAccountLength, nAccountEndLength, nSizeX, nSizeY, bAliveJewel);
                 if (b2x2Success)
                 {
                     break;
@@ -1875,7 +1875,7 @@ public class CMapInfoManager : MonoBehaviour
     {
         m_lstAllInSuccess.Clear();
         m_lstSideSuccess.Clear();
-        m_CopulSuccesMainIndex = -1;
+        m_CopulSuccessMainIndex = -1;
         Dictionary<int, int> dicSideIndex = new Dictionary<int, int>();
         Dictionary<int, int> dicInSuccessIndex = new Dictionary<int, int>();
 
@@ -1897,7 +1897,7 @@ public class CMapInfoManager : MonoBehaviour
                 }
                 if (nMainCopulingIndex != -1 && nMainCopulingIndex == item.TileIndex)
                 {
-                    m_CopulSuccesMainIndex = nMainCopulingIndex;
+                    m_CopulSuccessMainIndex = nMainCopulingIndex;
                     continue;
                 }
                 dicInSuccessIndex[item.TileIndex] = item.TileIndex;
@@ -1906,9 +1906,9 @@ public class CMapInfoManager : MonoBehaviour
         }
 
         List<int> lstSideBase = new List<int>(m_lstAllInSuccess);
-        if (m_CopulSuccesMainIndex != -1)
+        if (m_CopulSuccessMainIndex != -1)
         {
-            lstSideBase.Add(m_CopulSuccesMainIndex);
+            lstSideBase.Add(m_CopulSuccessMainIndex);
         }
 
         foreach (int nTileIndex in lstSideBase)
@@ -1925,9 +1925,9 @@ public class CMapInfoManager : MonoBehaviour
         }
     }
 
-    public bool IsSuccess2x2Line(E_EntityObjectType eCenterEntity, int nNextArea, int nNextTile, int nAccoundLength, int nAccountEndLength, int nSizeX, int nSizeY, bool bAliveJewel)
+    public bool IsSuccess2x2Line(E_EntityObjectType eCenterEntity, int nNextArea, int nNextTile, int nAccountLength, int nAccountEndLength, int nSizeX, int nSizeY, bool bAliveJewel)
     {
-        int nStartIndex = nNextTile - nAccoundLength * m_nTileLength - nSizeX;
+        int nStartIndex = nNextTile - nAccountLength * m_nTileLength - nSizeX;
         int nEndIndex = nNextTile + nAccountEndLength * m_nTileLength + nSizeY;
         if (nStartIndex < 0 || nStartIndex % m_nTileLength == m_nTileLength - 1)   // the box would wrap to the other edge
         {
@@ -2003,7 +2003,7 @@ public class CMapInfoManager : MonoBehaviour
                     && pJewelEntity.GroupObjectType == eCenterEntity)
                 {
                     bool bBlocked = false;
-                    if (Get.GetTileInObstacleList(nAreaBlock, nCheckIndex).Count > 0 && Get.IsLastCheckObstacleToGreateThanKind(E_EntityObjectType.eBlockingFloor, E_EqualState.eGreatThanEqual, E_EntityObjectType.eSpiderWeb))
+                    if (Get.GetTileInObstacleList(nAreaBlock, nCheckIndex).Count > 0 && Get.IsLastCheckObstacleToGreatThanKind(E_EntityObjectType.eBlockingFloor, E_EqualState.eGreatThanEqual, E_EntityObjectType.eSpiderWeb))
                     {
                         bBlocked = true;
                     }
@@ -2066,7 +2066,7 @@ public class CMapInfoManager : MonoBehaviour
         return false;
     }
 
-    public E_JewelSuccessType IsLineStraightSuccess_H(E_JewelSuccessType eChekKind, int nAreaBlock, int nTileIndex, E_EntityObjectType eCenterEntity, int mInSize = 0)
+    public E_JewelSuccessType IsLineStraightSuccess_H(E_JewelSuccessType eCheckKind, int nAreaBlock, int nTileIndex, E_EntityObjectType eCenterEntity, int nInSize = 0)
     {
         lstSuccessLine_H.Clear();
         E_JewelSuccessType eResult = E_JewelSuccessType.eNone;
@@ -2077,7 +2077,7 @@ public class CMapInfoManager : MonoBehaviour
 
         int nRange = 4;
         int nNeedCount = 5;
-        switch (eChekKind)
+        switch (eCheckKind)
         {
             case E_JewelSuccessType.eLine3Length:
                 {
@@ -2132,7 +2132,7 @@ public class CMapInfoManager : MonoBehaviour
                 && pJewelEntity.IsActive == false)
             {
                 bool bBlocked = false;
-                if (GetTileInObstacleList(nAreaBlock, nCheckIndex).Count > 0 && IsLastCheckObstacleToGreateThanKind(E_EntityObjectType.eBlockingFloor, E_EqualState.eGreatThanEqual, E_EntityObjectType.eSpiderWeb))
+                if (GetTileInObstacleList(nAreaBlock, nCheckIndex).Count > 0 && IsLastCheckObstacleToGreatThanKind(E_EntityObjectType.eBlockingFloor, E_EqualState.eGreatThanEqual, E_EntityObjectType.eSpiderWeb))
                 {
                     bBlocked = true;
                 }
@@ -2147,7 +2147,7 @@ public class CMapInfoManager : MonoBehaviour
                     lstSuccessLine_H.Clear();
                 }
             }
-            else if (mInSize > 0 && nTileIndex == nCheckIndex)
+            else if (nInSize > 0 && nTileIndex == nCheckIndex)
             {
                 nCount++;
             }
@@ -2157,9 +2157,9 @@ public class CMapInfoManager : MonoBehaviour
                 lstSuccessLine_H.Clear();
             }
 
-            if (mInSize != 0 && nCount >= mInSize)
+            if (nInSize != 0 && nCount >= nInSize)
             {
-                switch (mInSize)
+                switch (nInSize)
                 {
                     case 3:
                         {
@@ -2182,7 +2182,7 @@ public class CMapInfoManager : MonoBehaviour
 
             if (nCount >= nNeedCount)
             {
-                eResult = eChekKind;
+                eResult = eCheckKind;
                 break;
             }
             if (nCheckIndex >= nEndIndex)
@@ -2196,7 +2196,7 @@ public class CMapInfoManager : MonoBehaviour
         return eResult;
     }
 
-    public E_JewelSuccessType IsLineStraightSuccess_V(E_JewelSuccessType eChekKind, int nAreaBlock, int nTileIndex, E_EntityObjectType eCenterEntity, int mInSize = 0)
+    public E_JewelSuccessType IsLineStraightSuccess_V(E_JewelSuccessType eCheckKind, int nAreaBlock, int nTileIndex, E_EntityObjectType eCenterEntity, int nInSize = 0)
     {
         lstSuccessLine_V.Clear();
         E_JewelSuccessType eResult = E_JewelSuccessType.eNone;
@@ -2207,7 +2207,7 @@ public class CMapInfoManager : MonoBehaviour
 
         int nRange = 4;
         int nNeedCount = 5;
-        switch (eChekKind)
+        switch (eCheckKind)
         {
             case E_JewelSuccessType.eLine3Length:
                 {
@@ -2252,7 +2252,7 @@ public class CMapInfoManager : MonoBehaviour
                 && pJewelEntity.IsActive == false)
             {
                 bool bBlocked = false;
-                if (GetTileInObstacleList(nAreaBlock, nCheckIndex).Count > 0 && IsLastCheckObstacleToGreateThanKind(E_EntityObjectType.eBlockingFloor, E_EqualState.eGreatThanEqual, E_EntityObjectType.eSpiderWeb))
+                if (GetTileInObstacleList(nAreaBlock, nCheckIndex).Count > 0 && IsLastCheckObstacleToGreatThanKind(E_EntityObjectType.eBlockingFloor, E_EqualState.eGreatThanEqual, E_EntityObjectType.eSpiderWeb))
                 {
                     bBlocked = true;
                 }
@@ -2267,7 +2267,7 @@ public class CMapInfoManager : MonoBehaviour
                     lstSuccessLine_V.Clear();
                 }
             }
-            else if (mInSize > 0 && nTileIndex == nCheckIndex)
+            else if (nInSize > 0 && nTileIndex == nCheckIndex)
             {
                 nCount++;
             }
@@ -2277,9 +2277,9 @@ public class CMapInfoManager : MonoBehaviour
                 lstSuccessLine_V.Clear();
             }
 
-            if (mInSize != 0 && nCount >= mInSize)
+            if (nInSize != 0 && nCount >= nInSize)
             {
-                switch (mInSize)
+                switch (nInSize)
                 {
                     case 3:
                         {
@@ -2302,7 +2302,7 @@ public class CMapInfoManager : MonoBehaviour
 
             if (nCount >= nNeedCount)
             {
-                eResult = eChekKind;
+                eResult = eCheckKind;
                 break;
             }
             if (nCheckIndex >= nEndIndex)
@@ -2354,40 +2354,40 @@ public class CMapInfoManager : MonoBehaviour
 
         // 3. 스테이지 데이터 읽기
         // 3.1 전체 스테이지 데이터의 루트(원본) 읽기
-        JSONNode pStateNode = GetStateNode(m_nStageIndex);
+        JSONNode pStageNode = GetStageNode(m_nStageIndex);
 
         // 3.2 스테이지 정보 읽기
-        m_StageData.m_nStage = int.Parse(pStateNode["Info"]["Stage"].Value);
-        m_StageData.m_nActCount = int.Parse(pStateNode["Info"]["MoveCount"].Value);
-        m_StageData.m_nStar1_Score = int.Parse(pStateNode["Info"]["StarCondition"]["Star_1"].Value);
-        m_StageData.m_nStar2_Score = int.Parse(pStateNode["Info"]["StarCondition"]["Star_2"].Value);
-        m_StageData.m_nStar3_Score = int.Parse(pStateNode["Info"]["StarCondition"]["Star_3"].Value);
+        m_StageData.m_nStage = int.Parse(pStageNode["Info"]["Stage"].Value);
+        m_StageData.m_nActCount = int.Parse(pStageNode["Info"]["MoveCount"].Value);
+        m_StageData.m_nStar1_Score = int.Parse(pStageNode["Info"]["StarCondition"]["Star_1"].Value);
+        m_StageData.m_nStar2_Score = int.Parse(pStageNode["Info"]["StarCondition"]["Star_2"].Value);
+        m_StageData.m_nStar3_Score = int.Parse(pStageNode["Info"]["StarCondition"]["Star_3"].Value);
         // [Jewel] -> 스테이지 제이엄 정보 읽기
-        int nGachalength = pStateNode["Info"]["Gacha"].Count;
+        int nGachaLength = pStageNode["Info"]["Gacha"].Count;
         int nGachaOrder = 0;
 
-        for (int i = 0; i < nGachalength; ++i)
+        for (int i = 0; i < nGachaLength; ++i)
         {
             string strGachaKey = "nb_" + (i + 1);
-            int nGachValue = int.Parse(pStateNode["Info"]["Gacha"][strGachaKey].Value);
-            if (nGachValue > 0)
+            int nGachaValue = int.Parse(pStageNode["Info"]["Gacha"][strGachaKey].Value);
+            if (nGachaValue > 0)
             {
-                m_StageData.m_pRandomCreateMng.AddRandomCreateData((E_EntityObjectType)i, nGachaOrder, nGachaOrder + nGachValue);
-                nGachaOrder += nGachValue;
+                m_StageData.m_pRandomCreateMng.AddRandomCreateData((E_EntityObjectType)i, nGachaOrder, nGachaOrder + nGachaValue);
+                nGachaOrder += nGachaValue;
             }
         }
 
         // 3.4 Block 리스트 읽기
-        int pBlockLength = pStateNode["Block"].Count;
+        int nBlockLength = pStageNode["Block"].Count;
         // 월드 포지션을 결정해준다.
         m_lstAreaMoveInfo.Clear();
-        for (int nBlockIndex = 0; nBlockIndex < pBlockLength; ++nBlockIndex)
+        for (int nBlockIndex = 0; nBlockIndex < nBlockLength; ++nBlockIndex)
         {
             CBlockAreaData pBlockArea = new CBlockAreaData();
 
             pBlockArea.BlockAreaIndex = nBlockIndex;
-            string strDirection = pStateNode["Block"][nBlockIndex]["Direction"].Value;
-            pBlockArea.Direction = GetStringToEnumDriection(strDirection); ;
+            string strDirection = pStageNode["Block"][nBlockIndex]["Direction"].Value;
+            pBlockArea.Direction = GetStringToEnumDirection(strDirection); ;
             InitAreaStartPos(pBlockArea, nBlockIndex, pBlockArea.Direction);
 
             CAreaMoveInfo pAreaMoveInfo = new CAreaMoveInfo();
@@ -2409,7 +2409,7 @@ public class CMapInfoManager : MonoBehaviour
                 pTileData.m_nAreaIndex = nBlockIndex;
                 pTileData.m_nTileIndex = nTileIndex;
 
-                pTileData.m_bIsActive = bool.Parse(pStateNode["Block"][nBlockIndex][strTileKey]["IsActive"].Value);
+                pTileData.m_bIsActive = bool.Parse(pStageNode["Block"][nBlockIndex][strTileKey]["IsActive"].Value);
 
                 if (pTileData.m_bIsActive)
                 {
@@ -2421,7 +2421,7 @@ public class CMapInfoManager : MonoBehaviour
                 }
 
                 // 포탈 생성
-                List<int> lstSplit = GetStringUnderbarToIntList(pStateNode["Block"][nBlockIndex][strTileKey]["Output"].Value);
+                List<int> lstSplit = GetStringUnderbarToIntList(pStageNode["Block"][nBlockIndex][strTileKey]["Output"].Value);
                 int nPortalAreaIndex = 0;
                 nPortalAreaIndex = lstSplit[0] - 1;
                 int nPortalTileIndex = 0;
@@ -2437,8 +2437,8 @@ public class CMapInfoManager : MonoBehaviour
                     CStateManager.Get.InState(E_PositionState.eMessageBox);
                     CUISystemMessage.Get.SetText(CUISystemMessage.eState.OK, "맵툴 포탈지역 배치 에러! 포탈 시작지역값만 설정되있습니다.(출구값 없음)");
                 }
-                pTileData.m_lstObjectMoveDirection.Add(GetStringToEnumDriection(pStateNode["Block"][nBlockIndex][strTileKey]["Direc_1st"].Value));
-                pTileData.m_lstObjectMoveDirection.Add(GetStringToEnumDriection(pStateNode["Block"][nBlockIndex][strTileKey]["Direc_2nd"].Value));
+                pTileData.m_lstObjectMoveDirection.Add(GetStringToEnumDirection(pStageNode["Block"][nBlockIndex][strTileKey]["Direc_1st"].Value));
+                pTileData.m_lstObjectMoveDirection.Add(GetStringToEnumDirection(pStageNode["Block"][nBlockIndex][strTileKey]["Direc_2nd"].Value));
 
                 if(nPortalTileIndex >= 0)
                 {
@@ -2462,8 +2462,8 @@ public class CMapInfoManager : MonoBehaviour
                         pTileData.m_pPortal.m_eDirection = pTileData.m_lstObjectMoveDirection[1];
                     }
                 }
-                string strDirection_Create = pStateNode["Block"][nBlockIndex][strTileKey]["Direc_Create"].Value;
-                E_Direction eCreatorDirection = GetStringToEnumDriection(strDirection_Create);
+                string strDirection_Create = pStageNode["Block"][nBlockIndex][strTileKey]["Direc_Create"].Value;
+                E_Direction eCreatorDirection = GetStringToEnumDirection(strDirection_Create);
                 if (pTileData.m_bIsActive && eCreatorDirection != E_Direction.eNone)
                 {
                     pTileData.m_bDirectCreateOwner = true;
@@ -2472,52 +2472,52 @@ public class CMapInfoManager : MonoBehaviour
                     m_StageData.AddJewelCreator(nBlockIndex, pJewelCreator);
                 }
                 // 타일에 붙어있는 이펙트 이미지 설정
-                if (pStateNode["Block"][nBlockIndex][strTileKey]["Etc"].Count > 0)
+                if (pStageNode["Block"][nBlockIndex][strTileKey]["Etc"].Count > 0)
                 {
                     pTileData.m_bUseEtc = true;
-                    int nEtcImageIndex = GetImageNameToIndex(pStateNode["Block"][nBlockIndex][strTileKey]["Etc"]["Type"].Value);
-                    float fAngle = float.Parse(pStateNode["Block"][nBlockIndex][strTileKey]["Etc"]["Angle"].Value);
+                    int nEtcImageIndex = GetImageNameToIndex(pStageNode["Block"][nBlockIndex][strTileKey]["Etc"]["Type"].Value);
+                    float fAngle = float.Parse(pStageNode["Block"][nBlockIndex][strTileKey]["Etc"]["Angle"].Value);
                     pTileData.m_nImageIndex = nEtcImageIndex;
                     pTileData.m_fEtcImageAngle = fAngle;
                 }
                 // 시작 아이템 생성
-                if (pStateNode["Block"][nBlockIndex][strTileKey]["Block"].Count > 0)
+                if (pStageNode["Block"][nBlockIndex][strTileKey]["Block"].Count > 0)
                 {
                     CJewelCreator pJewelCreator = new CJewelCreator(nBlockIndex, nTileIndex, eCreatorDirection);
                     pJewelCreator.CreatorWorldPos = pTileData.TileWorldPos;
-                    string strJewelType = pStateNode["Block"][nBlockIndex][strTileKey]["Block"]["Type"].Value;
-                    pJewelCreator.TurnCount = int.Parse(pStateNode["Block"][nBlockIndex][strTileKey]["Block"]["Timer"].Value);
-                    pJewelCreator.CreateEntityObjectType = GetStringToCreatEntity(strJewelType);
+                    string strJewelType = pStageNode["Block"][nBlockIndex][strTileKey]["Block"]["Type"].Value;
+                    pJewelCreator.TurnCount = int.Parse(pStageNode["Block"][nBlockIndex][strTileKey]["Block"]["Timer"].Value);
+                    pJewelCreator.CreateEntityObjectType = GetStringToCreateEntity(strJewelType);
                     m_StageData.AddFirstJewelCreator(pJewelCreator);
                 }
 
-                if (pStateNode["Block"][nBlockIndex][strTileKey]["Obstacle_0"].Count > 0)
+                if (pStageNode["Block"][nBlockIndex][strTileKey]["Obstacle_0"].Count > 0)
                 {
-                    string strObstaclType = pStateNode["Block"][nBlockIndex][strTileKey]["Obstacle_0"]["Type"].Value;
-                    int nDepth = int.Parse(pStateNode["Block"][nBlockIndex][strTileKey]["Obstacle_0"]["Depth"].Value);
+                    string strObstacleType = pStageNode["Block"][nBlockIndex][strTileKey]["Obstacle_0"]["Type"].Value;
+                    int nDepth = int.Parse(pStageNode["Block"][nBlockIndex][strTileKey]["Obstacle_0"]["Depth"].Value);
 
                     CObstacleCreator pObstacleCreate = new CObstacleCreator(nBlockIndex, nTileIndex);
                     pObstacleCreate.CreatorWorldPos = pTileData.TileWorldPos;
 
                     int nLevel = 0;
-                    IsObstacleLevel(strObstaclType, out nLevel);
-                    pObstacleCreate.AddInitObstacle(GetStringToCreatEntity(strObstaclType), nDepth, nLevel);
+                    IsObstacleLevel(strObstacleType, out nLevel);
+                    pObstacleCreate.AddInitObstacle(GetStringToCreateEntity(strObstacleType), nDepth, nLevel);
 
-                    if (pStateNode["Block"][nBlockIndex][strTileKey]["Obstacle_1"].Count > 0)
+                    if (pStageNode["Block"][nBlockIndex][strTileKey]["Obstacle_1"].Count > 0)
                     {
-                        strObstaclType = pStateNode["Block"][nBlockIndex][strTileKey]["Obstacle_1"]["Type"].Value;
-                        nDepth = int.Parse(pStateNode["Block"][nBlockIndex][strTileKey]["Obstacle_1"]["Depth"].Value);
+                        strObstacleType = pStageNode["Block"][nBlockIndex][strTileKey]["Obstacle_1"]["Type"].Value;
+                        nDepth = int.Parse(pStageNode["Block"][nBlockIndex][strTileKey]["Obstacle_1"]["Depth"].Value);
                         nLevel = 0;
-                        IsObstacleLevel(strObstaclType, out nLevel);
-                        pObstacleCreate.AddInitObstacle(GetStringToCreatEntity(strObstaclType), nDepth, nLevel);
+                        IsObstacleLevel(strObstacleType, out nLevel);
+                        pObstacleCreate.AddInitObstacle(GetStringToCreateEntity(strObstacleType), nDepth, nLevel);
 
-                        if (pStateNode["Block"][nBlockIndex][strTileKey]["Obstacle_2"].Count > 0)
+                        if (pStageNode["Block"][nBlockIndex][strTileKey]["Obstacle_2"].Count > 0)
                         {
-                            strObstaclType = pStateNode["Block"][nBlockIndex][strTileKey]["Obstacle_2"]["Type"].Value;
-                            nDepth = int.Parse(pStateNode["Block"][nBlockIndex][strTileKey]["Obstacle_2"]["Depth"].Value);
+                            strObstacleType = pStageNode["Block"][nBlockIndex][strTileKey]["Obstacle_2"]["Type"].Value;
+                            nDepth = int.Parse(pStageNode["Block"][nBlockIndex][strTileKey]["Obstacle_2"]["Depth"].Value);
                             nLevel = 0;
-                            IsObstacleLevel(strObstaclType, out nLevel);
-                            pObstacleCreate.AddInitObstacle(GetStringToCreatEntity(strObstaclType), nDepth, nLevel);
+                            IsObstacleLevel(strObstacleType, out nLevel);
+                            pObstacleCreate.AddInitObstacle(GetStringToCreateEntity(strObstacleType), nDepth, nLevel);
                         }
                     }
                     m_StageData.AddFirstObstacleCreator(pObstacleCreate);
@@ -2545,7 +2545,7 @@ public class CMapInfoManager : MonoBehaviour
     }
 
     // 이벤트 퀘스트의 타겟이 되는 장애물
-    private E_EntityObjectType GetStringToTargetObstalcle(string strTarget)
+    private E_EntityObjectType GetStringToTargetObstacle(string strTarget)
     {
         E_EntityObjectType eType = E_EntityObjectType.eNone;
         switch (strTarget)
@@ -2739,19 +2739,19 @@ public class CMapInfoManager : MonoBehaviour
             case "Obstacle_Remove":
                 {
                     pQuestData.QuestCondition = E_QuestCondition.eObstacleDestroy;
-                    pQuestData.TargetEntityObjType = GetStringToTargetObstalcle(pStageNode["Quest"]["Value"].Value);
+                    pQuestData.TargetEntityObjType = GetStringToTargetObstacle(pStageNode["Quest"]["Value"].Value);
                 } break;
             case "Obstacle_Move":
                 {
                     pQuestData.QuestCondition = E_QuestCondition.eObstacleMove;
-                    pQuestData.TargetEntityObjType = GetStringToTargetObstalcle(pStageNode["Quest"]["Value"].Value);
+                    pQuestData.TargetEntityObjType = GetStringToTargetObstacle(pStageNode["Quest"]["Value"].Value);
                 } break;
         }
     }
 
     private void InitAreaStartPos(CBlockAreaData pBlockAreaData, int nNowAreaIndex, E_Direction eNowDirection)
     {
-        Vector3 vNowAreaStratPos = Vector3.zero;
+        Vector3 vNowAreaStartPos = Vector3.zero;
         Vector2 vPreArea = Vector2.zero;
         if (nNowAreaIndex > 0)
         {
@@ -2763,37 +2763,37 @@ public class CMapInfoManager : MonoBehaviour
         {
             case E_Direction.eLeft:
                 {
-                    vNowAreaStratPos.x = vPreArea.x - 1;
-                    vNowAreaStratPos.y = vPreArea.y;
+                    vNowAreaStartPos.x = vPreArea.x - 1;
+                    vNowAreaStartPos.y = vPreArea.y;
                 }
                 break;
             case E_Direction.eRight:
                 {
-                    vNowAreaStratPos.x = vPreArea.x + 1;
-                    vNowAreaStratPos.y = vPreArea.y;
+                    vNowAreaStartPos.x = vPreArea.x + 1;
+                    vNowAreaStartPos.y = vPreArea.y;
                 }
                 break;
             case E_Direction.eUp:
                 {
-                    vNowAreaStratPos.y = vPreArea.y + 1;
-                    vNowAreaStratPos.x = vPreArea.x;
+                    vNowAreaStartPos.y = vPreArea.y + 1;
+                    vNowAreaStartPos.x = vPreArea.x;
                 }
                 break;
             case E_Direction.eDown:
                 {
-                    vNowAreaStratPos.y = vPreArea.y - 1;
-                    vNowAreaStratPos.x = vPreArea.x;
+                    vNowAreaStartPos.y = vPreArea.y - 1;
+                    vNowAreaStartPos.x = vPreArea.x;
                 }
                 break;
         }
 
-        Vector2 vBlockKey = new Vector2(vNowAreaStratPos.x, vNowAreaStratPos.y);
+        Vector2 vBlockKey = new Vector2(vNowAreaStartPos.x, vNowAreaStartPos.y);
         if(m_StageData.m_dicAreaBlockKey.ContainsKey(vBlockKey) == false)
         {
             m_StageData.m_dicAreaBlockKey[vBlockKey] = nNowAreaIndex;
         }
 
-        pBlockAreaData.AreaPosition = vNowAreaStratPos;
+        pBlockAreaData.AreaPosition = vNowAreaStartPos;
     }
 
     private Vector3 GetCreatorPosition(Vector3 vTilePos, E_Direction eCreatorDirect)
@@ -2825,7 +2825,7 @@ public class CMapInfoManager : MonoBehaviour
         return vResult;
     }
 
-    private E_EntityObjectType GetStringToCreatEntity(string Type)
+    private E_EntityObjectType GetStringToCreateEntity(string Type)
     {
         E_EntityObjectType eType = E_EntityObjectType.eNone;
         switch (Type)
@@ -3252,7 +3252,7 @@ public class CMapInfoManager : MonoBehaviour
         return bResult;
     }
 
-    public E_EntityObjectType RandomCnangeLine_HV(E_EntityObjectType eCheckType, bool bUseRandom = true)
+    public E_EntityObjectType RandomChangeLine_HV(E_EntityObjectType eCheckType, bool bUseRandom = true)
     {
         if(bUseRandom)
         {
@@ -4251,20 +4251,20 @@ public class CMapInfoManager : MonoBehaviour
 
     public E_EntityObjectType GetAreaRandomJewelType(int nArea, CJewelEntity pCountOutJewel, E_EntityObjectType eCountOutType = E_EntityObjectType.eNone)
     {
-        CJewelEntity pLealyJewel = null;
+        CJewelEntity pPickedJewel = null;
         bool bLooping = true;
         List<CEntityBase> pListRandomJewel = GetJewelEntityList(nArea);
         while (bLooping)
         {
             int nRandomIndex = UnityEngine.Random.Range(0, pListRandomJewel.Count);
-            pLealyJewel = pListRandomJewel[nRandomIndex] as CJewelEntity;
-            if (pLealyJewel == null)
+            pPickedJewel = pListRandomJewel[nRandomIndex] as CJewelEntity;
+            if (pPickedJewel == null)
             {
                 continue;
             }
             if (pCountOutJewel != null)
             {
-                if (pCountOutJewel == pLealyJewel)
+                if (pCountOutJewel == pPickedJewel)
                 {
                     continue;
                 }
@@ -4272,7 +4272,7 @@ public class CMapInfoManager : MonoBehaviour
 
             if (eCountOutType != E_EntityObjectType.eNone)
             {
-                if (pLealyJewel.EntityObjectType == eCountOutType)
+                if (pPickedJewel.EntityObjectType == eCountOutType)
                 {
                     continue;
                 }
@@ -4280,10 +4280,10 @@ public class CMapInfoManager : MonoBehaviour
             bLooping = false;
             break;
         }
-        return pLealyJewel.EntityObjectType;
+        return pPickedJewel.EntityObjectType;
     }
 
-    private E_Direction GetStringToEnumDriection(string strDirect)
+    private E_Direction GetStringToEnumDirection(string strDirect)
     {
         E_Direction eDirect = E_Direction.eNone;
 
@@ -4378,7 +4378,7 @@ public class CMapInfoManager : MonoBehaviour
         return bResult;
     }
 
-    private bool IsEaualCopulData(List<CJewelEntity> lstCopulData, CJewelEntity pAddJewelEntity)
+    private bool IsEqualCopulData(List<CJewelEntity> lstCopulData, CJewelEntity pAddJewelEntity)
     {
         if(lstCopulData.Count <= 0)
         {
@@ -4397,7 +4397,7 @@ public class CMapInfoManager : MonoBehaviour
     // 유닛 이펙트 설정 및 대표 유닛 좌표 리턴
     private Vector3 SetCopulingLine_H(CJewelEntity pMainJewelEntity, E_JewelSuccessType eResult_H)
     {
-        Vector3 vScorePositon = GetSuccessTargetPosition(eResult_H, pMainJewelEntity, lstSuccessLine_H);
+        Vector3 vScorePosition = GetSuccessTargetPosition(eResult_H, pMainJewelEntity, lstSuccessLine_H);
         foreach (CJewelEntity item in lstSuccessLine_H)
         {
             if (CMapInfoManager.Get.GetTileInObstacleList(item.AreaIndex, item.TileIndex).Count > 0 && IsHigherLevelObstacle(E_EntityObjectType.eSpiderWeb))
@@ -4405,7 +4405,7 @@ public class CMapInfoManager : MonoBehaviour
                 item.IsActive = false;
                 continue;
             }
-            item.SetCopulingTarget(eResult_H, vScorePositon, true);
+            item.SetCopulingTarget(eResult_H, vScorePosition, true);
             if (item == pMainJewelEntity)
             {
                 continue;
@@ -4418,12 +4418,12 @@ public class CMapInfoManager : MonoBehaviour
                 ((CSceneInGame)CSceneManager.Get.CurrentScene).CreateObstacle(item.AreaIndex, item.TileIndex, E_EntityObjectType.eFillFloor);
             }
         }
-        return vScorePositon;
+        return vScorePosition;
     }
 
     private Vector3 SetCopulingLine_V(CJewelEntity pMainJewelEntity, E_JewelSuccessType eResult_V)
     {
-        Vector3 vScorePositon = GetSuccessTargetPosition(eResult_V, pMainJewelEntity, lstSuccessLine_V);
+        Vector3 vScorePosition = GetSuccessTargetPosition(eResult_V, pMainJewelEntity, lstSuccessLine_V);
         foreach (CJewelEntity item in lstSuccessLine_V)
         {
             if (CMapInfoManager.Get.GetTileInObstacleList(item.AreaIndex, item.TileIndex).Count > 0 && IsHigherLevelObstacle(E_EntityObjectType.eSpiderWeb))
@@ -4431,7 +4431,7 @@ public class CMapInfoManager : MonoBehaviour
                 item.IsActive = false;
                 continue;
             }
-            item.SetCopulingTarget(eResult_V, vScorePositon, false);
+            item.SetCopulingTarget(eResult_V, vScorePosition, false);
             if (item == pMainJewelEntity)
             {
                 continue;
@@ -4444,7 +4444,7 @@ public class CMapInfoManager : MonoBehaviour
                 ((CSceneInGame)CSceneManager.Get.CurrentScene).CreateObstacle(item.AreaIndex, item.TileIndex, E_EntityObjectType.eFillFloor);
             }
         }
-        return vScorePositon;
+        return vScorePosition;
     }
 
     public void CreateScoreUI(Vector3 vPosition, int nNowScore)
@@ -4460,7 +4460,7 @@ public class CMapInfoManager : MonoBehaviour
             {
                 if (CMapInfoManager.Get.IsNormalJewel(item.GroupObjectType) == true)
                 {
-                    CMapInfoManager.Get.CheckDestroyObejctForQuest(CMapInfoManager.Get.ChangeEntityObjectTypeToEntityDestroyKind(item.GroupObjectType), item);
+                    CMapInfoManager.Get.CheckDestroyObjectForQuest(CMapInfoManager.Get.ChangeEntityObjectTypeToEntityDestroyKind(item.GroupObjectType), item);
                 }
             }
         }
@@ -4470,7 +4470,7 @@ public class CMapInfoManager : MonoBehaviour
             {
                 if (CMapInfoManager.Get.IsNormalJewel(item.GroupObjectType) == true)
                 {
-                    CMapInfoManager.Get.CheckDestroyObejctForQuest(CMapInfoManager.Get.ChangeEntityObjectTypeToEntityDestroyKind(item.GroupObjectType), item);
+                    CMapInfoManager.Get.CheckDestroyObjectForQuest(CMapInfoManager.Get.ChangeEntityObjectTypeToEntityDestroyKind(item.GroupObjectType), item);
                 }
             }
         }
@@ -4483,7 +4483,7 @@ public class CMapInfoManager : MonoBehaviour
         {
             if (CMapInfoManager.Get.IsNormalJewel(item.GroupObjectType) == true)
             {
-                CMapInfoManager.Get.CheckDestroyObejctForQuest(CMapInfoManager.Get.ChangeEntityObjectTypeToEntityDestroyKind(item.GroupObjectType), item);
+                CMapInfoManager.Get.CheckDestroyObjectForQuest(CMapInfoManager.Get.ChangeEntityObjectTypeToEntityDestroyKind(item.GroupObjectType), item);
             }
         }
     }
@@ -4671,7 +4671,7 @@ public class CMapInfoManager : MonoBehaviour
             }
         }
         // 대표 제이엘 획득
-        Vector3 vScorePositon = Vector3.zero;
+        Vector3 vScorePosition = Vector3.zero;
 
         CSoundManager.Get.PlaySound(Vector3.zero, "3LineDetonation", 0.0f);
 
@@ -4679,11 +4679,11 @@ public class CMapInfoManager : MonoBehaviour
             || eResult_H == E_JewelSuccessType.eLine5Length && eResult_V == E_JewelSuccessType.eLine4Length)
         {
             MakeSideSuccessIndex(false, pMainJewelEntity.TileIndex);
-            vScorePositon = SetCopulingLine_H(pMainJewelEntity, eResult_H);
+            vScorePosition = SetCopulingLine_H(pMainJewelEntity, eResult_H);
 
             #region 점수
             CGameDataManager.Get.m_pScoreInfo.TotalScore += CGameDataManager.Get.m_pScoreInfo.GetSpecialScore(E_JewelSuccessType.eDoubleLine3Length);
-            CreateScoreUI(vScorePositon, CGameDataManager.Get.m_pScoreInfo.NowScore);
+            CreateScoreUI(vScorePosition, CGameDataManager.Get.m_pScoreInfo.NowScore);
             #endregion
 
             QuestSuccessCopuling(true);
@@ -4709,10 +4709,10 @@ public class CMapInfoManager : MonoBehaviour
                     item.MoveState = E_EntityMoveState.eNormalBombStart;
                     item.SuccessType = E_JewelSuccessType.eNormalBomb;
 
-                    vScorePositon = item.transform.localPosition;
+                    vScorePosition = item.transform.localPosition;
                     #region 점수
                     CGameDataManager.Get.m_pScoreInfo.TotalScore += CGameDataManager.Get.m_pScoreInfo.GetScoreForLevel();
-                    CreateScoreUI(vScorePositon, CGameDataManager.Get.m_pScoreInfo.NowScore);
+                    CreateScoreUI(vScorePosition, CGameDataManager.Get.m_pScoreInfo.NowScore);
                     #endregion
                     #region 퀘스트 - 특정 땅 파괴
                     if (IsFillState)
@@ -4731,10 +4731,10 @@ public class CMapInfoManager : MonoBehaviour
             || eResult_V == E_JewelSuccessType.eLine5Length && eResult_H == E_JewelSuccessType.eLine4Length)
         {
             MakeSideSuccessIndex(false, pMainJewelEntity.TileIndex);
-            vScorePositon = SetCopulingLine_V(pMainJewelEntity, eResult_V);
+            vScorePosition = SetCopulingLine_V(pMainJewelEntity, eResult_V);
             #region 점수
             CGameDataManager.Get.m_pScoreInfo.TotalScore += CGameDataManager.Get.m_pScoreInfo.GetSpecialScore(E_JewelSuccessType.eDoubleLine3Length);
-            CreateScoreUI(vScorePositon, CGameDataManager.Get.m_pScoreInfo.NowScore);
+            CreateScoreUI(vScorePosition, CGameDataManager.Get.m_pScoreInfo.NowScore);
             #endregion
 
             QuestSuccessCopuling(false);
@@ -4758,10 +4758,10 @@ public class CMapInfoManager : MonoBehaviour
                     item.MoveState = E_EntityMoveState.eNormalBombStart;
                     item.SuccessType = E_JewelSuccessType.eNormalBomb;
 
-                    vScorePositon = item.transform.localPosition;
+                    vScorePosition = item.transform.localPosition;
                     #region 점수
                     CGameDataManager.Get.m_pScoreInfo.TotalScore += CGameDataManager.Get.m_pScoreInfo.GetScoreForLevel();
-                    CreateScoreUI(vScorePositon, CGameDataManager.Get.m_pScoreInfo.NowScore);
+                    CreateScoreUI(vScorePosition, CGameDataManager.Get.m_pScoreInfo.NowScore);
                     #endregion
 
                     #region 퀘스트 - 특정 땅 파괴
@@ -4780,10 +4780,10 @@ public class CMapInfoManager : MonoBehaviour
         else if (eResult_H == E_JewelSuccessType.eLine5Length && eResult_V == E_JewelSuccessType.eNone)
         {
             MakeSideSuccessIndex(false, pMainJewelEntity.TileIndex);
-            vScorePositon = SetCopulingLine_H(pMainJewelEntity, eResult_H);
+            vScorePosition = SetCopulingLine_H(pMainJewelEntity, eResult_H);
             #region 점수
             CGameDataManager.Get.m_pScoreInfo.TotalScore += CGameDataManager.Get.m_pScoreInfo.GetSpecialScore(E_JewelSuccessType.eLine5Length);
-            CreateScoreUI(vScorePositon, CGameDataManager.Get.m_pScoreInfo.NowScore);
+            CreateScoreUI(vScorePosition, CGameDataManager.Get.m_pScoreInfo.NowScore);
             #endregion
 
             QuestSuccessCopuling(true);
@@ -4800,10 +4800,10 @@ public class CMapInfoManager : MonoBehaviour
         else if (eResult_V == E_JewelSuccessType.eLine5Length && eResult_H == E_JewelSuccessType.eNone)
         {
             MakeSideSuccessIndex(false, pMainJewelEntity.TileIndex);
-            vScorePositon = SetCopulingLine_V(pMainJewelEntity, eResult_V);
+            vScorePosition = SetCopulingLine_V(pMainJewelEntity, eResult_V);
             #region 점수
             CGameDataManager.Get.m_pScoreInfo.TotalScore += CGameDataManager.Get.m_pScoreInfo.GetSpecialScore(E_JewelSuccessType.eLine5Length);
-            CreateScoreUI(vScorePositon, CGameDataManager.Get.m_pScoreInfo.NowScore);
+            CreateScoreUI(vScorePosition, CGameDataManager.Get.m_pScoreInfo.NowScore);
             #endregion
             QuestSuccessCopuling(false);
             #region 퀘스트 체크
@@ -4867,7 +4867,7 @@ public class CMapInfoManager : MonoBehaviour
                     #region 퀘스트 - 전체 제이엘 파괴
                     if (CMapInfoManager.Get.IsNormalJewel(item.GroupObjectType) == true)
                     {
-                        CMapInfoManager.Get.CheckDestroyObejctForQuest(CMapInfoManager.Get.ChangeEntityObjectTypeToEntityDestroyKind(item.GroupObjectType), item);
+                        CMapInfoManager.Get.CheckDestroyObjectForQuest(CMapInfoManager.Get.ChangeEntityObjectTypeToEntityDestroyKind(item.GroupObjectType), item);
                     }
                     #endregion
                     if (IsFillState)
@@ -4902,20 +4902,20 @@ public class CMapInfoManager : MonoBehaviour
                 #endregion
             }
 
-            vScorePositon = pMainJewelEntity.transform.localPosition;
+            vScorePosition = pMainJewelEntity.transform.localPosition;
             #region 점수
             CGameDataManager.Get.m_pScoreInfo.TotalScore += CGameDataManager.Get.m_pScoreInfo.GetSpecialScore(E_JewelSuccessType.eDoubleLine3Length);
-            CreateScoreUI(vScorePositon, CGameDataManager.Get.m_pScoreInfo.NowScore);
+            CreateScoreUI(vScorePosition, CGameDataManager.Get.m_pScoreInfo.NowScore);
             #endregion
 
         }
         else if(eResult_H == E_JewelSuccessType.eLine4Length && eResult_V == E_JewelSuccessType.eLine3Length)
         {
             MakeSideSuccessIndex(false, pMainJewelEntity.TileIndex);
-            vScorePositon = SetCopulingLine_H(pMainJewelEntity, eResult_H);
+            vScorePosition = SetCopulingLine_H(pMainJewelEntity, eResult_H);
             #region 점수
             CGameDataManager.Get.m_pScoreInfo.TotalScore += CGameDataManager.Get.m_pScoreInfo.GetSpecialScore(E_JewelSuccessType.eDoubleLine3Length);
-            CreateScoreUI(vScorePositon, CGameDataManager.Get.m_pScoreInfo.NowScore);
+            CreateScoreUI(vScorePosition, CGameDataManager.Get.m_pScoreInfo.NowScore);
             #endregion
             QuestSuccessCopuling(true);
             foreach (CJewelEntity item in lstSuccessLine_V)
@@ -4943,16 +4943,16 @@ public class CMapInfoManager : MonoBehaviour
                 item.SetCopulingTarget(E_JewelSuccessType.eDoubleLine3Length, pMainJewelEntity.transform.localPosition, true);
 
                 pMainJewelEntity.AddCopulationEntity(item);
-                vScorePositon = item.transform.localPosition;
+                vScorePosition = item.transform.localPosition;
                 #region 점수
                 CGameDataManager.Get.m_pScoreInfo.TotalScore += CGameDataManager.Get.m_pScoreInfo.GetScoreForLevel();
-                CreateScoreUI(vScorePositon, CGameDataManager.Get.m_pScoreInfo.NowScore);
+                CreateScoreUI(vScorePosition, CGameDataManager.Get.m_pScoreInfo.NowScore);
                 #endregion
 
                 #region 퀘스트 - 전체 제이엘 파괴(1LineBomb제외)
                 if (CMapInfoManager.Get.IsNormalJewel(item.GroupObjectType))
                 {
-                    CMapInfoManager.Get.CheckDestroyObejctForQuest(CMapInfoManager.Get.ChangeEntityObjectTypeToEntityDestroyKind(item.GroupObjectType), item);
+                    CMapInfoManager.Get.CheckDestroyObjectForQuest(CMapInfoManager.Get.ChangeEntityObjectTypeToEntityDestroyKind(item.GroupObjectType), item);
                 }
                 #endregion
 
@@ -4989,10 +4989,10 @@ public class CMapInfoManager : MonoBehaviour
         else if (eResult_V == E_JewelSuccessType.eLine4Length && eResult_H == E_JewelSuccessType.eLine3Length)
         {
             MakeSideSuccessIndex(false, pMainJewelEntity.TileIndex);
-            vScorePositon = SetCopulingLine_V(pMainJewelEntity, eResult_V);
+            vScorePosition = SetCopulingLine_V(pMainJewelEntity, eResult_V);
             #region 점수
             CGameDataManager.Get.m_pScoreInfo.TotalScore += CGameDataManager.Get.m_pScoreInfo.GetSpecialScore(E_JewelSuccessType.eDoubleLine3Length);
-            CreateScoreUI(vScorePositon, CGameDataManager.Get.m_pScoreInfo.NowScore);
+            CreateScoreUI(vScorePosition, CGameDataManager.Get.m_pScoreInfo.NowScore);
             #endregion
 
             QuestSuccessCopuling(false);
@@ -5020,16 +5020,16 @@ public class CMapInfoManager : MonoBehaviour
                 }
                 item.SetCopulingTarget(E_JewelSuccessType.eDoubleLine3Length, pMainJewelEntity.transform.localPosition, true);
                 pMainJewelEntity.AddCopulationEntity(item);
-                vScorePositon = item.transform.localPosition;
+                vScorePosition = item.transform.localPosition;
                 #region 점수
                 CGameDataManager.Get.m_pScoreInfo.TotalScore += CGameDataManager.Get.m_pScoreInfo.GetScoreForLevel();
-                CreateScoreUI(vScorePositon, CGameDataManager.Get.m_pScoreInfo.NowScore);
+                CreateScoreUI(vScorePosition, CGameDataManager.Get.m_pScoreInfo.NowScore);
                 #endregion
 
                 #region 퀘스트 - 전체 제이엘 파괴(1LineBomb제외)
                 if (CMapInfoManager.Get.IsNormalJewel(item.GroupObjectType))
                 {
-                    CMapInfoManager.Get.CheckDestroyObejctForQuest(CMapInfoManager.Get.ChangeEntityObjectTypeToEntityDestroyKind(item.GroupObjectType), item);
+                    CMapInfoManager.Get.CheckDestroyObjectForQuest(CMapInfoManager.Get.ChangeEntityObjectTypeToEntityDestroyKind(item.GroupObjectType), item);
                 }
                 #endregion
 
@@ -5067,10 +5067,10 @@ public class CMapInfoManager : MonoBehaviour
         else if (eResult_H == E_JewelSuccessType.eLine4Length && eResult_V == E_JewelSuccessType.eNone)
         {
             MakeSideSuccessIndex(false, pMainJewelEntity.TileIndex);
-            vScorePositon = SetCopulingLine_H(pMainJewelEntity, eResult_H);
+            vScorePosition = SetCopulingLine_H(pMainJewelEntity, eResult_H);
             #region 점수
             CGameDataManager.Get.m_pScoreInfo.TotalScore += CGameDataManager.Get.m_pScoreInfo.GetSpecialScore(E_JewelSuccessType.eLine4Length);
-            CreateScoreUI(vScorePositon, CGameDataManager.Get.m_pScoreInfo.NowScore);
+            CreateScoreUI(vScorePosition, CGameDataManager.Get.m_pScoreInfo.NowScore);
             #endregion
 
             QuestSuccessCopuling(true);
@@ -5093,10 +5093,10 @@ public class CMapInfoManager : MonoBehaviour
         else if (eResult_V == E_JewelSuccessType.eLine4Length && eResult_H == E_JewelSuccessType.eNone)
         {
             MakeSideSuccessIndex(false, pMainJewelEntity.TileIndex);
-            vScorePositon = SetCopulingLine_V(pMainJewelEntity, eResult_V);
+            vScorePosition = SetCopulingLine_V(pMainJewelEntity, eResult_V);
             #region 점수
             CGameDataManager.Get.m_pScoreInfo.TotalScore += CGameDataManager.Get.m_pScoreInfo.GetSpecialScore(E_JewelSuccessType.eLine4Length);
-            CreateScoreUI(vScorePositon, CGameDataManager.Get.m_pScoreInfo.NowScore);
+            CreateScoreUI(vScorePosition, CGameDataManager.Get.m_pScoreInfo.NowScore);
             #endregion
 
             QuestSuccessCopuling(false);
@@ -5170,7 +5170,7 @@ public class CMapInfoManager : MonoBehaviour
                     #region 퀘스트 - 전체 제이엘 파괴
                     if (CMapInfoManager.Get.IsNormalJewel(item.GroupObjectType) == true)
                     {
-                        CMapInfoManager.Get.CheckDestroyObejctForQuest(CMapInfoManager.Get.ChangeEntityObjectTypeToEntityDestroyKind(item.GroupObjectType), item);
+                        CMapInfoManager.Get.CheckDestroyObjectForQuest(CMapInfoManager.Get.ChangeEntityObjectTypeToEntityDestroyKind(item.GroupObjectType), item);
                     }
                     #endregion
                     if (IsFillState)
@@ -5205,10 +5205,10 @@ public class CMapInfoManager : MonoBehaviour
                 #endregion
             }
 
-            vScorePositon = pMainJewelEntity.transform.localPosition;
+            vScorePosition = pMainJewelEntity.transform.localPosition;
             #region 점수
             CGameDataManager.Get.m_pScoreInfo.TotalScore += CGameDataManager.Get.m_pScoreInfo.GetSpecialScore(E_JewelSuccessType.eDoubleLine3Length);
-            CreateScoreUI(vScorePositon, CGameDataManager.Get.m_pScoreInfo.NowScore);
+            CreateScoreUI(vScorePosition, CGameDataManager.Get.m_pScoreInfo.NowScore);
             #endregion
 
         }
@@ -5217,7 +5217,7 @@ public class CMapInfoManager : MonoBehaviour
             if (eResult_2x2 == E_JewelSuccessType.eBox2x2)
             {
                 MakeSideSuccessIndex(true);
-                vScorePositon = GetSuccessTargetPosition(eResult_2x2, null, lstSuccessLine_2x2);
+                vScorePosition = GetSuccessTargetPosition(eResult_2x2, null, lstSuccessLine_2x2);
 
                 foreach (CJewelEntity item in lstSuccessLine_2x2)
                 {
@@ -5236,9 +5236,9 @@ public class CMapInfoManager : MonoBehaviour
                             continue;
                         }
                         #region 퀘스트 - 전체 제이엘 파괴
-                        CheckDestroyObejctForQuest(ChangeEntityObjectTypeToEntityDestroyKind(item.GroupObjectType), item);
+                        CheckDestroyObjectForQuest(ChangeEntityObjectTypeToEntityDestroyKind(item.GroupObjectType), item);
                         #endregion
-                        item.SetCopulingTarget(eResult_2x2, vScorePositon, true);
+                        item.SetCopulingTarget(eResult_2x2, vScorePosition, true);
                         item.MoveSpeed = 200;
                         item.IsActive = true;
                         pMainJewelEntity.AddCopulationEntity(item);
@@ -5246,9 +5246,9 @@ public class CMapInfoManager : MonoBehaviour
                     else
                     {
                         #region 퀘스트 - 특정 땅 파괴
-                        CheckDestroyObejctForQuest(ChangeEntityObjectTypeToEntityDestroyKind(item.GroupObjectType), item);
+                        CheckDestroyObjectForQuest(ChangeEntityObjectTypeToEntityDestroyKind(item.GroupObjectType), item);
                         #endregion
-                        item.SetCopulingTarget(eResult_2x2, vScorePositon, true);
+                        item.SetCopulingTarget(eResult_2x2, vScorePosition, true);
                         item.MoveSpeed = 200;
                         item.IsActive = true;
 
@@ -5264,7 +5264,7 @@ public class CMapInfoManager : MonoBehaviour
 
                 #region 점수
                 CGameDataManager.Get.m_pScoreInfo.TotalScore += CGameDataManager.Get.m_pScoreInfo.GetSpecialScore(E_JewelSuccessType.eBox2x2);
-                CreateScoreUI(vScorePositon, CGameDataManager.Get.m_pScoreInfo.NowScore);
+                CreateScoreUI(vScorePosition, CGameDataManager.Get.m_pScoreInfo.NowScore);
                 #endregion
                 QuestSuccess2x2();
                 foreach (CJewelEntity item in lstSuccessLine_H)
@@ -5275,10 +5275,10 @@ public class CMapInfoManager : MonoBehaviour
                     }
                     item.MoveState = E_EntityMoveState.eNormalBombStart;
                     item.SuccessType = E_JewelSuccessType.eNormalBomb;
-                    vScorePositon = item.transform.localPosition;
+                    vScorePosition = item.transform.localPosition;
                     #region 점수
                     CGameDataManager.Get.m_pScoreInfo.TotalScore += CGameDataManager.Get.m_pScoreInfo.GetScoreForLevel();
-                    CreateScoreUI(vScorePositon, CGameDataManager.Get.m_pScoreInfo.NowScore);
+                    CreateScoreUI(vScorePosition, CGameDataManager.Get.m_pScoreInfo.NowScore);
                     #endregion
                     #region 퀘스트 - 특정 땅 파괴
                     if (IsFillState && !IsFillFloorToEqualLevelObstacle(item.AreaIndex, item.TileIndex))
@@ -5296,10 +5296,10 @@ public class CMapInfoManager : MonoBehaviour
                 {
                     item.MoveState = E_EntityMoveState.eNormalBombStart;
                     item.SuccessType = E_JewelSuccessType.eNormalBomb;
-                    vScorePositon = item.transform.localPosition;
+                    vScorePosition = item.transform.localPosition;
                     #region 점수
                     CGameDataManager.Get.m_pScoreInfo.TotalScore += CGameDataManager.Get.m_pScoreInfo.GetScoreForLevel();
-                    CreateScoreUI(vScorePositon, CGameDataManager.Get.m_pScoreInfo.NowScore);
+                    CreateScoreUI(vScorePosition, CGameDataManager.Get.m_pScoreInfo.NowScore);
                     #endregion
 
                     #region 퀘스트 - 전체 제이엘 파괴
@@ -5341,7 +5341,7 @@ public class CMapInfoManager : MonoBehaviour
             if (eResult_2x2 == E_JewelSuccessType.eBox2x2)
             {
                 MakeSideSuccessIndex(true);
-                vScorePositon = GetSuccessTargetPosition(eResult_2x2, null, lstSuccessLine_2x2);
+                vScorePosition = GetSuccessTargetPosition(eResult_2x2, null, lstSuccessLine_2x2);
 
                 foreach (CJewelEntity item in lstSuccessLine_2x2)
                 {
@@ -5359,11 +5359,11 @@ public class CMapInfoManager : MonoBehaviour
                             continue;
                         }
                         #region 퀘스트 - 전체 제이엘 파괴
-                        CheckDestroyObejctForQuest(ChangeEntityObjectTypeToEntityDestroyKind(item.GroupObjectType), item);
+                        CheckDestroyObjectForQuest(ChangeEntityObjectTypeToEntityDestroyKind(item.GroupObjectType), item);
                         #endregion
 
 
-                        item.SetCopulingTarget(eResult_2x2, vScorePositon, true);
+                        item.SetCopulingTarget(eResult_2x2, vScorePosition, true);
                         item.MoveSpeed = 200;
                         item.IsActive = true;
                         pMainJewelEntity.AddCopulationEntity(item);
@@ -5371,11 +5371,11 @@ public class CMapInfoManager : MonoBehaviour
                     else
                     {
                         #region 퀘스트 - 특정 땅 파괴
-                        CheckDestroyObejctForQuest(ChangeEntityObjectTypeToEntityDestroyKind(item.GroupObjectType), item);
+                        CheckDestroyObjectForQuest(ChangeEntityObjectTypeToEntityDestroyKind(item.GroupObjectType), item);
                         #endregion
 
 
-                        item.SetCopulingTarget(eResult_2x2, vScorePositon, true);
+                        item.SetCopulingTarget(eResult_2x2, vScorePosition, true);
                         item.MoveSpeed = 200;
                         item.IsActive = true;
 
@@ -5390,7 +5390,7 @@ public class CMapInfoManager : MonoBehaviour
                 }
                 #region 점수
                 CGameDataManager.Get.m_pScoreInfo.TotalScore += CGameDataManager.Get.m_pScoreInfo.GetSpecialScore(E_JewelSuccessType.eBox2x2);
-                CreateScoreUI(vScorePositon, CGameDataManager.Get.m_pScoreInfo.NowScore);
+                CreateScoreUI(vScorePosition, CGameDataManager.Get.m_pScoreInfo.NowScore);
                 #endregion
                 QuestSuccess2x2();
                 foreach (CJewelEntity item in lstSuccessLine_V)
@@ -5401,10 +5401,10 @@ public class CMapInfoManager : MonoBehaviour
                     }
                     item.MoveState = E_EntityMoveState.eNormalBombStart;
                     item.SuccessType = E_JewelSuccessType.eNormalBomb;
-                    vScorePositon = item.transform.localPosition;
+                    vScorePosition = item.transform.localPosition;
                     #region 점수
                     CGameDataManager.Get.m_pScoreInfo.TotalScore += CGameDataManager.Get.m_pScoreInfo.GetScoreForLevel();
-                    CreateScoreUI(vScorePositon, CGameDataManager.Get.m_pScoreInfo.NowScore);
+                    CreateScoreUI(vScorePosition, CGameDataManager.Get.m_pScoreInfo.NowScore);
                     #endregion
                     #region 퀘스트 - 특정 땅 파괴
                     if (IsFillState && !IsFillFloorToEqualLevelObstacle(item.AreaIndex, item.TileIndex))
@@ -5422,10 +5422,10 @@ public class CMapInfoManager : MonoBehaviour
                 {
                     item.MoveState = E_EntityMoveState.eNormalBombStart;
                     item.SuccessType = E_JewelSuccessType.eNormalBomb;
-                    vScorePositon = item.transform.localPosition;
+                    vScorePosition = item.transform.localPosition;
                     #region 점수
                     CGameDataManager.Get.m_pScoreInfo.TotalScore += CGameDataManager.Get.m_pScoreInfo.GetScoreForLevel();
-                    CreateScoreUI(vScorePositon, CGameDataManager.Get.m_pScoreInfo.NowScore);
+                    CreateScoreUI(vScorePosition, CGameDataManager.Get.m_pScoreInfo.NowScore);
                     #endregion
 
                     #region 퀘스트 - 전체 제이엘 파괴
@@ -5495,7 +5495,7 @@ public class CMapInfoManager : MonoBehaviour
                         }
                     }
 
-                    CheckDestroyObejctForQuest(ChangeEntityObjectTypeToEntityDestroyKind(item.GroupObjectType), item);
+                    CheckDestroyObjectForQuest(ChangeEntityObjectTypeToEntityDestroyKind(item.GroupObjectType), item);
                     #endregion
                     item.SetCopulingTarget(eResult_2x2, vBoxPosition, true);
                     item.MoveSpeed = 200;
@@ -5721,21 +5721,21 @@ public class CMapInfoManager : MonoBehaviour
 
     public void AddNearSpiderListIndex(int nTileIndex)
     {
-        m_lstSpiderWebbIndex.Add(nTileIndex);
+        m_lstSpiderWebIndex.Add(nTileIndex);
     }
 
     public void InitNearSpiderList()
     {
-        m_lstSpiderWebbIndex.Clear();
+        m_lstSpiderWebIndex.Clear();
     }
 
-    public bool IsNearSpiderWebb(int nTileIndex)
+    public bool IsNearSpiderWeb(int nTileIndex)
     {
         bool bResult = false;
-        foreach(int item in m_lstSpiderWebbIndex)
+        foreach(int item in m_lstSpiderWebIndex)
         {
-            int nDic = Mathf.Abs(nTileIndex - item);
-            if ((nDic == 1 && nTileIndex / m_nTileLength == item / m_nTileLength) || nDic == m_nTileLength)
+            int nDistance = Mathf.Abs(nTileIndex - item);
+            if ((nDistance == 1 && nTileIndex / m_nTileLength == item / m_nTileLength) || nDistance == m_nTileLength)
             {
                 return true;
             }
@@ -5757,7 +5757,7 @@ public class CMapInfoManager : MonoBehaviour
         // 제이엘 주변 타일 체크 장애물 제거(높은 벅, 감염된 땅)
         foreach (int nTileIndex in m_lstSideSuccess)
         {
-            if (IsNearSpiderWebb(nTileIndex))
+            if (IsNearSpiderWeb(nTileIndex))
             {
                 continue;
             }
@@ -5828,7 +5828,7 @@ public class CMapInfoManager : MonoBehaviour
         }
     }
 
-    public void CheckDestroyObejctForQuest(E_EntityDestroyKind eJewelType, CJewelEntity pJewelEntity)
+    public void CheckDestroyObjectForQuest(E_EntityDestroyKind eJewelType, CJewelEntity pJewelEntity)
     {
         if(((CSceneInGame)CSceneManager.Get.CurrentScene).IsSuccessQuest())
         {
@@ -5915,7 +5915,7 @@ public class CMapInfoManager : MonoBehaviour
             }
             // 장애물 전체를 다 제거할 경우!
             bool bFindObstacle = false;
-            List<CObstacleEntity> pAllObstacle = GetObstaclEntityList();
+            List<CObstacleEntity> pAllObstacle = GetObstacleEntityList();
             foreach(CObstacleEntity pEntity in pAllObstacle)
             {
                 if (pEntity.CreateEntityObjectType == Get.m_pNowQuest.TargetEntityObjType)
@@ -6150,9 +6150,9 @@ public class CMapInfoManager : MonoBehaviour
         return true;
     }
 
-    public void IntNextAreaMoving()
+    public void InitNextAreaMoving()
     {
-        m_lstAddArctEnttity.Clear();
+        m_lstAddActEntity.Clear();
         ClearActEntity();
     }
 
@@ -6160,18 +6160,18 @@ public class CMapInfoManager : MonoBehaviour
     {
         if (GamePlayEvent != E_GamePlayEvent.eNone)
         {
-            if(m_lstAddArctEnttity.Count > 0)
+            if(m_lstAddActEntity.Count > 0)
             {
                 GamePlayEvent = E_GamePlayEvent.eEntityRefreshCheing;
             }
-            foreach(CEntityBase pEntityBase in m_lstAddArctEnttity)
+            foreach(CEntityBase pEntityBase in m_lstAddActEntity)
             {
                 if(pEntityBase != null)
                 {
                     m_lstActEntity.Add(pEntityBase);
                 }
             }
-            m_lstAddArctEnttity.Clear();
+            m_lstAddActEntity.Clear();
         }
 
         if (m_eGamePlayEvent == E_GamePlayEvent.eEntityRefreshCheing)
@@ -6257,9 +6257,9 @@ public class CMapInfoManager : MonoBehaviour
                     CJewelEntity pJewelEntity = Get.GetJewelEntity(pInfo.m_nAreaIndex, pInfo.m_nEndTargetIndex) as CJewelEntity;
                     // 랜덤가로세로 박스인지 체크 - 라인은 랜덤처리- 퀘스트 연산.
                     // 상태 변화 전에 라인 주체를 기준으로 변경(라인의 통일성을 위해)
-                    E_EntityObjectType eChangetType = Get.ChangeNormalJewelToHVLineJewel(pJewelEntity.EntityObjectType);
-                    UnityEngine.Debug.Log("eChangetType = " + eChangetType);
-                    Get.CheckDestroyObejctForQuest(Get.ChangeEntityObjectTypeToEntityDestroyKind(eChangetType), pJewelEntity);
+                    E_EntityObjectType eChangeType = Get.ChangeNormalJewelToHVLineJewel(pJewelEntity.EntityObjectType);
+                    UnityEngine.Debug.Log("eChangeType = " + eChangeType);
+                    Get.CheckDestroyObjectForQuest(Get.ChangeEntityObjectTypeToEntityDestroyKind(eChangeType), pJewelEntity);
                     
                     CObstacleEntity pCheckObstacle = null;
                     // 주체를 비파괴 오브젝트 타입으로(스타 아이템)

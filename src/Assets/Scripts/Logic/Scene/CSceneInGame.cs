@@ -644,7 +644,7 @@ public class CSceneInGame : CSceneBase {
         List<int> lstRandomIndex = new List<int>();
         List<CObstacleEntity> lstRandomObstacle = new List<CObstacleEntity>();
         List<CObstacleEntity> lstRandomObstacleQueue = new List<CObstacleEntity>();
-        List<CObstacleEntity> lstObstacleAreaList = CMapInfoManager.Get.GetObstaclEntityList();
+        List<CObstacleEntity> lstObstacleAreaList = CMapInfoManager.Get.GetObstacleEntityList();
         foreach (CObstacleEntity pObstacleEntity in lstObstacleAreaList) {
             if (pObstacleEntity.AreaIndex != CMapInfoManager.Get.CurrentStageData.m_nNowPlayBlock) {
                 continue;
@@ -745,7 +745,7 @@ public class CSceneInGame : CSceneBase {
 
 	public void CreateObstacle(int nAreaIndex, int nTileIndex, E_EntityObjectType eType) {
 		if (CMapInfoManager.Get.GetTileInObstacleList(nAreaIndex, nTileIndex).Count > 0) {
-            if (CMapInfoManager.Get.IsLastCheckObstacleToGreateThanKind(eType, E_EqualState.eEqual)) {
+            if (CMapInfoManager.Get.IsLastCheckObstacleToGreatThanKind(eType, E_EqualState.eEqual)) {
                 return;
             }
             if (eType == E_EntityObjectType.eFillFloor) {
@@ -904,7 +904,7 @@ public class CSceneInGame : CSceneBase {
             pProjectile = CMapInfoManager.Get.CreateProjectile(E_ProjectileKind.eEqualJewlMoveBomb, CMapInfoManager.Get.CurrentStageData.m_nNowPlayBlock, vStart);
 
             if (CMapInfoManager.Get.IsLine4_HorV(eRemoveType)) {
-				eChangeJewel = CMapInfoManager.Get.RandomCnangeLine_HV(eRemoveType);
+				eChangeJewel = CMapInfoManager.Get.RandomChangeLine_HV(eRemoveType);
 			} else if (CMapInfoManager.Get.IsTimer(eRemoveType)) {
 				eChangeJewel = CMapInfoManager.Get.ChangeTimerJewelToNormalJewel(eRemoveType);
 			} else if (CMapInfoManager.Get.IsLine4_HorV(pJewelEntity2.EntityObjectType) || CMapInfoManager.Get.IsBomb(pJewelEntity2.EntityObjectType)) {
@@ -940,9 +940,9 @@ public class CSceneInGame : CSceneBase {
                 }
             }
             if (CMapInfoManager.Get.IsLine4_HorV(pCrossJewelEntity.EntityObjectType)) {
-                CMapInfoManager.Get.CheckDestroyObejctForQuest(CMapInfoManager.Get.ChangeEntityObjectTypeToEntityDestroyKind(pCrossJewelEntity.EntityObjectType), pCrossJewelEntity);
+                CMapInfoManager.Get.CheckDestroyObjectForQuest(CMapInfoManager.Get.ChangeEntityObjectTypeToEntityDestroyKind(pCrossJewelEntity.EntityObjectType), pCrossJewelEntity);
             } else {
-                CMapInfoManager.Get.CheckDestroyObejctForQuest(CMapInfoManager.Get.ChangeEntityObjectTypeToEntityDestroyKind(pCrossJewelEntity.EntityObjectType), pCrossJewelEntity);
+                CMapInfoManager.Get.CheckDestroyObjectForQuest(CMapInfoManager.Get.ChangeEntityObjectTypeToEntityDestroyKind(pCrossJewelEntity.EntityObjectType), pCrossJewelEntity);
             }
 
             if (!bMoveAbleObstacle) {
@@ -998,7 +998,7 @@ public class CSceneInGame : CSceneBase {
 		CJewelEntity pCrossJewelEntity = CMapInfoManager.Get.GetJewelEntity(nAreaIndex, nTileIndex) as CJewelEntity;
         if (pCrossJewelEntity != null) {
 
-			CMapInfoManager.Get.CheckDestroyObejctForQuest(CMapInfoManager.Get.ChangeEntityObjectTypeToEntityDestroyKind(pCrossJewelEntity.EntityObjectType), pCrossJewelEntity);
+			CMapInfoManager.Get.CheckDestroyObjectForQuest(CMapInfoManager.Get.ChangeEntityObjectTypeToEntityDestroyKind(pCrossJewelEntity.EntityObjectType), pCrossJewelEntity);
         }
         pCrossJewelEntity.MoveState = E_EntityMoveState.eNormalBombStart;
         pCrossJewelEntity.IsActive = true;
@@ -1021,8 +1021,8 @@ public class CSceneInGame : CSceneBase {
 
         Create3x3LineProjectile();
 
-        CMapInfoManager.Get.CheckDestroyObejctForQuest(CMapInfoManager.Get.ChangeEntityObjectTypeToEntityDestroyKind(m_pBombCreateInfo.m_pFirstRemoveJewel.EntityObjectType), m_pBombCreateInfo.m_pFirstRemoveJewel);
-        CMapInfoManager.Get.CheckDestroyObejctForQuest(CMapInfoManager.Get.ChangeEntityObjectTypeToEntityDestroyKind(m_pBombCreateInfo.m_pMainJewel.EntityObjectType), m_pBombCreateInfo.m_pMainJewel);
+        CMapInfoManager.Get.CheckDestroyObjectForQuest(CMapInfoManager.Get.ChangeEntityObjectTypeToEntityDestroyKind(m_pBombCreateInfo.m_pFirstRemoveJewel.EntityObjectType), m_pBombCreateInfo.m_pFirstRemoveJewel);
+        CMapInfoManager.Get.CheckDestroyObjectForQuest(CMapInfoManager.Get.ChangeEntityObjectTypeToEntityDestroyKind(m_pBombCreateInfo.m_pMainJewel.EntityObjectType), m_pBombCreateInfo.m_pMainJewel);
         m_pBombCreateInfo.m_pFirstRemoveJewel.EntityObjectType = m_pBombCreateInfo.m_pFirstRemoveJewel.GroupObjectType;
         m_pBombCreateInfo.m_pFirstRemoveJewel.IsActive = true;
         m_pBombCreateInfo.m_pFirstRemoveJewel.MoveState = E_EntityMoveState.eNormalBombStart;
@@ -1118,7 +1118,7 @@ public class CSceneInGame : CSceneBase {
             }
 
             if (CMapInfoManager.Get.GetTileInObstacleList(pJewelEntity.AreaIndex, pJewelEntity.TileIndex).Count > 0) {
-                if (CMapInfoManager.Get.IsLastCheckObstacleToGreateThanKind(E_EntityObjectType.eBlockingFloor, E_EqualState.eGreatThanEqual)) {
+                if (CMapInfoManager.Get.IsLastCheckObstacleToGreatThanKind(E_EntityObjectType.eBlockingFloor, E_EqualState.eGreatThanEqual)) {
                     continue;
                 }
             }
@@ -1193,7 +1193,7 @@ public class CSceneInGame : CSceneBase {
     private bool IsMoveAbleObstacle(int nAreaBlock, int nCheckTileIndex) {
         bool bResult = true;
         if (CMapInfoManager.Get.GetTileInObstacleList(nAreaBlock, nCheckTileIndex).Count > 0) {
-            if (CMapInfoManager.Get.IsLastCheckObstacleToGreateThanKind(E_EntityObjectType.eBlockingFloor, E_EqualState.eGreatThanEqual)) {
+            if (CMapInfoManager.Get.IsLastCheckObstacleToGreatThanKind(E_EntityObjectType.eBlockingFloor, E_EqualState.eGreatThanEqual)) {
                 bResult = false;
             }
         }
@@ -1277,7 +1277,7 @@ public class CSceneInGame : CSceneBase {
         }
 
         if (CMapInfoManager.Get.GetTileInObstacleList(pParentTileEntity.AreaIndex, pParentTileEntity.TileIndex).Count > 0) {
-            if (CMapInfoManager.Get.IsLastCheckObstacleToGreateThanKind(E_EntityObjectType.eBlockingFloor, E_EqualState.eGreatThanEqual)) {
+            if (CMapInfoManager.Get.IsLastCheckObstacleToGreatThanKind(E_EntityObjectType.eBlockingFloor, E_EqualState.eGreatThanEqual)) {
                 return true;
             }
         }
@@ -1347,7 +1347,7 @@ public class CSceneInGame : CSceneBase {
 
     private bool IsAreaAliveObstacle(E_EntityObjectType eType) {
         bool bResult = false;
-        List<CObstacleEntity> lstObstacleEntity = CMapInfoManager.Get.GetAreaObstaclEntityList(CMapInfoManager.Get.CurrentStageData.m_nNowPlayBlock);
+        List<CObstacleEntity> lstObstacleEntity = CMapInfoManager.Get.GetAreaObstacleEntityList(CMapInfoManager.Get.CurrentStageData.m_nNowPlayBlock);
         foreach (CObstacleEntity pObstacleEntity in lstObstacleEntity) {
             if (pObstacleEntity.CreateEntityObjectType == eType) {
                 bResult = true;
@@ -1383,7 +1383,7 @@ public class CSceneInGame : CSceneBase {
                 break;
             }
 
-            if (!CMapInfoManager.Get.IsLastCheckObstacleToGreateThanKind(E_EntityObjectType.eFillFloor, E_EqualState.eEqual)) {
+            if (!CMapInfoManager.Get.IsLastCheckObstacleToGreatThanKind(E_EntityObjectType.eFillFloor, E_EqualState.eEqual)) {
                 bResult = false;
                 break;
 			}
@@ -1938,7 +1938,7 @@ public class CSceneInGame : CSceneBase {
             if (pEntity != null && pEntity.EntityObjectType != E_EntityObjectType.eBlockingMoveAbleStone && pEntity.EntityObjectType != E_EntityObjectType.eMovingItem && pEntity.GroupObjectType == eType && !pEntity.IsActive) {
                 bool bStateCheck = false;
                 if (CMapInfoManager.Get.GetTileInObstacleList(nNextArea, nTileStartIndex).Count > 0) {
-                    if (CMapInfoManager.Get.IsLastCheckObstacleToGreateThanKind(E_EntityObjectType.eBlockingFloor, E_EqualState.eGreatThanEqual, E_EntityObjectType.eSpiderWeb)) {
+                    if (CMapInfoManager.Get.IsLastCheckObstacleToGreatThanKind(E_EntityObjectType.eBlockingFloor, E_EqualState.eGreatThanEqual, E_EntityObjectType.eSpiderWeb)) {
                         bStateCheck = true;
                     }
                 }
@@ -1999,7 +1999,7 @@ public class CSceneInGame : CSceneBase {
             if (pEntity != null && pEntity.EntityObjectType != E_EntityObjectType.eBlockingMoveAbleStone && pEntity.EntityObjectType != E_EntityObjectType.eMovingItem && pEntity.GroupObjectType == eType && !pEntity.IsActive) {
                 bool bStateCheck = false;
                 if (CMapInfoManager.Get.GetTileInObstacleList(nNextArea, nTileStartIndex).Count > 0) {
-                    if (CMapInfoManager.Get.IsLastCheckObstacleToGreateThanKind(E_EntityObjectType.eBlockingFloor, E_EqualState.eGreatThanEqual, E_EntityObjectType.eSpiderWeb)) {    
+                    if (CMapInfoManager.Get.IsLastCheckObstacleToGreatThanKind(E_EntityObjectType.eBlockingFloor, E_EqualState.eGreatThanEqual, E_EntityObjectType.eSpiderWeb)) {    
                         bStateCheck = true;
                     }
                 }

@@ -308,7 +308,7 @@ public sealed class CUIInGameManager : CUIBase
 					Vector3 pos = m_vTarget - m_vStart;
 					m_pEntityMain.transform.localPosition -= pos;
 					CMapInfoManager.Get.AllPositionReset(pos);
-					CMapInfoManager.Get.IntNextAreaMoving();
+					CMapInfoManager.Get.InitNextAreaMoving();
 				}
 				break;
 		}
@@ -449,7 +449,7 @@ public sealed class CUIInGameManager : CUIBase
 		{
 			List<CObstacleEntity> listObstacle = CMapInfoManager.Get.GetTileInObstacleList(CMapInfoManager.Get.CurrentStageData.m_nNowPlayBlock, i);
 
-			if(CMapInfoManager.Get.IsLastCheckObstacleToGreateThanKind(E_EntityObjectType.eBlockingFloor,
+			if(CMapInfoManager.Get.IsLastCheckObstacleToGreatThanKind(E_EntityObjectType.eBlockingFloor,
 				E_EqualState.eGreatThanEqual, E_EntityObjectType.eNone))
 			{
 				if (listObstacle.Count > 0)
@@ -471,7 +471,7 @@ public sealed class CUIInGameManager : CUIBase
 	{
 		if (CMapInfoManager.Get.GetAreaSize() > (m_nMoveAreaIndex + 1))
 		{
-			CMapInfoManager.Get.IntNextAreaMoving();
+			CMapInfoManager.Get.InitNextAreaMoving();
 
 			// 파괴 이펙트 또는 파괴 몬스터의 이펙트가 종료 되어야 다음 보스의 지역 이동 시작
 			GetAllAreaObstacle();
@@ -574,7 +574,7 @@ public sealed class CUIInGameManager : CUIBase
 
 		// 비율 값을 구함 - 타겟 값에 대한 점수의 비율 값
 		// 타겟 점수를 달성했을 때 1 이상의 값을 초과하여 얻음   
-		float value = CMapInfoManager.Get.GetStarPrograssRate(nTotalScore, out m_nStarCount);
+		float value = CMapInfoManager.Get.GetStarProgressRate(nTotalScore, out m_nStarCount);
 
 		if (value >= 1.0f)
 		{

@@ -178,7 +178,7 @@ public sealed class CUIRandomBoxPopup : CUIBase
 
 			//돌과 합쳐져 있으면서 타이머 같은걸로 돌이 파괴될 수 있는 상태이면 제외
 			if ( CMapInfoManager.Get.GetTileInObstacleList( pRandomJewel.AreaIndex, pRandomJewel.TileIndex ).Count > 0 &&
-				CMapInfoManager.Get.IsLastCheckObstacleToGreateThanKind( E_EntityObjectType.eBlockingFloor, E_EqualState.eGreatThanEqual ) )
+				CMapInfoManager.Get.IsLastCheckObstacleToGreatThanKind( E_EntityObjectType.eBlockingFloor, E_EqualState.eGreatThanEqual ) )
 			{
 				continue;
 			}
