@@ -583,7 +583,6 @@ public class CMapInfoManager : MonoBehaviour
         {
             pEntity.transform.localPosition += vMovePos;
         }
-        List<CObstacleEntity> lstPostionResetPotal = new List<CObstacleEntity>();
         foreach (Dictionary<int, List<CObstacleEntity>> dicObstacles in m_dicObstacleEntitys.Values)
         {
             foreach (List<CObstacleEntity> pEntityList in dicObstacles.Values)
@@ -693,7 +692,6 @@ public class CMapInfoManager : MonoBehaviour
     {
         m_lstJewelEntity.Remove(pEntity);
         Destroy(pEntity.transform.gameObject);
-        List<CEntityBase> pEntityBaseList = Get.GetJewelEntityAllList();
     }
 
 	public void RemoveEntity(E_EntityKind eRemoveType, int nBlockArea, int nTileIndex)
@@ -1036,8 +1034,7 @@ public class CMapInfoManager : MonoBehaviour
         }
         int nMaxcount = pResult.Count;
         int nRandIndex = UnityEngine.Random.Range(0, nMaxcount);
-        CTileEntity pRandomreturn = pResult[nRandIndex];
-        return pRandomreturn;
+        return pResult[nRandIndex];
     }
 
     private CTileEntity GetEntityDestroyQuestTile(int nAreaIndex, int nTileIndex)
@@ -1090,8 +1087,7 @@ public class CMapInfoManager : MonoBehaviour
         }
         int nMaxcount = pResult.Count;
         int nRandIndex = UnityEngine.Random.Range(0, nMaxcount);
-        CTileEntity pRandomreturn = pResult[nRandIndex];
-        return pRandomreturn;
+        return pResult[nRandIndex];
     }
 
     private CTileEntity GetActiveRandomTile(int nAreaIndex, int nTileIndex, E_EntityObjectType eOutJewelType = E_EntityObjectType.eNone)
@@ -1192,8 +1188,7 @@ public class CMapInfoManager : MonoBehaviour
 
         int nMaxcount = pListReturn.Count;
         int nRandIndex = UnityEngine.Random.Range(0, nMaxcount);
-        CTileEntity pRandomreturn = pListReturn[nRandIndex];
-        return pRandomreturn;
+        return pListReturn[nRandIndex];
     }
 
     public List<CEntityBase> GetJewelEntityAllList()
@@ -1634,8 +1629,7 @@ public class CMapInfoManager : MonoBehaviour
 
     public E_EntityObjectType GetStageRandomJewel()
     {
-        E_EntityObjectType eResult = m_StageData.m_pRandomCreateMng.GetRandomJewel();
-        return eResult;
+        return m_StageData.m_pRandomCreateMng.GetRandomJewel();
     }
 
     // 생성 즉시 성공(라인, 2x2)이 되지 않는 랜덤 제이엘 얻기
@@ -2534,8 +2528,7 @@ public class CMapInfoManager : MonoBehaviour
     private bool IsObstacleLevel(string strName, out int nLevel)
     {
         nLevel = 0;
-        string strObstacleType = strName;
-        string[] arrSplit = strObstacleType.Split('_');
+        string[] arrSplit = strName.Split('_');
         if(arrSplit.Length > 2)
         {
             nLevel = int.Parse(arrSplit[2]);
@@ -5642,8 +5635,7 @@ public class CMapInfoManager : MonoBehaviour
                 
                 bool bBlockMoveStone = false;
 
-                CEntityBase pEnitity = GetJewelEntity(nAreaIndex, nTileIndex);
-                CJewelEntity pJewelEntity = pEnitity as CJewelEntity;
+                CJewelEntity pJewelEntity = GetJewelEntity(nAreaIndex, nTileIndex) as CJewelEntity;
                 if (pJewelEntity != null)
                 {
                     if (pJewelEntity.EntityObjectType == E_EntityObjectType.eBlockingMoveAbleStone)
