@@ -3249,12 +3249,12 @@ public class CMapInfoManager : MonoBehaviour
     {
         if(bUseRandom)
         {
-            bool bYes = false;
+            bool bChange = false;
             if (UnityEngine.Random.Range(0, 100) < 50)
             {
-                bYes = true;
+                bChange = true;
             }
-            if (bYes == false)
+            if (bChange == false)
             {
                 return eCheckType;
             }
@@ -4560,7 +4560,6 @@ public class CMapInfoManager : MonoBehaviour
         {
             m_bSideFillState = false;
         }
-        List<CJewelEntity> lstCopul = new List<CJewelEntity>();
         if (pMainJewelEntity.IsTouchMain)
         {
             pMainJewelEntity.PlayTwinkle();
@@ -5850,16 +5849,16 @@ public class CMapInfoManager : MonoBehaviour
                     continue;
                 }
                 pInfo.SuccessCount++;
-                bool bFilCount = false;
+                bool bFullCount = false;
                 if (pInfo.SuccessCount > pInfo.Count)
                 {
-                    bFilCount = true;
+                    bFullCount = true;
                     pInfo.SuccessCount = pInfo.Count;
                 }
                 CUIInGameManager pManager = CUIManager.Get.GenerateUIUnit("UIInGameManager") as CUIInGameManager;
 
                 Vector3 vStartJewelPosition = pManager.SetJewelSuccessUICheck(eJewelType, bDestoryJewel);
-                if (bDestoryJewel == true && bFilCount == false)
+                if (bDestoryJewel == true && bFullCount == false)
                 {
                     vEndPosition.z = 0.0f;
                     vStartJewelPosition.z = 0.0f;
@@ -6022,7 +6021,6 @@ public class CMapInfoManager : MonoBehaviour
     {
         E_JewelSuccessType eResult_H = E_JewelSuccessType.eNone;
         E_JewelSuccessType eResult_V = E_JewelSuccessType.eNone;
-        Dictionary<int, int> pIgnoreList = new Dictionary<int, int>();
         foreach (CJewelEntity pEntity in lstSuccessLine_2x2)
         {
             if (eResult_H == E_JewelSuccessType.eNone)
