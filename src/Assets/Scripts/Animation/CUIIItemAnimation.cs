@@ -223,7 +223,7 @@ public class CUIIItemAnimation : MonoBehaviour
                         CProjectileEntity pProjectileEntity = null;
                         pProjectileEntity = CMapInfoManager.Get.CreateSpecialProjectile(E_ProjectileKind.eDirectTargetMoveBombStart, 
                             m_pClickJewelEntiy.AreaIndex, m_pClickJewelEntiy.transform.localPosition);
-                        pProjectileEntity.SeDirectEqualJewlMoveBomb(m_pClickJewelEntiy.AreaIndex, m_pClickJewelEntiy.TileIndex);
+                        pProjectileEntity.SetDirectEqualJewlMoveBomb(m_pClickJewelEntiy.AreaIndex, m_pClickJewelEntiy.TileIndex);
                     }
                 }
                 break;

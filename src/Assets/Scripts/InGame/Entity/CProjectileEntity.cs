@@ -19,7 +19,7 @@ public class CProjectileEntity : CEntityBase
     float m_fDirectMoveTick;
     int m_nDepth = 50;
     int m_nTargetAreaIndex = -1;
-    int m_nTargetTileIdnex = -1;
+    int m_nTargetTileIndex = -1;
     E_EntityObjectType m_eRemoveEqualJewelType = E_EntityObjectType.eNone;
     [SerializeField]
     E_Direction m_eDirection = E_Direction.eNone;
@@ -28,7 +28,7 @@ public class CProjectileEntity : CEntityBase
     E_EntityObjectType m_eLastBombJewelType = E_EntityObjectType.eNone;
     int m_nLine3x3BombIndex = -1;
     int m_nLeftTileIndex = -1;
-    int m_nRightTileInndex = -1;
+    int m_nRightTileIndex = -1;
     float m_fScaleTime = 1.0f;
     E_EntityObjectType m_LastRemoveObstacle = E_EntityObjectType.eNone;
     float m_fEqualJewelBombLastTick = 0.5f;
@@ -174,7 +174,7 @@ public class CProjectileEntity : CEntityBase
     public void SetTargetBomb(int nTargetAreaIndex, int nTargetTileIndex, Vector3 vTarget, float fMoveSpeed = 500.0f)
     {
         m_nTargetAreaIndex = nTargetAreaIndex;
-        m_nTargetTileIdnex = nTargetTileIndex;
+        m_nTargetTileIndex = nTargetTileIndex;
         m_vStart = this.transform.localPosition;
         m_vTarget = vTarget;
 
@@ -198,7 +198,7 @@ public class CProjectileEntity : CEntityBase
         }
 
         m_nTargetAreaIndex = nTargetAreaIndex;
-        m_nTargetTileIdnex = nTargetTileIndex;
+        m_nTargetTileIndex = nTargetTileIndex;
         m_vStart = this.transform.localPosition;
         m_vTarget = vTarget;
 
@@ -222,12 +222,12 @@ public class CProjectileEntity : CEntityBase
     }
 
     //슈퍼폭탄 직선으로 화면 전체 적용
-    public void SeDirectEqualJewlMoveBomb(int nTargetAreaIndex, int nTargetTileIndex)
+    public void SetDirectEqualJewlMoveBomb(int nTargetAreaIndex, int nTargetTileIndex)
     {
         m_eProjectileKind = E_ProjectileKind.eDirectTargetMoveBombStart;
 
         m_nTargetAreaIndex = nTargetAreaIndex;
-        m_nTargetTileIdnex = nTargetTileIndex;
+        m_nTargetTileIndex = nTargetTileIndex;
         m_vStart = this.transform.localPosition;
         m_vTarget = this.transform.localPosition;
         m_vStart.z = 0.0f;
@@ -510,8 +510,8 @@ public class CProjectileEntity : CEntityBase
                 }
 
                 //3x3에서 오브젝트삭제까지 있으면 제거( ==> 옆에있는 장애물 삭제) 벽,고무바람개비류
-                List<int> vSideInexes = GetSideJewelIndex(jewel);
-                foreach (int value in vSideInexes)
+                List<int> vSideIndexes = GetSideJewelIndex(jewel);
+                foreach (int value in vSideIndexes)
                 {
                     CMapInfoManager.Get.RemoveSideObstacleEntity(jewel.AreaIndex, value);
                 }
@@ -545,44 +545,44 @@ public class CProjectileEntity : CEntityBase
     }
     void RemoveRightObstacleAndJewel(int nAreaIndex, int nTileIndex)
     {
-        int nCombimeTile = nTileIndex;
+        int nCombineTile = nTileIndex;
 
         switch (m_eDirection)
         {
-            case E_Direction.eUp: { nCombimeTile = nTileIndex + 1; }
+            case E_Direction.eUp: { nCombineTile = nTileIndex + 1; }
                 break;
-            case E_Direction.eDown: { nCombimeTile = nTileIndex - 1; }
+            case E_Direction.eDown: { nCombineTile = nTileIndex - 1; }
                 break;
-            case E_Direction.eLeft: { nCombimeTile -= CMapInfoManager.Get.TileLength; }
+            case E_Direction.eLeft: { nCombineTile -= CMapInfoManager.Get.TileLength; }
                 break;
-            case E_Direction.eRight: { nCombimeTile += CMapInfoManager.Get.TileLength; }
+            case E_Direction.eRight: { nCombineTile += CMapInfoManager.Get.TileLength; }
                 break;
         }
 
-        bool bBlockingFloor = CheckRemoveAbleJewelLayerOverObstacle(nAreaIndex, nCombimeTile);
+        bool bBlockingFloor = CheckRemoveAbleJewelLayerOverObstacle(nAreaIndex, nCombineTile);
         if (bBlockingFloor == false)
-            RemoveJewel(nAreaIndex, nCombimeTile, false);
+            RemoveJewel(nAreaIndex, nCombineTile, false);
     }
 
     void RemoveLeftObstacleAndJewel(int nAreaIndex, int nTileIndex)
     {
-        int nCombimeTile = nTileIndex;
+        int nCombineTile = nTileIndex;
 
         switch (m_eDirection)
         {
-            case E_Direction.eUp: { nCombimeTile = nTileIndex - 1; }
+            case E_Direction.eUp: { nCombineTile = nTileIndex - 1; }
                 break;
-            case E_Direction.eDown: { nCombimeTile = nTileIndex + 1; }
+            case E_Direction.eDown: { nCombineTile = nTileIndex + 1; }
                 break;
-            case E_Direction.eLeft: { nCombimeTile += CMapInfoManager.Get.TileLength; }
+            case E_Direction.eLeft: { nCombineTile += CMapInfoManager.Get.TileLength; }
                 break;
-            case E_Direction.eRight: { nCombimeTile -= CMapInfoManager.Get.TileLength; }
+            case E_Direction.eRight: { nCombineTile -= CMapInfoManager.Get.TileLength; }
                 break;
         }
 
-        bool bBlockingFloor = CheckRemoveAbleJewelLayerOverObstacle(nAreaIndex, nCombimeTile);
+        bool bBlockingFloor = CheckRemoveAbleJewelLayerOverObstacle(nAreaIndex, nCombineTile);
         if (bBlockingFloor == false)
-            RemoveJewel(nAreaIndex, nCombimeTile, false);
+            RemoveJewel(nAreaIndex, nCombineTile, false);
     }
 
     void CreateDirectMoveTargetBomb()
@@ -656,7 +656,7 @@ public class CProjectileEntity : CEntityBase
 
                         //제거할 타일에 있는 장애물 지우기
                         m_bBlockingFloorOver = false;
-                        m_bBlockingFloorOver = CheckRemoveAbleJewelLayerOverObstacle(m_nTargetAreaIndex, m_nTargetTileIdnex);
+                        m_bBlockingFloorOver = CheckRemoveAbleJewelLayerOverObstacle(m_nTargetAreaIndex, m_nTargetTileIndex);
                         //제거불가면 리턴
                         if (m_bBlockingFloorOver == true)
                         {
@@ -667,7 +667,7 @@ public class CProjectileEntity : CEntityBase
                         else
                         {
                             //삭제가능할때
-                            CJewelEntity jewel = CMapInfoManager.Get.GetJewelEntity(m_nTargetAreaIndex, m_nTargetTileIdnex) as CJewelEntity;
+                            CJewelEntity jewel = CMapInfoManager.Get.GetJewelEntity(m_nTargetAreaIndex, m_nTargetTileIndex) as CJewelEntity;
 
                             bool bSuccess = false;
 
@@ -736,8 +736,8 @@ public class CProjectileEntity : CEntityBase
                                         }
                                     }
                                     //3x3에서 오브젝트삭제까지 있으면 제거( ==> 옆에있는 장애물 삭제) 벽,고무바람개비류
-                                    List<int> vSideInexes = GetSideJewelIndex(jewel);
-                                    foreach (int value in vSideInexes)
+                                    List<int> vSideIndexes = GetSideJewelIndex(jewel);
+                                    foreach (int value in vSideIndexes)
                                     {
                                         CMapInfoManager.Get.RemoveSideObstacleEntity(jewel.AreaIndex, value);
                                     }
@@ -759,12 +759,12 @@ public class CProjectileEntity : CEntityBase
                                 if (m_bFillQuestStart)
                                 {
                                     CSceneInGame pScene = CSceneManager.Get.CurrentScene as CSceneInGame;
-                                    pScene.CreateObstacle(m_nTargetAreaIndex, m_nTargetTileIdnex, E_EntityObjectType.eFillFloor);//필 생성
+                                    pScene.CreateObstacle(m_nTargetAreaIndex, m_nTargetTileIndex, E_EntityObjectType.eFillFloor);//필 생성
                                 }
 
-                                if (false == CMapInfoManager.Get.RemoveObstacleEntity(m_nTargetAreaIndex, m_nTargetTileIdnex))
+                                if (false == CMapInfoManager.Get.RemoveObstacleEntity(m_nTargetAreaIndex, m_nTargetTileIndex))
                                 {
-                                    CMapInfoManager.Get.RemoveSideObstacleEntity(m_nTargetAreaIndex, m_nTargetTileIdnex);
+                                    CMapInfoManager.Get.RemoveSideObstacleEntity(m_nTargetAreaIndex, m_nTargetTileIndex);
                                 }
                             }
 
@@ -810,14 +810,14 @@ public class CProjectileEntity : CEntityBase
                         this.transform.localPosition = m_pEqualBombJewel.transform.localPosition;
 
                         m_nTargetAreaIndex = m_pEqualBombJewel.AreaIndex;
-                        m_nTargetTileIdnex = m_pEqualBombJewel.TileIndex;
+                        m_nTargetTileIndex = m_pEqualBombJewel.TileIndex;
                     }
 
                     if (CMapInfoManager.Get.ActProjectileCount <= 0)
                     {
                         m_fEqualJewelBombLastTick = 0.5f;
 
-                        CJewelEntity jewel = CMapInfoManager.Get.GetJewelEntity(m_nTargetAreaIndex, m_nTargetTileIdnex) as CJewelEntity;
+                        CJewelEntity jewel = CMapInfoManager.Get.GetJewelEntity(m_nTargetAreaIndex, m_nTargetTileIndex) as CJewelEntity;
                         //삭제 안되었다면 여기서 삭제
                         if (jewel != null && jewel.IsActive == false)
                         {
@@ -887,10 +887,10 @@ public class CProjectileEntity : CEntityBase
                     //슈퍼폭탄(같은종류 조각 다 깨기)
                     m_bBlockingFloorOver = false;
 
-                    m_bBlockingFloorOver = CheckRemoveAbleJewelLayerOverObstacle(m_nTargetAreaIndex, m_nTargetTileIdnex);
+                    m_bBlockingFloorOver = CheckRemoveAbleJewelLayerOverObstacle(m_nTargetAreaIndex, m_nTargetTileIndex);
                     if (m_bBlockingFloorOver == false)
                     {
-                        CJewelEntity jewel = CMapInfoManager.Get.GetJewelEntity(m_nTargetAreaIndex, m_nTargetTileIdnex) as CJewelEntity;
+                        CJewelEntity jewel = CMapInfoManager.Get.GetJewelEntity(m_nTargetAreaIndex, m_nTargetTileIndex) as CJewelEntity;
                         //삭제 안되었다면 여기서 삭제
                         if (jewel != null && jewel.IsActive == false)
                         {
@@ -925,8 +925,8 @@ public class CProjectileEntity : CEntityBase
                                     CMapInfoManager.Get.AddNearSpiderListIndex(jewel.TileIndex);
                                 }
                                 //3x3에서 오브젝트삭제까지 있으면 제거( ==> 옆에있는 장애물 삭제) 벽,고무바람개비류
-                                List<int> vSideInexes = GetSideJewelIndex(jewel);
-                                foreach (int value in vSideInexes)
+                                List<int> vSideIndexes = GetSideJewelIndex(jewel);
+                                foreach (int value in vSideIndexes)
                                 {
                                     //거미줄인데 근처에 장애물이 있다면 삭제 패스
                                     if (CMapInfoManager.Get.IsNearSpiderWebb(value))

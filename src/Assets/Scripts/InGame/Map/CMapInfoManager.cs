@@ -6222,7 +6222,7 @@ public class CMapInfoManager : MonoBehaviour
                     {
                         CProjectileEntity pProjectile = null;
                         pProjectile = CreateSpecialProjectile(E_ProjectileKind.eDirectTargetMoveBombStart, pInfo.m_nAreaIndex, pInfo.m_vStart);
-                        pProjectile.SeDirectEqualJewlMoveBomb(pInfo.m_nAreaIndex, pInfo.m_nTileIndex);
+                        pProjectile.SetDirectEqualJewlMoveBomb(pInfo.m_nAreaIndex, pInfo.m_nTileIndex);
                     }
                     else
                     {
