@@ -110,7 +110,7 @@ public class CJewelEntity : CEntityBase
 
 
 	public int m_nBombCount = 2;
-	public int m_nBbombStartRange = 1;
+	public int m_nBombStartRange = 1;
 
 
 	/// <summary>
@@ -141,8 +141,8 @@ public class CJewelEntity : CEntityBase
 
 	public int BombStartRange
 	{
-		get { return m_nBbombStartRange; }
-		set { m_nBbombStartRange = value; }
+		get { return m_nBombStartRange; }
+		set { m_nBombStartRange = value; }
 	}
 
 	[SerializeField]
@@ -499,7 +499,7 @@ public class CJewelEntity : CEntityBase
 		return eChangeType;
 	}
 
-	E_EntityObjectType GetBoubleBombObjectType()
+	E_EntityObjectType GetDoubleBombObjectType()
 	{
 		E_EntityObjectType eChangeType = E_EntityObjectType.eNone;
 		switch(m_eGroupEntityObjectType)
@@ -683,8 +683,8 @@ public class CJewelEntity : CEntityBase
 
 	}
 
-	E_Direction m_ePortatalDirection = E_Direction.eDown;
-	E_Direction m_ePortatalEndDirection = E_Direction.eDown;
+	E_Direction m_ePortalDirection = E_Direction.eDown;
+	E_Direction m_ePortalEndDirection = E_Direction.eDown;
 
 	Vector3 m_vPortalEndPosition = Vector3.zero;
 	public void PortalPositionMove(E_EntityMoveState eEntityMoveState, bool bFirst)
@@ -699,7 +699,7 @@ public class CJewelEntity : CEntityBase
 		else
 		{
 			Vector3 vTargetPortalEndPosition = m_vPortalEndPosition;
-			switch (m_ePortatalEndDirection)
+			switch (m_ePortalEndDirection)
 			{
 				case E_Direction.eLeft:
 				vTargetPortalEndPosition += Vector3.right * CMapInfoManager.Get.TileSize;
@@ -722,11 +722,11 @@ public class CJewelEntity : CEntityBase
 		E_Direction eDirect = E_Direction.eNone;
 		if(bFirst == true)
 		{
-			eDirect = m_ePortatalDirection;
+			eDirect = m_ePortalDirection;
 		}
 		else
 		{
-			eDirect = m_ePortatalEndDirection;
+			eDirect = m_ePortalEndDirection;
 		}
 
 		switch (eDirect)
@@ -829,10 +829,10 @@ public class CJewelEntity : CEntityBase
 	}
 
 
-	public void SetCopulList(List<CJewelEntity> lstCopul, CJewelEntity pOutJewel, E_JewelSuccessType eSuccessType, int nTargetTileIdnex)
+	public void SetCopulList(List<CJewelEntity> lstCopul, CJewelEntity pOutJewel, E_JewelSuccessType eSuccessType, int nTargetTileIndex)
 	{
 		m_eSuccessType = eSuccessType;
-		m_nTargetTileIndex = nTargetTileIdnex;
+		m_nTargetTileIndex = nTargetTileIndex;
 
 		m_bChangeCopulMain = true;
 
@@ -846,7 +846,7 @@ public class CJewelEntity : CEntityBase
 		}
 	}
 
-	int m_bTargetAreaIndex = -1;
+	int m_nMoveTargetAreaIndex = -1;
 
 	bool IsAllCopuling()
 	{
@@ -915,10 +915,10 @@ public class CJewelEntity : CEntityBase
 		{
 			m_nOldAreaIndex = m_nAreaIndex;
 			m_nOldTileIndex = m_nTileIndex;
-			if(m_bTargetAreaIndex != - 1 )
+			if(m_nMoveTargetAreaIndex != - 1 )
 			{
-				m_nAreaIndex = m_bTargetAreaIndex;
-				m_bTargetAreaIndex = -1;
+				m_nAreaIndex = m_nMoveTargetAreaIndex;
+				m_nMoveTargetAreaIndex = -1;
 			}
 			if(m_nTargetTileIndex != -1)
 			{
@@ -935,22 +935,22 @@ public class CJewelEntity : CEntityBase
 	/// 아이템 이동시 포탈에서 -> 일반 타일로 가는 이동 지정
 	/// </summary>
 	/// <param name="pNowTileEntity">포탈</param>
-	/// <param name="pNextDirectTileEnity">일반 타일</param>
-	public void SetSideTileMove(CTileEntity pNowTileEntity, CTileEntity pNextDirectTileEnity)
+	/// <param name="pNextDirectTileEntity">일반 타일</param>
+	public void SetSideTileMove(CTileEntity pNowTileEntity, CTileEntity pNextDirectTileEntity)
 	{
-		if(pNowTileEntity.AreaIndex != pNextDirectTileEnity.AreaIndex)
+		if(pNowTileEntity.AreaIndex != pNextDirectTileEntity.AreaIndex)
 		{
-			m_bTargetAreaIndex = pNextDirectTileEnity.AreaIndex;
+			m_nMoveTargetAreaIndex = pNextDirectTileEntity.AreaIndex;
 		}
-		if(pNowTileEntity.TileIndex != pNextDirectTileEnity.TileIndex)
+		if(pNowTileEntity.TileIndex != pNextDirectTileEntity.TileIndex)
 		{
-			m_nTargetTileIndex = pNextDirectTileEnity.TileIndex;
+			m_nTargetTileIndex = pNextDirectTileEntity.TileIndex;
 		}
-		TargetPositionMove(E_EntityMoveState.eStart, pNextDirectTileEnity.transform.localPosition);
+		TargetPositionMove(E_EntityMoveState.eStart, pNextDirectTileEntity.transform.localPosition);
 		m_fMoveSpeed = 800;
 
 		pNowTileEntity.OwnerJewelEntity = null;
-		pNextDirectTileEnity.OwnerJewelEntity = this;
+		pNextDirectTileEntity.OwnerJewelEntity = this;
 	}
 
 	bool IsNextDirectMoveAble(CTileEntity pNowTileEntity, int nLevel)
@@ -973,7 +973,7 @@ public class CJewelEntity : CEntityBase
 		}
 
 
-		CTileEntity pNextDirectTileEnity = null;
+		CTileEntity pNextDirectTileEntity = null;
         // 포탈 타일이 아닐 경우
         if (pNowTileEntity.TileAreaInfo == null)
         {
@@ -985,7 +985,7 @@ public class CJewelEntity : CEntityBase
 				}
 			}
 
-            pNextDirectTileEnity = (CTileEntity)pNowTileEntity.GetNextDirectTileEnitity(nLevel);
+            pNextDirectTileEntity = pNowTileEntity.GetNextDirectTileEnitity(nLevel);
         }
         // 포탈 타일일 경우
         else
@@ -995,25 +995,25 @@ public class CJewelEntity : CEntityBase
 			{
 				Debug.LogError("Portal Tile Error");
 				pNowTileEntity.TileAreaInfo = null;
-				pNextDirectTileEnity = (CTileEntity)pNowTileEntity.GetNextDirectTileEnitity(nLevel);
+				pNextDirectTileEntity = pNowTileEntity.GetNextDirectTileEnitity(nLevel);
 			}
 			else
 			{
-				pNextDirectTileEnity = pCheckTileEntity;
+				pNextDirectTileEntity = pCheckTileEntity;
 			}
         }
 
-		if(pNextDirectTileEnity != null && pNextDirectTileEnity.AreaIndex != pNowTileEntity.AreaIndex)
+		if(pNextDirectTileEntity != null && pNextDirectTileEntity.AreaIndex != pNowTileEntity.AreaIndex)
 		{
-			if(pNowTileEntity.AreaIndex > pNextDirectTileEnity.AreaIndex)
+			if(pNowTileEntity.AreaIndex > pNextDirectTileEntity.AreaIndex)
 			{
 				return false;
 			}
 		}
 
-		if(pNextDirectTileEnity != null)
+		if(pNextDirectTileEntity != null)
 		{
-			if(CMapInfoManager.Get.GetTileInObstacleList(pNextDirectTileEnity.AreaIndex, pNextDirectTileEnity.TileIndex).Count > 0)
+			if(CMapInfoManager.Get.GetTileInObstacleList(pNextDirectTileEntity.AreaIndex, pNextDirectTileEntity.TileIndex).Count > 0)
 			{
 				if(CMapInfoManager.Get.IsLastCheckObstacleToEqualLayer(10, E_EqualState.eGreatThanEqual) == true)
 				{
@@ -1022,17 +1022,17 @@ public class CJewelEntity : CEntityBase
 			}
 		}
 
-		if(pNextDirectTileEnity != null && pNextDirectTileEnity.IsActive && pNextDirectTileEnity.OwnerJewelEntity == null)
+		if(pNextDirectTileEntity != null && pNextDirectTileEntity.IsActive && pNextDirectTileEntity.OwnerJewelEntity == null)
 		{
 			bState = true;
 
-			if(pNowTileEntity.AreaIndex != pNextDirectTileEnity.AreaIndex)
+			if(pNowTileEntity.AreaIndex != pNextDirectTileEntity.AreaIndex)
 			{
-				m_bTargetAreaIndex = pNextDirectTileEnity.AreaIndex;
+				m_nMoveTargetAreaIndex = pNextDirectTileEntity.AreaIndex;
 			}
-			if(pNowTileEntity.TileIndex != pNextDirectTileEnity.TileIndex)
+			if(pNowTileEntity.TileIndex != pNextDirectTileEntity.TileIndex)
 			{
-				m_nTargetTileIndex = pNextDirectTileEnity.TileIndex;
+				m_nTargetTileIndex = pNextDirectTileEntity.TileIndex;
 			}
 			
 			// 포탈 타일이 아닐 경우
@@ -1040,17 +1040,17 @@ public class CJewelEntity : CEntityBase
 			{
 				if(CMapInfoManager.Get.IsBomb(m_eCreateEntityObjectType) == false)
 				{
-					TargetPositionMove(E_EntityMoveState.eStart, pNextDirectTileEnity.transform.localPosition);
+					TargetPositionMove(E_EntityMoveState.eStart, pNextDirectTileEntity.transform.localPosition);
 				}
 				else
 				{
 					if(m_nBombCount <= 1)
 					{
-						TargetPositionMove(E_EntityMoveState.eBombChecking, pNextDirectTileEnity.transform.localPosition);
+						TargetPositionMove(E_EntityMoveState.eBombChecking, pNextDirectTileEntity.transform.localPosition);
 					}
 					else
 					{
-						TargetPositionMove(E_EntityMoveState.eStart, pNextDirectTileEnity.transform.localPosition);
+						TargetPositionMove(E_EntityMoveState.eStart, pNextDirectTileEntity.transform.localPosition);
 					}
 				}
 				
@@ -1058,17 +1058,17 @@ public class CJewelEntity : CEntityBase
 			// 포탈 타일일 경우
 			else
 			{
-				m_ePortatalDirection = pNowTileEntity.Direction[0];
-				m_ePortatalEndDirection = pNowTileEntity.TileAreaInfo.m_eDirection;
+				m_ePortalDirection = pNowTileEntity.Direction[0];
+				m_ePortalEndDirection = pNowTileEntity.TileAreaInfo.m_eDirection;
 
-				m_vPortalEndPosition = pNextDirectTileEnity.transform.localPosition;
+				m_vPortalEndPosition = pNextDirectTileEntity.transform.localPosition;
 
 				PortalPositionMove(E_EntityMoveState.ePortalMoveStart, true);
 			}
 			m_fMoveSpeed = 800;
 
 			pNowTileEntity.OwnerJewelEntity = null;
-			pNextDirectTileEnity.OwnerJewelEntity = this;
+			pNextDirectTileEntity.OwnerJewelEntity = this;
 		}
 
 		return bState;
@@ -1087,26 +1087,26 @@ public class CJewelEntity : CEntityBase
 
 
 		bool bState = true;
-		CTileEntity pTargetDirectTileEnity = null;
+		CTileEntity pTargetDirectTileEntity = null;
         // 포탈 타일일 경우
         if (pNowTileEntity.TileAreaInfo != null)
         {
-            pTargetDirectTileEnity = CMapInfoManager.Get.GetTileEntity(pNowTileEntity.TileAreaInfo.m_nAreaIndex, pNowTileEntity.TileAreaInfo.m_nTileIndex);
+            pTargetDirectTileEntity = CMapInfoManager.Get.GetTileEntity(pNowTileEntity.TileAreaInfo.m_nAreaIndex, pNowTileEntity.TileAreaInfo.m_nTileIndex);
         }
         // 포탈 타일이 아닐 경우
         else
         {
-			pTargetDirectTileEnity = (CTileEntity)pNowTileEntity.GetNextDirectTileEnitity(0);
+			pTargetDirectTileEntity = pNowTileEntity.GetNextDirectTileEnitity(0);
         }
 
-		if(pTargetDirectTileEnity != null)
+		if(pTargetDirectTileEntity != null)
 		{
-			if(pTargetDirectTileEnity.AreaIndex != pNowTileEntity.AreaIndex && pTargetDirectTileEnity.TileIndex > pNowTileEntity.TileIndex)
+			if(pTargetDirectTileEntity.AreaIndex != pNowTileEntity.AreaIndex && pTargetDirectTileEntity.TileIndex > pNowTileEntity.TileIndex)
 			{
 				return false;
 			}
 
-			if(CMapInfoManager.Get.GetTileInObstacleList(pTargetDirectTileEnity.AreaIndex, pTargetDirectTileEnity.TileIndex).Count > 0)
+			if(CMapInfoManager.Get.GetTileInObstacleList(pTargetDirectTileEntity.AreaIndex, pTargetDirectTileEntity.TileIndex).Count > 0)
 			{
 				if(CMapInfoManager.Get.IsLastCheckObstacleToEqualLayer(10, E_EqualState.eGreatThanEqual) == true)
 				{
@@ -1114,27 +1114,27 @@ public class CJewelEntity : CEntityBase
 				}					
 			}
 
-			if(bState && pTargetDirectTileEnity.IsActive == true)
+			if(bState && pTargetDirectTileEntity.IsActive == true)
 			{
-				if(pTargetDirectTileEnity.OwnerJewelEntity == null)
+				if(pTargetDirectTileEntity.OwnerJewelEntity == null)
 				{
 					bState = true;
 				}
 				else
 				{
-					if(pTargetDirectTileEnity.AreaIndex != pNowTileEntity.AreaIndex)
+					if(pTargetDirectTileEntity.AreaIndex != pNowTileEntity.AreaIndex)
 					{
-						CTileEntity pTringleCheck = pTargetDirectTileEnity.GetNextDirectTileEnitity(0);
-						if(pTringleCheck != null && pTringleCheck.AreaIndex == pNowTileEntity.AreaIndex && pTringleCheck.TileIndex == pNowTileEntity.TileIndex)
+						CTileEntity pTriangleCheck = pTargetDirectTileEntity.GetNextDirectTileEnitity(0);
+						if(pTriangleCheck != null && pTriangleCheck.AreaIndex == pNowTileEntity.AreaIndex && pTriangleCheck.TileIndex == pNowTileEntity.TileIndex)
 						{
 							return false;
 						}
 					}
 
-					bState = IsNextDirectToEndNextLineMoveAble(pTargetDirectTileEnity, false);
+					bState = IsNextDirectToEndNextLineMoveAble(pTargetDirectTileEntity, false);
 				}
 			}
-			else if(bState && pTargetDirectTileEnity.IsActive == false)
+			else if(bState && pTargetDirectTileEntity.IsActive == false)
 			{
 				bState = false;
 			}
@@ -1315,7 +1315,7 @@ public class CJewelEntity : CEntityBase
 	{
         //폭파 이펙트 생성
         float fScale = 1.0f;
-        if (m_nBbombStartRange >= 1)
+        if (m_nBombStartRange >= 1)
         {
             fScale = 2;
         }
@@ -1327,15 +1327,15 @@ public class CJewelEntity : CEntityBase
 		bool bScoreAdded = false;
 
 		
-		List<CJewelEntity> lstSpiderWebArea = new List<CJewelEntity>();
+		List<CJewelEntity> lstBombAreaJewel = new List<CJewelEntity>();
 		
 
 		int nXTileIndex = m_nTileIndex % CMapInfoManager.Get.TileLength;
 		int nYTileIndex = m_nTileIndex / CMapInfoManager.Get.TileLength;
 
-		for(int x = -m_nBbombStartRange; x <= m_nBbombStartRange; x++)
+		for(int x = -m_nBombStartRange; x <= m_nBombStartRange; x++)
 		{
-			for(int y = -m_nBbombStartRange; y <= m_nBbombStartRange; y++)
+			for(int y = -m_nBombStartRange; y <= m_nBombStartRange; y++)
 			{
 				int nXIndex = nXTileIndex + x;
 				int nYIndex = nYTileIndex + y;
@@ -1393,7 +1393,7 @@ public class CJewelEntity : CEntityBase
 					}
 
 
-					lstSpiderWebArea.Add(pJewelEntity);
+					lstBombAreaJewel.Add(pJewelEntity);
 
 					
 					if(pJewelEntity.IsActive == true)
@@ -1443,7 +1443,7 @@ public class CJewelEntity : CEntityBase
 
 		if(bFillChangeStart == true)
 		{
-			foreach(CJewelEntity pJewelEntity in lstSpiderWebArea)
+			foreach(CJewelEntity pJewelEntity in lstBombAreaJewel)
 			{
 				((CSceneInGame)CSceneManager.Get.CurrentScene).CreateObstacle(pJewelEntity.AreaIndex, pJewelEntity.TileIndex, E_EntityObjectType.eFillFloor);
 			}
@@ -1516,7 +1516,7 @@ public class CJewelEntity : CEntityBase
 			}break;
 			case E_JewelSuccessType.eDoubleLine3Length:
 			{
-				ResetEntity(GetBoubleBombObjectType());
+				ResetEntity(GetDoubleBombObjectType());
 
 			
 				if(m_bFillQuestStart == true)
@@ -1566,7 +1566,7 @@ public class CJewelEntity : CEntityBase
 		return bCheck;
 	}
 
-	public bool m_bBBombEnding = false;
+	public bool m_bBombEnding = false;
 
 	public float m_fBombDelayTick = 0;
 
@@ -1604,16 +1604,16 @@ public class CJewelEntity : CEntityBase
 		get { return m_bArrideAddActiveJewelStart; }
 		set { m_bArrideAddActiveJewelStart = value; }
 	}
-	float m_fArrrideAddActiveCheckTick = 0.0f;
+	float m_fArrideAddActiveCheckTick = 0.0f;
 	void Update()
 	{
 		if(m_bArrideAddActiveJewelStart == true)
 		{
-			m_fArrrideAddActiveCheckTick += Time.deltaTime;
-			if(m_fArrrideAddActiveCheckTick >= 0.1f)
+			m_fArrideAddActiveCheckTick += Time.deltaTime;
+			if(m_fArrideAddActiveCheckTick >= 0.1f)
 			{
 				m_bArrideAddActiveJewelStart = false;
-				m_fArrrideAddActiveCheckTick = 0.0f;
+				m_fArrideAddActiveCheckTick = 0.0f;
 				CMapInfoManager.Get.AddActEntity(this);
 				CMapInfoManager.Get.CheckStarItemArrideQuest(this);
 			}
@@ -1972,7 +1972,7 @@ public class CJewelEntity : CEntityBase
 			}
 			case E_EntityMoveState.eBombChecking:
 			{
-				if(m_bBBombEnding == true)
+				if(m_bBombEnding == true)
 				{
 					m_fBombDelayTick += Time.deltaTime;
 					if(m_fBombDelayTick <= 1)
@@ -2017,7 +2017,7 @@ public class CJewelEntity : CEntityBase
 				}
 
 				
-				if(m_bBBombEnding == true)
+				if(m_bBombEnding == true)
 				{
 					if(bStateCheck == false)
 					{
@@ -2026,14 +2026,14 @@ public class CJewelEntity : CEntityBase
 					}
 					else
 					{
-						m_bBBombEnding = false;
+						m_bBombEnding = false;
 					}
 				}
 				else
 				{
 					if(bStateCheck == false)
 					{
-						m_bBBombEnding = true;
+						m_bBombEnding = true;
 					}
 				}
 			}break;
