@@ -1877,7 +1877,7 @@ public class CJewelEntity : CEntityBase
 							{
 								if(pSceneInGame != null)
 								{
-									pSceneInGame.IsDestoryObstacleQuestStart = true;
+									pSceneInGame.IsDestroyObstacleQuestStart = true;
 								}
 							}
 						}
@@ -2122,7 +2122,7 @@ public class CJewelEntity : CEntityBase
 					{
 						if(pSceneInGame != null)
 						{
-							pSceneInGame.IsDestoryObstacleQuestStart = true;
+							pSceneInGame.IsDestroyObstacleQuestStart = true;
 						}
 					}
 				}

@@ -309,7 +309,7 @@ public class CObstacleEntity : CEntityBase
                 {
                     if (m_eCreateEntityObjectType == E_EntityObjectType.eInfectionIceFloor || m_eCreateEntityObjectType == E_EntityObjectType.eInfectionBlockingFloor)
                     {
-                        ((CSceneInGame)CSceneManager.Get.CurrentScene).DestoryObstacleQuestCunt++;
+                        ((CSceneInGame)CSceneManager.Get.CurrentScene).DestroyObstacleQuestCount++;
                     }
                 }
             }

@@ -4583,7 +4583,7 @@ public class CMapInfoManager : MonoBehaviour
         {
             if(Get.m_pNowQuest.TargetEntityObjType == E_EntityObjectType.eInfectionIceFloor || Get.m_pNowQuest.TargetEntityObjType == E_EntityObjectType.eInfectionBlockingFloor)
             {
-                ((CSceneInGame)CSceneManager.Get.CurrentScene).DestoryObstacleQuestCunt++;
+                ((CSceneInGame)CSceneManager.Get.CurrentScene).DestroyObstacleQuestCount++;
             }
         }
 

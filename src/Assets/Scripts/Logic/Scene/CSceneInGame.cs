@@ -57,14 +57,14 @@ public class CSceneInGame : CSceneBase {
 
 	private int m_nQuestMaxCount = 0;
 
-    private bool m_bDestoryObstacleQuestStart = false;
-    private int m_nDestoryObstacleQuestCunt = 0;
+    private bool m_bDestroyObstacleQuestStart = false;
+    private int m_nDestroyObstacleQuestCount = 0;
 
     public bool m_bTestMove = false;
     private bool m_bMoveUpdate = true;
     private int m_nEndCreateCount = 1;
 
-    private bool m_bShutffleCheck = false;
+    private bool m_bShuffleCheck = false;
     private float m_fShuffleTick = 0.0f;
     private float m_fMoveUpdateTick = 0.0f;
     private bool m_bScaleAble = false;
@@ -75,13 +75,13 @@ public class CSceneInGame : CSceneBase {
     private int m_nLastAddScore = 500;
 
     public int QuestMaxCount { get { return m_nQuestMaxCount; } }
-    public bool IsDestoryObstacleQuestStart {
-        get { return m_bDestoryObstacleQuestStart; }
-        set { m_bDestoryObstacleQuestStart = value; }
+    public bool IsDestroyObstacleQuestStart {
+        get { return m_bDestroyObstacleQuestStart; }
+        set { m_bDestroyObstacleQuestStart = value; }
 	}
-    public int DestoryObstacleQuestCunt {
-        get { return m_nDestoryObstacleQuestCunt; }
-        set { m_nDestoryObstacleQuestCunt = value; }
+    public int DestroyObstacleQuestCount {
+        get { return m_nDestroyObstacleQuestCount; }
+        set { m_nDestroyObstacleQuestCount = value; }
     }
     public CUIInGameManager UIInGameManager {
         get { return m_pMainInGameUI; }
@@ -227,13 +227,13 @@ public class CSceneInGame : CSceneBase {
     }
 
 	public CEffectEntity CreateRandomEffect() {
-		string paryicleName = "ProjectData/UI/UIEntity/Effect/DestroryEffect_A";
+		string particleName = "ProjectData/UI/UIEntity/Effect/DestroryEffect_A";
 		int index = Random.Range(0, 100);
 		if (index >= 30) {
-			paryicleName = "ProjectData/UI/UIEntity/Effect/DestroryEffect_B";
+			particleName = "ProjectData/UI/UIEntity/Effect/DestroryEffect_B";
 		}
-		GameObject pParicleEffect = UnityEngine.Resources.Load(paryicleName) as GameObject;
-		GameObject CreateObject = m_pMainInGameUI.AddInGameEntityUI(E_EntityKind.eEffect, pParicleEffect, Vector3.zero);
+		GameObject pParticleEffect = UnityEngine.Resources.Load(particleName) as GameObject;
+		GameObject CreateObject = m_pMainInGameUI.AddInGameEntityUI(E_EntityKind.eEffect, pParticleEffect, Vector3.zero);
 
         CEffectEntity pEffectEntity = CreateObject.GetComponent<CEffectEntity>();
         CreateObject.SetActive(false);
@@ -308,21 +308,21 @@ public class CSceneInGame : CSceneBase {
             GameObject pParent = CUIManager.Get.CreateSubUI("UISpecialEntitySlot");
             GameObject pCreateObject = m_pMainInGameUI.AddInGameEntityUI(E_EntityKind.eJewel, pParent, pJewelCreator.CreatorWorldPos);
 
-            CJewelEntity pJewelEntit = pCreateObject.AddComponent<CJewelEntity>();
-            pJewelEntit.InitJewelEntity(pJewelCreator.CreateEntityObjectType, pJewelCreator.BlockAreaIndex, pJewelCreator.TileIndex, 0);
-            pJewelEntit.InitTimerCountJewel(pJewelCreator.TurnCount);
-            if (CMapInfoManager.Get.IsBomb(pJewelEntit.EntityObjectType)) {
-				pJewelEntit.BombCount = 2;
+            CJewelEntity pJewelEntity = pCreateObject.AddComponent<CJewelEntity>();
+            pJewelEntity.InitJewelEntity(pJewelCreator.CreateEntityObjectType, pJewelCreator.BlockAreaIndex, pJewelCreator.TileIndex, 0);
+            pJewelEntity.InitTimerCountJewel(pJewelCreator.TurnCount);
+            if (CMapInfoManager.Get.IsBomb(pJewelEntity.EntityObjectType)) {
+				pJewelEntity.BombCount = 2;
 			}
             pCreateObject.name = "Jewel_" + pJewelCreator.BlockAreaIndex.ToString();
-            CMapInfoManager.Get.AddJewelEntity(pJewelCreator.BlockAreaIndex, pJewelEntit);
+            CMapInfoManager.Get.AddJewelEntity(pJewelCreator.BlockAreaIndex, pJewelEntity);
 
             CTileEntity pTileEntity = CMapInfoManager.Get.GetTileEntity(pJewelCreator.BlockAreaIndex, pJewelCreator.TileIndex);
             if (pTileEntity == null) {
                 Debug.LogError("pTileEntity == null");
                 continue;
             }
-            pTileEntity.OwnerJewelEntity = pJewelEntit;
+            pTileEntity.OwnerJewelEntity = pJewelEntity;
         }
         yield return true;
     }
@@ -339,13 +339,13 @@ public class CSceneInGame : CSceneBase {
                     if (Obs.CreateEntityObjectType == E_EntityObjectType.eBlockingMoveAbleStone) {
                         Level = Obs.Level;
                     }
-                    CJewelEntity pJewelEntit = pCreateObject.AddComponent<CJewelEntity>();
-                    pJewelEntit.InitJewelEntity(Obs.CreateEntityObjectType, pObstacleCreator.BlockAreaIndex, pObstacleCreator.TileIndex, Level);
+                    CJewelEntity pJewelEntity = pCreateObject.AddComponent<CJewelEntity>();
+                    pJewelEntity.InitJewelEntity(Obs.CreateEntityObjectType, pObstacleCreator.BlockAreaIndex, pObstacleCreator.TileIndex, Level);
                     pCreateObject.name = "Jewel_" + pObstacleCreator.BlockAreaIndex.ToString();
-                    CMapInfoManager.Get.AddJewelEntity(pObstacleCreator.BlockAreaIndex, pJewelEntit);
+                    CMapInfoManager.Get.AddJewelEntity(pObstacleCreator.BlockAreaIndex, pJewelEntity);
 
                     if (CMapInfoManager.Get.m_pNowQuest.QuestCondition == E_QuestCondition.eObstacleMove) {
-                        if (pJewelEntit.EntityObjectType == E_EntityObjectType.eMovingItem) {
+                        if (pJewelEntity.EntityObjectType == E_EntityObjectType.eMovingItem) {
                             m_nQuestMaxCount += 1;
                         }
                     }
@@ -355,10 +355,10 @@ public class CSceneInGame : CSceneBase {
                         Debug.LogError("pTileEntity == null");
                         continue;
                     }
-                    pTileEntity.OwnerJewelEntity = pJewelEntit;
+                    pTileEntity.OwnerJewelEntity = pJewelEntity;
 
                     if (Obs.CreateEntityObjectType == E_EntityObjectType.eBlockingMoveAbleStone) {
-                        CMapInfoManager.Get.BlockingMoveAbleStoneJewelEntity.Add(pJewelEntit);
+                        CMapInfoManager.Get.BlockingMoveAbleStoneJewelEntity.Add(pJewelEntity);
                     }
                 } else {
                     GameObject pParent = CUIManager.Get.CreateSubUI("UINormalEntitySlot");
@@ -438,17 +438,17 @@ public class CSceneInGame : CSceneBase {
 
                             GameObject pParent = CUIManager.Get.CreateSubUI("UISpecialEntitySlot");
                             GameObject pCreateObject = m_pMainInGameUI.AddInGameEntityUI(E_EntityKind.eJewel, pParent, pJewelCreator.CreatorWorldPos);
-                            CJewelEntity pJewelEntit = pCreateObject.AddComponent<CJewelEntity>();
-                            pJewelEntit.InitJewelEntity(pJewelCreator.CreateEntityObjectType, pTileData.m_nAreaIndex, pTileData.m_nTileIndex, 0);
+                            CJewelEntity pJewelEntity = pCreateObject.AddComponent<CJewelEntity>();
+                            pJewelEntity.InitJewelEntity(pJewelCreator.CreateEntityObjectType, pTileData.m_nAreaIndex, pTileData.m_nTileIndex, 0);
                             pCreateObject.name = "Jewel_" + pTileData.m_nAreaIndex.ToString();
-                            CMapInfoManager.Get.AddJewelEntity(pTileData.m_nAreaIndex, pJewelEntit);
+                            CMapInfoManager.Get.AddJewelEntity(pTileData.m_nAreaIndex, pJewelEntity);
 
                             CTileEntity pTileEntity = CMapInfoManager.Get.GetTileEntity(pTileData.m_nAreaIndex, pTileData.m_nTileIndex);
                             if (pTileEntity == null) {
                                 Debug.LogError("pTileEntity == null");
                                 continue;
                             }
-                            pTileEntity.OwnerJewelEntity = pJewelEntit;
+                            pTileEntity.OwnerJewelEntity = pJewelEntity;
                         }
                     }
                 }
@@ -545,18 +545,18 @@ public class CSceneInGame : CSceneBase {
     }
 
     private bool IsEqualLineAndOneTimeLength(int nStartTile, int nNextTile) {
-        int StartTileUp = nStartTile % CMapInfoManager.Get.TileLength;
-        int StartTileDown = nStartTile / CMapInfoManager.Get.TileLength;
+        int StartTileX = nStartTile % CMapInfoManager.Get.TileLength;
+        int StartTileY = nStartTile / CMapInfoManager.Get.TileLength;
 
-        int NextTileUp = nNextTile % CMapInfoManager.Get.TileLength;
-        int NextTileDown = nNextTile / CMapInfoManager.Get.TileLength;
+        int NextTileX = nNextTile % CMapInfoManager.Get.TileLength;
+        int NextTileY = nNextTile / CMapInfoManager.Get.TileLength;
 
-        if (StartTileUp == NextTileUp) {
-            if (Mathf.Abs(StartTileDown - NextTileDown) == 1) {
+        if (StartTileX == NextTileX) {
+            if (Mathf.Abs(StartTileY - NextTileY) == 1) {
                 return true;
             }
-        } else if (StartTileDown == NextTileDown) {
-            if (Mathf.Abs(StartTileUp - NextTileUp) == 1) {
+        } else if (StartTileY == NextTileY) {
+            if (Mathf.Abs(StartTileX - NextTileX) == 1) {
                 return true;
             }
         }
@@ -624,13 +624,13 @@ public class CSceneInGame : CSceneBase {
                 if (CMapInfoManager.Get.m_pNowQuest.QuestCondition == E_QuestCondition.eObstacleDestroy) {
                     if (CMapInfoManager.Get.m_pNowQuest.TargetEntityObjType == E_EntityObjectType.eInfectionIceFloor 
                     || CMapInfoManager.Get.m_pNowQuest.TargetEntityObjType == E_EntityObjectType.eInfectionBlockingFloor) {
-						if (m_bDestoryObstacleQuestStart) {
-                            m_bDestoryObstacleQuestStart = false;
-                            if (m_nDestoryObstacleQuestCunt == 0) {
+						if (m_bDestroyObstacleQuestStart) {
+                            m_bDestroyObstacleQuestStart = false;
+                            if (m_nDestroyObstacleQuestCount == 0) {
                                 CreateRandomObstacle();
                             }
                         }
-                        m_nDestoryObstacleQuestCunt = 0;
+                        m_nDestroyObstacleQuestCount = 0;
                     }
                 }
             }
@@ -895,9 +895,9 @@ public class CSceneInGame : CSceneBase {
         E_EntityObjectType eChangeJewel = E_EntityObjectType.eNone;
         CMapInfoManager.Get.ActProjectileCount = lstResult.Count;
         int nIndex = 0;
-        foreach (CJewelEntity pJewelEntity2 in lstResult) {
+        foreach (CJewelEntity pTargetJewelEntity in lstResult) {
             eChangeJewel = eRemoveType;
-            Vector3 vTargetPosition = pJewelEntity2.transform.localPosition;
+            Vector3 vTargetPosition = pTargetJewelEntity.transform.localPosition;
 
             CProjectileEntity pProjectile = null;
 
@@ -907,16 +907,16 @@ public class CSceneInGame : CSceneBase {
 				eChangeJewel = CMapInfoManager.Get.RandomCnangeLine_HV(eRemoveType);
 			} else if (CMapInfoManager.Get.IsTimer(eRemoveType)) {
 				eChangeJewel = CMapInfoManager.Get.ChangeTimerJewelToNormalJewel(eRemoveType);
-			} else if (CMapInfoManager.Get.IsLine4_HorV(pJewelEntity2.EntityObjectType) || CMapInfoManager.Get.IsBomb(pJewelEntity2.EntityObjectType)) {
-				eChangeJewel = pJewelEntity2.EntityObjectType;
+			} else if (CMapInfoManager.Get.IsLine4_HorV(pTargetJewelEntity.EntityObjectType) || CMapInfoManager.Get.IsBomb(pTargetJewelEntity.EntityObjectType)) {
+				eChangeJewel = pTargetJewelEntity.EntityObjectType;
 			}
             pProjectile.ChangeType = eChangeJewel;
             if (CMapInfoManager.Get.IsBomb(eChangeJewel)) {
-                pJewelEntity2.BombCount = 2;
+                pTargetJewelEntity.BombCount = 2;
             }
-            pProjectile.SetEqualJewlMoveBomb(pJewelEntity2.AreaIndex, pJewelEntity2.TileIndex, vTargetPosition, eChangeJewel, nIndex);
-            if (nTileIndex == pJewelEntity2.TileIndex) {
-                pProjectile.m_pEqualBombJewel = pJewelEntity2;
+            pProjectile.SetEqualJewlMoveBomb(pTargetJewelEntity.AreaIndex, pTargetJewelEntity.TileIndex, vTargetPosition, eChangeJewel, nIndex);
+            if (nTileIndex == pTargetJewelEntity.TileIndex) {
+                pProjectile.m_pEqualBombJewel = pTargetJewelEntity;
 			}
 
             if (bMoveAbleTile) {
@@ -1046,66 +1046,66 @@ public class CSceneInGame : CSceneBase {
             eFirstDir = E_Direction.eLeft;
             eSecondDir = E_Direction.eRight;
         }
-        int CrossCounteCheck = -1;
+        int nLine3x3BombIndex = -1;
         if (nState == 0) {
-            CrossCounteCheck = 0;
+            nLine3x3BombIndex = 0;
         } else {
-            CrossCounteCheck = 2;
+            nLine3x3BombIndex = 2;
         }
         if (m_pBombCreateInfo == null) {
             Debug.LogError("m_pBombCreateInfo == null");
             return;
         }
-        CProjectileEntity ePojectileEntity = CMapInfoManager.Get.CreateProjectile(E_ProjectileKind.e3x3LineStraightStart, m_pBombCreateInfo.m_nAreaIndex, m_pBombCreateInfo.m_vStart, CrossCounteCheck);
-        ePojectileEntity.SetDirectBomb(m_pBombCreateInfo.m_nAreaIndex, m_pBombCreateInfo.m_nTileIndex, eFirstDir, false);
-        ePojectileEntity.IsActive = true;
+        CProjectileEntity pProjectileEntity = CMapInfoManager.Get.CreateProjectile(E_ProjectileKind.e3x3LineStraightStart, m_pBombCreateInfo.m_nAreaIndex, m_pBombCreateInfo.m_vStart, nLine3x3BombIndex);
+        pProjectileEntity.SetDirectBomb(m_pBombCreateInfo.m_nAreaIndex, m_pBombCreateInfo.m_nTileIndex, eFirstDir, false);
+        pProjectileEntity.IsActive = true;
 
         if (nState == 0) {
-            CrossCounteCheck = 1;
+            nLine3x3BombIndex = 1;
         } else {
-            CrossCounteCheck = 3;
+            nLine3x3BombIndex = 3;
         }
-        CProjectileEntity eSecondPojectileEntity = CMapInfoManager.Get.CreateProjectile(E_ProjectileKind.e3x3LineStraightStart, m_pBombCreateInfo.m_nAreaIndex, m_pBombCreateInfo.m_vStart, CrossCounteCheck);
-        eSecondPojectileEntity.SetDirectBomb(m_pBombCreateInfo.m_nAreaIndex, m_pBombCreateInfo.m_nTileIndex, eSecondDir, false);
-        eSecondPojectileEntity.IsActive = true;
+        CProjectileEntity pSecondProjectileEntity = CMapInfoManager.Get.CreateProjectile(E_ProjectileKind.e3x3LineStraightStart, m_pBombCreateInfo.m_nAreaIndex, m_pBombCreateInfo.m_vStart, nLine3x3BombIndex);
+        pSecondProjectileEntity.SetDirectBomb(m_pBombCreateInfo.m_nAreaIndex, m_pBombCreateInfo.m_nTileIndex, eSecondDir, false);
+        pSecondProjectileEntity.IsActive = true;
 
         if (nState != 0) {
             m_pBombCreateInfo = null;
         }
     }
 
-	public void ShutffleStart() {
+	public void ShuffleStart() {
         m_pMainInGameUI.SetShuffleState(true);
         List<CEntityBase> lstEntityBase = CMapInfoManager.Get.GetJewelEntityList(CMapInfoManager.Get.CurrentStageData.m_nNowPlayBlock);
         foreach (CEntityBase pEntityBase in lstEntityBase) {
             CJewelEntity pJewelEntity = pEntityBase as CJewelEntity;
             if (pJewelEntity == null) {
-                Debug.LogError("AllJewelShutffle()::pJewelEntity == null");
+                Debug.LogError("AllJewelShuffle()::pJewelEntity == null");
                 continue;
             }
             pJewelEntity.MoveState = E_EntityMoveState.eShutffleStart;
         }
     }
 
-    public void ShutffleEnd() {
+    public void ShuffleEnd() {
         List<CEntityBase> lstEntityBase = CMapInfoManager.Get.GetJewelEntityList(CMapInfoManager.Get.CurrentStageData.m_nNowPlayBlock);
         foreach (CEntityBase pEntityBase in lstEntityBase) {
             CJewelEntity pJewelEntity = pEntityBase as CJewelEntity;
             if (pJewelEntity == null) {
-                Debug.LogError("AllJewelShutffle()::pJewelEntity == null");
+                Debug.LogError("AllJewelShuffle()::pJewelEntity == null");
                 continue;
             }
             pJewelEntity.SetScale(1.0f);
         }
     }
 
-    public void AllJewelShutffle() {
-        Debug.LogWarning("AllJewelShutffle()");
+    public void AllJewelShuffle() {
+        Debug.LogWarning("AllJewelShuffle()");
         List<CEntityBase> lstEntityBase = CMapInfoManager.Get.GetJewelEntityList(CMapInfoManager.Get.CurrentStageData.m_nNowPlayBlock);
         foreach (CEntityBase pEntityBase in lstEntityBase) {
             CJewelEntity pJewelEntity = pEntityBase as CJewelEntity;
             if (pJewelEntity == null) {
-                Debug.LogError("AllJewelShutffle()::pJewelEntity == null");
+                Debug.LogError("AllJewelShuffle()::pJewelEntity == null");
                 continue;
             }
 
@@ -1150,8 +1150,8 @@ public class CSceneInGame : CSceneBase {
         GameObject pCreateObject = (GameObject)Resources.Load(effectPath);
         GameObject pEffect = m_pMainInGameUI.AddInGameEntityUI(E_EntityKind.eEffect, pCreateObject, Vector3.zero);
         pEffect.transform.localPosition = vStart;
-        CScaleEffect pSclaseEffect = pEffect.GetComponent<CScaleEffect>();
-        if (pSclaseEffect != null) {
+        CScaleEffect pScaleEffect = pEffect.GetComponent<CScaleEffect>();
+        if (pScaleEffect != null) {
         }
     }
 
@@ -1224,7 +1224,7 @@ public class CSceneInGame : CSceneBase {
         m_nSuccessState = 1;
     }
 
-    private void Updtate_JewelCreator() {
+    private void Update_JewelCreator() {
         if (CMapInfoManager.Get.CurrentStageData.m_pRandomCreateMng.m_lstRandomJewel.Count <= 0) {
             return;
         }
@@ -1250,7 +1250,7 @@ public class CSceneInGame : CSceneBase {
 
             GameObject pParent = CUIManager.Get.CreateSubUI("UISpecialEntitySlot");
             GameObject pCreateObject = m_pMainInGameUI.AddInGameEntityUI(E_EntityKind.eJewel, pParent, pJewelCreator.CreatorWorldPos);
-            CJewelEntity pJewelEntit = pCreateObject.AddComponent<CJewelEntity>();
+            CJewelEntity pJewelEntity = pCreateObject.AddComponent<CJewelEntity>();
             E_EntityObjectType eEntityType = pJewelCreator.CreateEntityObjectType;
             if(pJewelCreator.CreateEntityObjectType == E_EntityObjectType.eNone) {
 				eEntityType = CMapInfoManager.Get.CurrentStageData.m_pRandomCreateMng.GetRandomJewel();
@@ -1258,18 +1258,18 @@ public class CSceneInGame : CSceneBase {
                     Debug.LogError("eEntityType == " + eEntityType);
                 }
 			}
-            pJewelEntit.InitJewelEntity(eEntityType, pJewelCreator.BlockAreaIndex, pJewelCreator.TileIndex, 0);
+            pJewelEntity.InitJewelEntity(eEntityType, pJewelCreator.BlockAreaIndex, pJewelCreator.TileIndex, 0);
             pCreateObject.name = "Jewel_" + pJewelCreator.BlockAreaIndex.ToString();
-            CMapInfoManager.Get.AddJewelEntity(pJewelCreator.BlockAreaIndex, pJewelEntit);
-            pJewelEntit.TargetPositionMove(E_EntityMoveState.eStart, pTileEntity.transform.localPosition);
-            pJewelEntit.MoveSpeed = 800.0f;
-            pJewelEntit.PlayCreating();
-            pTileEntity.OwnerJewelEntity = pJewelEntit;
+            CMapInfoManager.Get.AddJewelEntity(pJewelCreator.BlockAreaIndex, pJewelEntity);
+            pJewelEntity.TargetPositionMove(E_EntityMoveState.eStart, pTileEntity.transform.localPosition);
+            pJewelEntity.MoveSpeed = 800.0f;
+            pJewelEntity.PlayCreating();
+            pTileEntity.OwnerJewelEntity = pJewelEntity;
         }
     }
 
 
-	private bool IsMoveAbleParentTiileCheck(CTileEntity pParentTileEntity) {
+	private bool IsMoveAbleParentTileCheck(CTileEntity pParentTileEntity) {
         bool bResult = true;
 
         if (pParentTileEntity == null) {
@@ -1286,7 +1286,7 @@ public class CSceneInGame : CSceneBase {
         }
 
         if (pParentTileEntity.OwnerJewelEntity == null) {
-            bResult = IsMoveAbleParentTiileCheck(pParentTileEntity.ParentTiileEntity);
+            bResult = IsMoveAbleParentTileCheck(pParentTileEntity.ParentTiileEntity);
         } else {
             bResult = false;
             if (pParentTileEntity.AreaIndex != CMapInfoManager.Get.CurrentStageData.m_nNowPlayBlock) {
@@ -1300,7 +1300,7 @@ public class CSceneInGame : CSceneBase {
 
     private bool IsMoveAbleObParentLine(CTileEntity pParentTileEntity) {
         bool bResult = true;
-        bResult = IsMoveAbleParentTiileCheck(pParentTileEntity);
+        bResult = IsMoveAbleParentTileCheck(pParentTileEntity);
         return bResult;
     }
 
@@ -1327,18 +1327,18 @@ public class CSceneInGame : CSceneBase {
             }
         }
         if (pNextTileEntity != null && pNextTileEntity.IsActive && pNextTileEntity.OwnerJewelEntity == null) {
-            CTileEntity pTargetTileEntity2 = pNextTileEntity.GetNextDirectTileEnitity(0);
-            if (pTargetTileEntity2 != null && pTargetTileEntity2.IsActive) {
-                if (pTargetTileEntity2.OwnerJewelEntity != null && !pTargetTileEntity2.OwnerJewelEntity.IsActive) {
+            CTileEntity pAfterNextTileEntity = pNextTileEntity.GetNextDirectTileEnitity(0);
+            if (pAfterNextTileEntity != null && pAfterNextTileEntity.IsActive) {
+                if (pAfterNextTileEntity.OwnerJewelEntity != null && !pAfterNextTileEntity.OwnerJewelEntity.IsActive) {
                     pMoveAbleTileEntity = pNextTileEntity;
-                } else if (pTargetTileEntity2.OwnerJewelEntity == null)  {
+                } else if (pAfterNextTileEntity.OwnerJewelEntity == null)  {
                     pMoveAbleTileEntity = pNextTileEntity;
                 }
             }
 
-            if (pTargetTileEntity2 != null && !pTargetTileEntity2.IsActive) {
+            if (pAfterNextTileEntity != null && !pAfterNextTileEntity.IsActive) {
                 pMoveAbleTileEntity = pNextTileEntity;
-            } else if (pTargetTileEntity2 == null) {
+            } else if (pAfterNextTileEntity == null) {
                 pMoveAbleTileEntity = pNextTileEntity;
             }
         }
@@ -1763,7 +1763,7 @@ public class CSceneInGame : CSceneBase {
         }
     }
 
-    private bool IsNextMoveToLineStraightSucces(CJewelEntity pCenterEntity, E_Direction eDir, List<CJewelEntity> lstResult) {
+    private bool IsNextMoveToLineStraightSuccess(CJewelEntity pCenterEntity, E_Direction eDir, List<CJewelEntity> lstResult) {
         if (pCenterEntity.EntityObjectType == E_EntityObjectType.eBlockingMoveAbleStone || pCenterEntity.EntityObjectType == E_EntityObjectType.eMovingItem) {
 			return false;
 		}
@@ -1879,10 +1879,10 @@ public class CSceneInGame : CSceneBase {
         return bResult;
     }
 
-    private bool IsSuccessHLine(CJewelEntity pCenterEntity, int nNextArea, int nNextTile, int nAccoundLength, int nAccountEndLength, int nCheckLength, List<CJewelEntity> lstResult) {
+    private bool IsSuccessHLine(CJewelEntity pCenterEntity, int nNextArea, int nNextTile, int nAccountLength, int nAccountEndLength, int nCheckLength, List<CJewelEntity> lstResult) {
         E_EntityObjectType eType = pCenterEntity.EntityObjectType;
 
-        int nTileStartIndex = nNextTile - nAccoundLength;
+        int nTileStartIndex = nNextTile - nAccountLength;
         int nTileEndIndex = nNextTile + nAccountEndLength;
         if (nTileStartIndex < 0) {
             nTileStartIndex = 0;
@@ -1890,15 +1890,15 @@ public class CSceneInGame : CSceneBase {
         if (nTileEndIndex > 80) {
             nTileEndIndex = 80;
         }
-        int nNextTileHorizaontal = nNextTile / CMapInfoManager.Get.TileLength;
+        int nNextTileHorizontal = nNextTile / CMapInfoManager.Get.TileLength;
         int nCheckCount = 0;
         while (true) {
             if (nCheckCount >= 100) {
                 Debug.LogError("nCheckCount >= 100");
                 break;
             }
-            int nTileHorizaontal = nTileStartIndex / CMapInfoManager.Get.TileLength;
-            if (nTileHorizaontal != nNextTileHorizaontal) {
+            int nTileHorizontal = nTileStartIndex / CMapInfoManager.Get.TileLength;
+            if (nTileHorizontal != nNextTileHorizontal) {
                 ++nCheckCount;
                 ++nTileStartIndex;
                 continue;
@@ -1911,8 +1911,8 @@ public class CSceneInGame : CSceneBase {
                 Debug.LogError("nCheckCount >= 100");
                 break;
             }
-            int nTileHorizaontal = nTileEndIndex / CMapInfoManager.Get.TileLength;
-            if (nTileHorizaontal != nNextTileHorizaontal) {
+            int nTileHorizontal = nTileEndIndex / CMapInfoManager.Get.TileLength;
+            if (nTileHorizontal != nNextTileHorizontal) {
                 ++nCheckCount;
                 --nTileEndIndex;
                 continue;
@@ -1969,9 +1969,9 @@ public class CSceneInGame : CSceneBase {
         return false;
     }
 
-    private bool IsSuccessVLine(CJewelEntity pCenterEntity, int nNextArea, int nNextTile, int nAccoundLength, int nAccountEndLength, int nCheckLength, List<CJewelEntity> lstResult) {
+    private bool IsSuccessVLine(CJewelEntity pCenterEntity, int nNextArea, int nNextTile, int nAccountLength, int nAccountEndLength, int nCheckLength, List<CJewelEntity> lstResult) {
         E_EntityObjectType eType = pCenterEntity.EntityObjectType;
-        int nTileStartIndex = nNextTile - (nAccoundLength * CMapInfoManager.Get.TileLength);
+        int nTileStartIndex = nNextTile - (nAccountLength * CMapInfoManager.Get.TileLength);
         int nTileEndIndex = nNextTile + (nAccountEndLength * CMapInfoManager.Get.TileLength);
         if (nTileStartIndex < 0) {
             nTileStartIndex = nNextTile % CMapInfoManager.Get.TileLength;
@@ -2045,7 +2045,7 @@ public class CSceneInGame : CSceneBase {
                     case (E_Direction.eLeft):
                         if (!bResult) {
                             lstResult.Clear();
-                            bResult = IsNextMoveToLineStraightSucces(pEntity, eDir, lstResult);
+                            bResult = IsNextMoveToLineStraightSuccess(pEntity, eDir, lstResult);
                             if (!bResult) {
                                 lstResult.Clear();
                             }
@@ -2054,7 +2054,7 @@ public class CSceneInGame : CSceneBase {
                     case (E_Direction.eRight):
                         if (!bResult) {
                             lstResult.Clear();
-                            bResult = IsNextMoveToLineStraightSucces(pEntity, eDir, lstResult);
+                            bResult = IsNextMoveToLineStraightSuccess(pEntity, eDir, lstResult);
                             if (!bResult) {
                                 lstResult.Clear();
                             }
@@ -2063,7 +2063,7 @@ public class CSceneInGame : CSceneBase {
                     case (E_Direction.eUp):
                         if (!bResult) {
                             lstResult.Clear();
-                            bResult = IsNextMoveToLineStraightSucces(pEntity, eDir, lstResult);
+                            bResult = IsNextMoveToLineStraightSuccess(pEntity, eDir, lstResult);
                             if (!bResult) {
                                 lstResult.Clear();
                             }
@@ -2072,7 +2072,7 @@ public class CSceneInGame : CSceneBase {
                     case (E_Direction.eDown):
                         if (!bResult) {
                             lstResult.Clear();
-                            bResult = IsNextMoveToLineStraightSucces(pEntity, eDir, lstResult);
+                            bResult = IsNextMoveToLineStraightSuccess(pEntity, eDir, lstResult);
                             if (!bResult) {
                                 lstResult.Clear();
                             }
@@ -2092,7 +2092,7 @@ public class CSceneInGame : CSceneBase {
             CMapInfoManager.Get.SetActDelayTime();
             CMapInfoManager.Get.IsGamePlayAct = false;
             CMapInfoManager.Get.GamePlayEvent = E_GamePlayEvent.eShufflePlaying;
-            ShutffleStart();
+            ShuffleStart();
 
             m_bTouchCheck = true;
             m_fTouchTick = 0.0f;
@@ -2117,8 +2117,8 @@ public class CSceneInGame : CSceneBase {
         }
     }
 
-    private void PlayChanracterAnimation(int nIndex) {
-        Debug.Log("PlayChanracterAnimation()");
+    private void PlayCharacterAnimation(int nIndex) {
+        Debug.Log("PlayCharacterAnimation()");
         m_nSuccessState = -1;
         string strPath = string.Empty;
         if (nIndex == 0) {
@@ -2264,7 +2264,7 @@ public class CSceneInGame : CSceneBase {
 				CMapInfoManager.Get.GamePlayEvent = E_GamePlayEvent.eNone;
 				CMapInfoManager.Get.IsGamePlayAct = false;
 				CMapInfoManager.Get.SetActDelayTime();
-				AllJewelShutffle();
+				AllJewelShuffle();
 				if (m_bShuffleTest) {
 					m_bShuffleTest = false;
 				}
@@ -2301,13 +2301,13 @@ public class CSceneInGame : CSceneBase {
             }
 
             if (m_bMoveUpdate) {
-                Updtate_JewelCreator();
+                Update_JewelCreator();
             }
 
             m_nDebugCount = -3;
             if (m_nSuccessState == 1) {
                 if (!IsActableEntity(2)) {
-                    PlayChanracterAnimation(0);
+                    PlayCharacterAnimation(0);
                     return;
                 }
             }
@@ -2377,7 +2377,7 @@ public class CSceneInGame : CSceneBase {
                         IsTimerJewelEnd();
                         if (!m_bTimerEnd) {
                             if (!m_bSuccessQuest && CGameDataManager.Get.ActionPoint == 5) {
-                                PlayChanracterAnimation(1);
+                                PlayCharacterAnimation(1);
                             }
                         }
                         if (!m_bSuccessQuest) {
