@@ -523,8 +523,7 @@ public class CSceneInGame : CSceneBase {
     }
 
     private Ray GetRay() {
-		Ray pRay = CUIManager.Get.m_pUiCamera.ScreenPointToRay(Input.mousePosition);
-        return pRay;
+		return CUIManager.Get.m_pUiCamera.ScreenPointToRay(Input.mousePosition);
     }
 
     public bool IsPicking() {
@@ -841,7 +840,6 @@ public class CSceneInGame : CSceneBase {
     }
 
     public void CreateTargetBomb(int nAreaIndex, int nTileIndex, Vector3 vCreatePosition, bool bFillQuestStart) {
-        Vector3 vStart = vCreatePosition;
         CProjectileEntity pTargetBomb = CMapInfoManager.Get.CreateProjectile(E_ProjectileKind.eTargetMoveBomb, nAreaIndex, vCreatePosition);
         pTargetBomb.IsFillQuestStart = bFillQuestStart;
         CTileEntity pTargetJewelTileEntity = CMapInfoManager.Get.GetQuestAbleRandomTileEntity(nAreaIndex, nTileIndex);
@@ -1214,7 +1212,7 @@ public class CSceneInGame : CSceneBase {
         m_bSuccessQuest = true;
         Debug.LogWarning("SuccessQuest() bSuccessStart = " + bSuccessStart);
         CMapInfoManager.Get.IsGamePlayAct = false;
-        bool bResult = IsActableEntity();
+        IsActableEntity();
         if (bSuccessStart) {
             m_nSuccessState = 1;
         }
@@ -1299,9 +1297,7 @@ public class CSceneInGame : CSceneBase {
     }
 
     private bool IsMoveAbleObParentLine(CTileEntity pParentTileEntity) {
-        bool bResult = true;
-        bResult = IsMoveAbleParentTileCheck(pParentTileEntity);
-        return bResult;
+        return IsMoveAbleParentTileCheck(pParentTileEntity);
     }
 
     private CTileEntity IsMoveAbleNextDirectTileofCheckSide(CTileEntity pNowTileEntity, int nCheckLevel) {
@@ -1538,7 +1534,7 @@ public class CSceneInGame : CSceneBase {
             }
             if (!pJewelEntity.IsActive) {
                 CTileEntity pMoveAbleNextDirectTile = null;
-                CTileEntity pNowTileEntity = CMapInfoManager.Get.GetTileEntity(pJewelEntity.AreaIndex, pJewelEntity.TileIndex) as CTileEntity;
+                CTileEntity pNowTileEntity = CMapInfoManager.Get.GetTileEntity(pJewelEntity.AreaIndex, pJewelEntity.TileIndex);
 
                 if (pNowTileEntity.TileAreaInfo != null) {
 					continue;
@@ -1563,36 +1559,36 @@ public class CSceneInGame : CSceneBase {
             nSpecialBombState = 1;
             nTileIndex = m_GameKeyState.m_pNextJewel.TileIndex;
             eRemoveBombJewel = m_GameKeyState.m_pNextJewel.EntityObjectType;
-            vStart = ((m_GameKeyState.m_pNextJewel) as CJewelEntity).transform.localPosition;
+            vStart = m_GameKeyState.m_pNextJewel.transform.localPosition;
         } else if (m_GameKeyState.m_pNextJewel.EntityObjectType == E_EntityObjectType.eJewel_SB && CMapInfoManager.Get.IsNormalJewelGroup(m_GameKeyState.m_pStartJewel.EntityObjectType)) {
             nSpecialBombState = 2;
             nTileIndex = m_GameKeyState.m_pStartJewel.TileIndex;
             eRemoveBombJewel = m_GameKeyState.m_pStartJewel.EntityObjectType;
-            vStart = ((m_GameKeyState.m_pStartJewel) as CJewelEntity).transform.localPosition;
+            vStart = m_GameKeyState.m_pStartJewel.transform.localPosition;
         } else if (m_GameKeyState.m_pStartJewel.EntityObjectType == E_EntityObjectType.eJewel_SB && m_GameKeyState.m_pNextJewel.EntityObjectType == E_EntityObjectType.eJewel_SB) {
             nSpecialBombState = 3;
             eRemoveBombJewel = CMapInfoManager.Get.GetAreaRandomJewelType(m_GameKeyState.m_pStartJewel.AreaIndex, null, E_EntityObjectType.eJewel_SB);
-            vStart = ((m_GameKeyState.m_pNextJewel) as CJewelEntity).transform.localPosition;
+            vStart = m_GameKeyState.m_pNextJewel.transform.localPosition;
         } else if (CMapInfoManager.Get.IsLine4_HorV(m_GameKeyState.m_pStartJewel.EntityObjectType) && CMapInfoManager.Get.IsLine4_HorV(m_GameKeyState.m_pNextJewel.EntityObjectType)) {
             nSpecialBombState = 4;
             eRemoveBombJewel = m_GameKeyState.m_pStartJewel.EntityObjectType;
-            vStart = ((m_GameKeyState.m_pNextJewel) as CJewelEntity).transform.localPosition;
+            vStart = m_GameKeyState.m_pNextJewel.transform.localPosition;
         } else if (CMapInfoManager.Get.IsLine4_HorV(m_GameKeyState.m_pStartJewel.EntityObjectType) && CMapInfoManager.Get.IsBomb(m_GameKeyState.m_pNextJewel.EntityObjectType)) {
             nSpecialBombState = 5;
             eRemoveBombJewel = m_GameKeyState.m_pStartJewel.EntityObjectType;
-            vStart = ((m_GameKeyState.m_pNextJewel) as CJewelEntity).transform.localPosition;
+            vStart = m_GameKeyState.m_pNextJewel.transform.localPosition;
             nAreaIndex = CMapInfoManager.Get.CurrentStageData.m_nNowPlayBlock;
             nTileIndex = m_GameKeyState.m_pNextJewel.TileIndex;
         } else if (CMapInfoManager.Get.IsLine4_HorV(m_GameKeyState.m_pNextJewel.EntityObjectType) && CMapInfoManager.Get.IsBomb(m_GameKeyState.m_pStartJewel.EntityObjectType)) {
             nSpecialBombState = 6;
             eRemoveBombJewel = m_GameKeyState.m_pNextJewel.EntityObjectType;
-            vStart = ((m_GameKeyState.m_pStartJewel) as CJewelEntity).transform.localPosition;
+            vStart = m_GameKeyState.m_pStartJewel.transform.localPosition;
             nAreaIndex = CMapInfoManager.Get.CurrentStageData.m_nNowPlayBlock;
             nTileIndex = m_GameKeyState.m_pStartJewel.TileIndex;
         } else if (CMapInfoManager.Get.IsBomb(m_GameKeyState.m_pNextJewel.EntityObjectType) && CMapInfoManager.Get.IsBomb(m_GameKeyState.m_pStartJewel.EntityObjectType)) {
             nSpecialBombState = 7;
             eRemoveBombJewel = m_GameKeyState.m_pStartJewel.EntityObjectType;
-            vStart = ((m_GameKeyState.m_pNextJewel) as CJewelEntity).transform.localPosition;
+            vStart = m_GameKeyState.m_pNextJewel.transform.localPosition;
         }
 
         if (nSpecialBombState > 0) {
@@ -2150,7 +2146,7 @@ public class CSceneInGame : CSceneBase {
                 if (pEntity.EntityObjectType == E_EntityObjectType.eJewel_SB) {
                     E_EntityObjectType eRemoveBombJewel = CMapInfoManager.Get.GetAreaRandomJewelType(pEntity.AreaIndex, pEntity, E_EntityObjectType.eJewel_SB);
                     Debug.LogError("pJewelEntity.TileIndex = " + pEntity.TileIndex);
-                    (CSceneManager.Get.CurrentScene as CSceneInGame).CreateEqualJewelBomb(eRemoveBombJewel, pEntity.TileIndex, ((CJewelEntity)(pEntity)).transform.localPosition);
+                    (CSceneManager.Get.CurrentScene as CSceneInGame).CreateEqualJewelBomb(eRemoveBombJewel, pEntity.TileIndex, pEntity.transform.localPosition);
                     pEntity.EntityObjectType = eRemoveBombJewel;
                 } else {
                     pEntity.IsActive = true;
