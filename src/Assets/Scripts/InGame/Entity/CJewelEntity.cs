@@ -2004,10 +2004,10 @@ public class CJewelEntity : CEntityBase
 
 				CheckArridInit();
 
-				CTileEntity pTileEntity1 = CMapInfoManager.Get.GetTileEntity(m_nAreaIndex, m_nTileIndex);
-				if(pTileEntity1 != null)
+				CTileEntity pTileEntity = CMapInfoManager.Get.GetTileEntity(m_nAreaIndex, m_nTileIndex);
+				if(pTileEntity != null)
 				{
-					bStateCheck = IsNextDirectToEndNextLineMoveAble(pTileEntity1, false);
+					bStateCheck = IsNextDirectToEndNextLineMoveAble(pTileEntity, false);
 				}
 			
 				if(m_bArrid == true)

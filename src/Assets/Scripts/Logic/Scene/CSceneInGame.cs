@@ -1798,8 +1798,6 @@ public class CSceneInGame : CSceneBase {
         int nFirstLength = 2;
         int nSecondLength = 2;
         int nCheckLength = 5;
-        int nSetAccountFirstLength = 1;
-        int nSetAccountTwoLength = 1;
         bool bResult = false;
 
         switch (eDir) {
