@@ -4575,7 +4575,7 @@ public class CMapInfoManager : MonoBehaviour
         {
             if(Get.m_pNowQuest.TargetEntityObjType == E_EntityObjectType.eInfectionIceFloor || Get.m_pNowQuest.TargetEntityObjType == E_EntityObjectType.eInfectionBlockingFloor)
             {
-                ((CSceneInGame)CSceneManager.Get.CurrentScene).DestoryObstacleQuestCunt++;
+                ((CSceneInGame)CSceneManager.Get.CurrentScene).DestroyObstacleQuestCount++;
             }
         }
 
@@ -6212,7 +6212,7 @@ public class CMapInfoManager : MonoBehaviour
                     {
                         CProjectileEntity pProjectile = null;
                         pProjectile = CreateSpecialProjectile(E_ProjectileKind.eDirectTargetMoveBombStart, pInfo.m_nAreaIndex, pInfo.m_vStart);
-                        pProjectile.SeDirectEqualJewlMoveBomb(pInfo.m_nAreaIndex, pInfo.m_nTileIndex);
+                        pProjectile.SetDirectEqualJewlMoveBomb(pInfo.m_nAreaIndex, pInfo.m_nTileIndex);
                     }
                     else
                     {
