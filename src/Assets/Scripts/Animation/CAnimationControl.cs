@@ -106,8 +106,7 @@ public class CAnimationControl : MonoBehaviour
     {
         if (m_pSpriteCircle != null)
         {
-            Vector3 pos = new Vector3(fScale, fScale, fScale);
-            m_pSpriteCircle.transform.localScale = pos;
+            m_pSpriteCircle.transform.localScale = new Vector3(fScale, fScale, fScale);
         }
     }
 
@@ -128,8 +127,7 @@ public class CAnimationControl : MonoBehaviour
     /// <param name="fScale"></param>
     private void ScaleJewelEntity(float fScale)
     {
-        Vector3 pos = new Vector3(fScale, fScale, fScale);
-        m_pMainSprite.transform.localScale = pos;
+        m_pMainSprite.transform.localScale = new Vector3(fScale, fScale, fScale);
     }
     /// <summary>
     /// 타이머 텍스트 활성
@@ -176,7 +174,7 @@ public class CAnimationControl : MonoBehaviour
     {
         m_eAnimationControl = E_AnimationControl.eJewelDestroying;
         m_eGroupEntityObjectType = eJewelGroupType;
-        GetRemoveAnimationName(eJewelObjectType);
+        SetRemoveAnimationName(eJewelObjectType);
         m_pEventCallBack = eventCallBack;
         InitTime(0.0f, 0.5f);
         m_pMainSprite.enabled = false;
@@ -210,7 +208,7 @@ public class CAnimationControl : MonoBehaviour
     /// <summary>
     /// 애니메이션 이름 설정
     /// </summary>
-    public void GetRemoveAnimationName(E_EntityObjectType eJewelObjectType)
+    public void SetRemoveAnimationName(E_EntityObjectType eJewelObjectType)
     {
         string strName = "op_";
         switch (eJewelObjectType)
@@ -363,7 +361,7 @@ public class CAnimationControl : MonoBehaviour
     /// <summary>
     /// 반짝이 재생
     /// </summary>
-    public void PlayTwinkel()
+    public void PlayTwinkle()
     {
         spine_Twinkle.gameObject.SetActive(true);
         spine_Twinkle.AnimationState.SetAnimation(0, "op", false);

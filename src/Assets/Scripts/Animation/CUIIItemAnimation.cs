@@ -4,19 +4,19 @@ public class CUIIItemAnimation : MonoBehaviour
 {
     private System.Action m_pEventCallBack;
 
-    private int m_nIIndex;
-    private CJewelEntity m_pClickJewelEntiy;
+    private int m_nItemIndex;
+    private CJewelEntity m_pClickJewelEntity;
     private CTileEntity m_pClickTileEntity;
 
     #region //////////////| Animation |//////////////
     [SerializeField]
-    private Spine.Unity.SkeletonAnimation spine_Hanmmer;
+    private Spine.Unity.SkeletonAnimation spine_Hammer;
     #endregion
 
-    #region //////////////| Hanmmer |//////////////
-    private bool m_bPlayHanmmerAnimation;
-    private float m_fHanmmerTick;
-    private float m_fHanmmerTime = 0.4f;
+    #region //////////////| Hammer |//////////////
+    private bool m_bPlayHammerAnimation;
+    private float m_fHammerTick;
+    private float m_fHammerTime = 0.4f;
     #endregion
 
     #region //////////////| End |//////////////
@@ -36,29 +36,29 @@ public class CUIIItemAnimation : MonoBehaviour
     /// </summary>
     public void PlayHammer(CTileEntity pClickTileEntity, int nIndex, int nClickAreaIndex, int nClickTileIndex, System.Action eventCallBack = null)
     {
-        m_nIIndex = nIndex;
-        m_pClickJewelEntiy = CMapInfoManager.Get.GetJewelEntity(nClickAreaIndex, nClickTileIndex) as CJewelEntity;
+        m_nItemIndex = nIndex;
+        m_pClickJewelEntity = CMapInfoManager.Get.GetJewelEntity(nClickAreaIndex, nClickTileIndex) as CJewelEntity;
         m_pClickTileEntity = pClickTileEntity;
         m_pEventCallBack = eventCallBack;
 
-        m_bPlayHanmmerAnimation = true;
-        m_fHanmmerTick = 0.0f;
+        m_bPlayHammerAnimation = true;
+        m_fHammerTick = 0.0f;
 
         m_bPlayEnd = false;
         m_fEndTick = 0.0f;
 
         transform.localPosition = m_pClickTileEntity.transform.localPosition;
 
-        switch(m_nIIndex)
+        switch(m_nItemIndex)
         {
             case 0:
-                spine_Hanmmer.AnimationState.SetAnimation(0, "1", false);
+                spine_Hammer.AnimationState.SetAnimation(0, "1", false);
                 break;
             case 1:
-                spine_Hanmmer.AnimationState.SetAnimation(0, "2", false);
+                spine_Hammer.AnimationState.SetAnimation(0, "2", false);
                 break;
             case 2:
-                spine_Hanmmer.AnimationState.SetAnimation(0, "3", false);
+                spine_Hammer.AnimationState.SetAnimation(0, "3", false);
                 break;
         }
     }
@@ -77,7 +77,7 @@ public class CUIIItemAnimation : MonoBehaviour
     {
         CMapInfoManager.Get.IsGamePlayAct = false;
         CMapInfoManager.Get.SetActDelayTime();
-        E_EntityObjectType eSpectialObjectType = E_EntityObjectType.eNone;
+        E_EntityObjectType eSpecialObjectType = E_EntityObjectType.eNone;
         CObstacleEntity pObstacleEntity = null;
         bool isFloor = false;
         if (CMapInfoManager.Get.GetTileInObstacleList(
@@ -92,7 +92,7 @@ public class CUIIItemAnimation : MonoBehaviour
 
         }
 
-        if (m_pClickJewelEntiy != null && m_pClickJewelEntiy.EntityObjectType == E_EntityObjectType.eMovingItem)
+        if (m_pClickJewelEntity != null && m_pClickJewelEntity.EntityObjectType == E_EntityObjectType.eMovingItem)
         {
             if(pObstacleEntity != null)
             {
@@ -110,33 +110,33 @@ public class CUIIItemAnimation : MonoBehaviour
         }
 
         m_bUsedItem = true;
-        switch (m_nIIndex)
+        switch (m_nItemIndex)
         {
             case 0:
-                if (m_pClickJewelEntiy != null)
+                if (m_pClickJewelEntity != null)
                 {
-                    if (m_pClickJewelEntiy.EntityObjectType != E_EntityObjectType.eJewel_SB)
+                    if (m_pClickJewelEntity.EntityObjectType != E_EntityObjectType.eJewel_SB)
                     {
                         if(isFloor == false)
                         {
-                            if (m_pClickJewelEntiy.EntityObjectType == E_EntityObjectType.eBlockingMoveAbleStone)
+                            if (m_pClickJewelEntity.EntityObjectType == E_EntityObjectType.eBlockingMoveAbleStone)
                             {
-                                if (m_pClickJewelEntiy.SetChangeStartObstacle())
+                                if (m_pClickJewelEntity.SetChangeStartObstacle())
                                 {
-                                    m_pClickJewelEntiy.PlayDestroyEffect();
-                                    CMapInfoManager.Get.RemoveJewelEntity(m_pClickJewelEntiy.AreaIndex, m_pClickJewelEntiy.TileIndex);
+                                    m_pClickJewelEntity.PlayDestroyEffect();
+                                    CMapInfoManager.Get.RemoveJewelEntity(m_pClickJewelEntity.AreaIndex, m_pClickJewelEntity.TileIndex);
                                 }
                             }
                             else
                             {
-                                m_pClickJewelEntiy.IsActive = true;
-                                m_pClickJewelEntiy.MoveState = E_EntityMoveState.eNormalBombStart;
+                                m_pClickJewelEntity.IsActive = true;
+                                m_pClickJewelEntity.MoveState = E_EntityMoveState.eNormalBombStart;
                             }
                         }
 
-                        if (CMapInfoManager.Get.IsNormalJewel(m_pClickJewelEntiy.EntityObjectType) == true
-                            || CMapInfoManager.Get.IsLine4_HorV(m_pClickJewelEntiy.EntityObjectType) == true
-                            || CMapInfoManager.Get.IsBomb(m_pClickJewelEntiy.EntityObjectType) == true)
+                        if (CMapInfoManager.Get.IsNormalJewel(m_pClickJewelEntity.EntityObjectType) == true
+                            || CMapInfoManager.Get.IsLine4_HorV(m_pClickJewelEntity.EntityObjectType) == true
+                            || CMapInfoManager.Get.IsBomb(m_pClickJewelEntity.EntityObjectType) == true)
                         {
                             //클릭한 곳에 장애물이 있으면 장애물도 깬다
                             if (pObstacleEntity != null)
@@ -148,10 +148,10 @@ public class CUIIItemAnimation : MonoBehaviour
                     else
                     {
                         //같은 색의 보석 모두 제거
-                        eSpectialObjectType = CMapInfoManager.Get.GetAreaRandomJewelType(m_pClickJewelEntiy.AreaIndex,
-                            m_pClickJewelEntiy, E_EntityObjectType.eJewel_SB);
-                        (CSceneManager.Get.CurrentScene as CSceneInGame).CreateEqualJewelBomb(eSpectialObjectType,
-                            m_pClickJewelEntiy.TileIndex, m_pClickJewelEntiy.transform.localPosition);
+                        eSpecialObjectType = CMapInfoManager.Get.GetAreaRandomJewelType(m_pClickJewelEntity.AreaIndex,
+                            m_pClickJewelEntity, E_EntityObjectType.eJewel_SB);
+                        (CSceneManager.Get.CurrentScene as CSceneInGame).CreateEqualJewelBomb(eSpecialObjectType,
+                            m_pClickJewelEntity.TileIndex, m_pClickJewelEntity.transform.localPosition);
                     }
                 }
                 else
@@ -165,13 +165,13 @@ public class CUIIItemAnimation : MonoBehaviour
                 break;
             case 1:
                 //한줄 제거
-                if (m_pClickJewelEntiy != null)
+                if (m_pClickJewelEntity != null)
                 {
-                    var fillFloorToH = CMapInfoManager.Get.IsFillFloorLineH(m_pClickJewelEntiy.AreaIndex, 
-                        m_pClickJewelEntiy.TileIndex);
+                    var fillFloorToH = CMapInfoManager.Get.IsFillFloorLineH(m_pClickJewelEntity.AreaIndex, 
+                        m_pClickJewelEntity.TileIndex);
 
-                    var fillFloorToV = CMapInfoManager.Get.IsFillFloorLineV(m_pClickJewelEntiy.AreaIndex,
-                        m_pClickJewelEntiy.TileIndex);
+                    var fillFloorToV = CMapInfoManager.Get.IsFillFloorLineV(m_pClickJewelEntity.AreaIndex,
+                        m_pClickJewelEntity.TileIndex);
 
                     bool isSwitchBomb = false;
                     if (CMapInfoManager.Get.m_pNowQuest.QuestCondition == E_QuestCondition.eObstacleDestroy && CMapInfoManager.Get.m_pNowQuest.TargetEntityObjType == E_EntityObjectType.eFillFloor)
@@ -182,24 +182,24 @@ public class CUIIItemAnimation : MonoBehaviour
                         }
                     }
 
-                    if (m_pClickJewelEntiy.EntityObjectType != E_EntityObjectType.eJewel_SB)
+                    if (m_pClickJewelEntity.EntityObjectType != E_EntityObjectType.eJewel_SB)
                     {
                         (CSceneManager.Get.CurrentScene as CSceneInGame).CreateCrossLineProjectile(
-                            m_pClickJewelEntiy.AreaIndex, m_pClickJewelEntiy.TileIndex,
-                            m_pClickJewelEntiy.transform.localPosition, isSwitchBomb, pObstacleEntity);
+                            m_pClickJewelEntity.AreaIndex, m_pClickJewelEntity.TileIndex,
+                            m_pClickJewelEntity.transform.localPosition, isSwitchBomb, pObstacleEntity);
 
                         if (isSwitchBomb == true)
                         {
-                            CMapInfoManager.Get.SetNowTileFill(m_pClickJewelEntiy.AreaIndex, m_pClickJewelEntiy.TileIndex);
+                            CMapInfoManager.Get.SetNowTileFill(m_pClickJewelEntity.AreaIndex, m_pClickJewelEntity.TileIndex);
                         }
                     }
                     else
                     {
                         //같은 색의 보석 모두 제거
-                        eSpectialObjectType = CMapInfoManager.Get.GetAreaRandomJewelType(m_pClickJewelEntiy.AreaIndex,
-                            m_pClickJewelEntiy, E_EntityObjectType.eJewel_SB);
-                        (CSceneManager.Get.CurrentScene as CSceneInGame).CreateEqualJewelBomb(eSpectialObjectType,
-                            m_pClickJewelEntiy.TileIndex, m_pClickJewelEntiy.transform.localPosition);
+                        eSpecialObjectType = CMapInfoManager.Get.GetAreaRandomJewelType(m_pClickJewelEntity.AreaIndex,
+                            m_pClickJewelEntity, E_EntityObjectType.eJewel_SB);
+                        (CSceneManager.Get.CurrentScene as CSceneInGame).CreateEqualJewelBomb(eSpecialObjectType,
+                            m_pClickJewelEntity.TileIndex, m_pClickJewelEntity.transform.localPosition);
                     }
                 }
                 else
@@ -211,19 +211,19 @@ public class CUIIItemAnimation : MonoBehaviour
                 break;
             case 2:
                 //폭탄 생성
-                if (m_pClickJewelEntiy != null)
+                if (m_pClickJewelEntity != null)
                 {
-                    if (m_pClickJewelEntiy.EntityObjectType != E_EntityObjectType.eJewel_SB)
+                    if (m_pClickJewelEntity.EntityObjectType != E_EntityObjectType.eJewel_SB)
                     {
-                        (CSceneManager.Get.CurrentScene as CSceneInGame).CreateEqualJewelBomb(m_pClickJewelEntiy.EntityObjectType, 
-                            m_pClickJewelEntiy.TileIndex, m_pClickJewelEntiy.transform.localPosition);
+                        (CSceneManager.Get.CurrentScene as CSceneInGame).CreateEqualJewelBomb(m_pClickJewelEntity.EntityObjectType, 
+                            m_pClickJewelEntity.TileIndex, m_pClickJewelEntity.transform.localPosition);
                     }
                     else
                     {
                         CProjectileEntity pProjectileEntity = null;
                         pProjectileEntity = CMapInfoManager.Get.CreateSpecialProjectile(E_ProjectileKind.eDirectTargetMoveBombStart, 
-                            m_pClickJewelEntiy.AreaIndex, m_pClickJewelEntiy.transform.localPosition);
-                        pProjectileEntity.SeDirectEqualJewlMoveBomb(m_pClickJewelEntiy.AreaIndex, m_pClickJewelEntiy.TileIndex);
+                            m_pClickJewelEntity.AreaIndex, m_pClickJewelEntity.transform.localPosition);
+                        pProjectileEntity.SeDirectEqualJewlMoveBomb(m_pClickJewelEntity.AreaIndex, m_pClickJewelEntity.TileIndex);
                     }
                 }
                 break;
@@ -248,7 +248,7 @@ public class CUIIItemAnimation : MonoBehaviour
                 {
                     (CSceneManager.Get.CurrentScene as CSceneInGame).UIInGameManager.AllStopConsumeItem();
 
-                    CGameDataManager.Get.PlayerInfo.UseConsumeItem(m_nIIndex);
+                    CGameDataManager.Get.PlayerInfo.UseConsumeItem(m_nItemIndex);
                     (CSceneManager.Get.CurrentScene as CSceneInGame).UIInGameManager.SetConsumeItemCountInfo();
                     CGameDataManager.Get.SaveAccountData();
                 }
@@ -256,13 +256,13 @@ public class CUIIItemAnimation : MonoBehaviour
                 Destroy(this.transform.gameObject);
             }
         }
-        else if(m_bPlayHanmmerAnimation == true)
+        else if(m_bPlayHammerAnimation == true)
         {
-            m_fHanmmerTick += Time.deltaTime;
-            if(m_fHanmmerTick >= m_fHanmmerTime)
+            m_fHammerTick += Time.deltaTime;
+            if(m_fHammerTick >= m_fHammerTime)
             {
-                m_fHanmmerTick = 0.0f;
-                m_bPlayHanmmerAnimation = false;
+                m_fHammerTick = 0.0f;
+                m_bPlayHammerAnimation = false;
                 PlayItemAbility();
             }
         }

@@ -11,7 +11,7 @@ public class CEffectParticle : MonoBehaviour
     public float m_fFirstSpeed = 100.0f;
     [SerializeField]
     private Vector3 m_vLocalPosition = new Vector3(0f, 0f, 0f);
-    private float m_fFIrstDownSpeed;
+    private float m_fFirstDownSpeed;
     public float m_fFirstSpeedDownLerpTime = 0.5f;
     private float m_fFirstSpeedDownLerpTick;
     public float m_fMoveSpeedUpTime = 1f;
@@ -23,7 +23,7 @@ public class CEffectParticle : MonoBehaviour
     private UISprite m_pSprite = null;
     public E_RotateDirection m_eImageRotateDirection = E_RotateDirection.eClockWise;
     public float m_fImageRotateLerpTime = 0.3f;
-    public float m_fImageRotateionSpeed = 1000f;
+    public float m_fImageRotationSpeed = 1000f;
     private float m_fImageRotateLerpTick;
     private float m_fSlowDownTick;
 
@@ -33,7 +33,7 @@ public class CEffectParticle : MonoBehaviour
     private float m_fEndMoveDirectionX;   // the end direction's x before each reset's random offset
     public float m_fDirectionLerpTime = 1.0f;
     private float m_fDirectionLerpTick;
-    private Vector3 m_vLerpMoveDicection = Vector3.zero;
+    private Vector3 m_vLerpMoveDirection = Vector3.zero;
     public float m_fMoveSpeed = 10f;
     private bool m_bLerpPlay = true;
     private bool m_bImageRotate = true;
@@ -59,7 +59,7 @@ public class CEffectParticle : MonoBehaviour
         m_vEndMoveDirection.Normalize();
 
         m_bPlay = true;
-        m_fFIrstDownSpeed = m_fFirstSpeed;
+        m_fFirstDownSpeed = m_fFirstSpeed;
     }
 
     public void Reset()
@@ -69,7 +69,7 @@ public class CEffectParticle : MonoBehaviour
         m_bImageRotate = true;
 
         m_fLifeTick = 0f;
-        m_fFIrstDownSpeed = m_fFirstSpeed;
+        m_fFirstDownSpeed = m_fFirstSpeed;
         m_fFirstSpeedDownLerpTick = 0f;
         m_fImageRotateLerpTick = 0f;
         m_fSlowDownTick = 0f;
@@ -77,7 +77,7 @@ public class CEffectParticle : MonoBehaviour
         m_fMoveSpeedUpTick = 0f;
         m_fAddMoveSpeedTick = 0f;
 
-        m_vLerpMoveDicection = Vector3.zero;
+        m_vLerpMoveDirection = Vector3.zero;
 
         transform.localPosition = m_vLocalPosition;
 
@@ -86,15 +86,12 @@ public class CEffectParticle : MonoBehaviour
             SetRotateImage(Vector3.zero);
         }
 
-        float f = Random.Range(-0.15f, 0.15f);
-
-        m_vEndMoveDirection.x = m_fEndMoveDirectionX + f;
+        m_vEndMoveDirection.x = m_fEndMoveDirectionX + Random.Range(-0.15f, 0.15f);
     }
 
     void SetRotateImage(Vector3 vRotate)
     {
-        Quaternion _rotation = Quaternion.Euler(vRotate);
-        m_pSprite.transform.rotation = _rotation;
+        m_pSprite.transform.rotation = Quaternion.Euler(vRotate);
     }
 
     public void InitSprite(E_EntityObjectType eType, E_Direction eDir, int nLevel)
@@ -174,10 +171,10 @@ public class CEffectParticle : MonoBehaviour
             m_fAddMoveSpeedTick += m_fAddMoveSpeed * Time.deltaTime;
         }
 
-        m_vLerpMoveDicection = Vector3.Lerp(m_vStartMoveDirection, m_vEndMoveDirection, m_fDirectionLerpTick);
-        m_vLerpMoveDicection.Normalize();
+        m_vLerpMoveDirection = Vector3.Lerp(m_vStartMoveDirection, m_vEndMoveDirection, m_fDirectionLerpTick);
+        m_vLerpMoveDirection.Normalize();
 
-        transform.localPosition += m_vLerpMoveDicection * ((m_fMoveSpeed + fDownSpeed + m_fAddMoveSpeedTick) * Time.deltaTime);
+        transform.localPosition += m_vLerpMoveDirection * ((m_fMoveSpeed + fDownSpeed + m_fAddMoveSpeedTick) * Time.deltaTime);
     }
 
     void Update_ImageRotation()
@@ -191,7 +188,7 @@ public class CEffectParticle : MonoBehaviour
 
         Vector3 _rotation = m_pSprite.transform.rotation.eulerAngles;
 
-        m_fSlowDownTick += Time.deltaTime * m_fImageRotateionSpeed;
+        m_fSlowDownTick += Time.deltaTime * m_fImageRotationSpeed;
         if(m_fSlowDownTick <= 0)
         {
             m_fSlowDownTick = 0;
@@ -200,11 +197,10 @@ public class CEffectParticle : MonoBehaviour
         switch (m_eImageRotateDirection)
         {
             case E_RotateDirection.eClockWise:
-                float fSubRotate = Time.deltaTime * (m_fImageRotateionSpeed - m_fSlowDownTick);
-                _rotation.z -= fSubRotate;
+                _rotation.z -= Time.deltaTime * (m_fImageRotationSpeed - m_fSlowDownTick);
                 break;
             case E_RotateDirection.eCountClockWise:
-                _rotation.z += Time.deltaTime * (m_fImageRotateionSpeed - m_fSlowDownTick);
+                _rotation.z += Time.deltaTime * (m_fImageRotationSpeed - m_fSlowDownTick);
                 break;
         }
 

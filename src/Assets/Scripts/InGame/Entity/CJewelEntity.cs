@@ -538,7 +538,7 @@ public class CJewelEntity : CEntityBase
 	{
 		if(m_pAnimCtrl != null)
 		{
-			m_pAnimCtrl.GetRemoveAnimationName(m_eCreateEntityObjectType);
+			m_pAnimCtrl.SetRemoveAnimationName(m_eCreateEntityObjectType);
 			m_pAnimCtrl.PlayJewelDestroyAnimation();
 		}
 		
@@ -607,7 +607,7 @@ public class CJewelEntity : CEntityBase
 	{		
 		if(m_pAnimCtrl != null)
 		{
-			m_pAnimCtrl.PlayTwinkel();
+			m_pAnimCtrl.PlayTwinkle();
 		}
 	}
 
