@@ -985,7 +985,7 @@ public class CJewelEntity : CEntityBase
 				}
 			}
 
-            pNextDirectTileEnity = (CTileEntity)pNowTileEntity.GetNextDirectTileEnitity(nLevel);
+            pNextDirectTileEnity = (CTileEntity)pNowTileEntity.GetNextDirectTileEntity(nLevel);
         }
         // 포탈 타일일 경우
         else
@@ -995,7 +995,7 @@ public class CJewelEntity : CEntityBase
 			{
 				Debug.LogError("Portal Tile Error");
 				pNowTileEntity.TileAreaInfo = null;
-				pNextDirectTileEnity = (CTileEntity)pNowTileEntity.GetNextDirectTileEnitity(nLevel);
+				pNextDirectTileEnity = (CTileEntity)pNowTileEntity.GetNextDirectTileEntity(nLevel);
 			}
 			else
 			{
@@ -1096,7 +1096,7 @@ public class CJewelEntity : CEntityBase
         // 포탈 타일이 아닐 경우
         else
         {
-			pTargetDirectTileEnity = (CTileEntity)pNowTileEntity.GetNextDirectTileEnitity(0);
+			pTargetDirectTileEnity = (CTileEntity)pNowTileEntity.GetNextDirectTileEntity(0);
         }
 
 		if(pTargetDirectTileEnity != null)
@@ -1124,7 +1124,7 @@ public class CJewelEntity : CEntityBase
 				{
 					if(pTargetDirectTileEnity.AreaIndex != pNowTileEntity.AreaIndex)
 					{
-						CTileEntity pTringleCheck = pTargetDirectTileEnity.GetNextDirectTileEnitity(0);
+						CTileEntity pTringleCheck = pTargetDirectTileEnity.GetNextDirectTileEntity(0);
 						if(pTringleCheck != null && pTringleCheck.AreaIndex == pNowTileEntity.AreaIndex && pTringleCheck.TileIndex == pNowTileEntity.TileIndex)
 						{
 							return false;

@@ -20,7 +20,7 @@ public class CObstacleEntity : CEntityBase
     }
 
     private bool m_bScaleChange;
-    private float m_fScaleTaget = 1f;
+    private float m_fScaleTarget = 1f;
     private float m_fScaleTick = 1f;
 
     private bool m_bDestroyShow = false;
@@ -287,10 +287,10 @@ public class CObstacleEntity : CEntityBase
         {
             m_fScaleTick += Time.deltaTime * 3f;
 
-            if(m_fScaleTick >= m_fScaleTaget)
+            if(m_fScaleTick >= m_fScaleTarget)
             {
                 m_bScaleChange = false;
-                m_fScaleTick = m_fScaleTaget;
+                m_fScaleTick = m_fScaleTarget;
             }
 
             Vector3 vScale = new Vector3(m_fScaleTick, m_fScaleTick, m_fScaleTick);

@@ -8,7 +8,7 @@ public class CTileEntity : CEntityBase
     [SerializeField]
     private CJewelEntity m_pOwnerJewelEntity = null;
 
-    public CTileEntity ParentTiileEntity
+    public CTileEntity ParentTileEntity
     {
         get { return m_pParentTileEntity; }
         set { m_pParentTileEntity = value; }
@@ -93,8 +93,7 @@ public class CTileEntity : CEntityBase
 
     void SetRotateImage(Vector3 vRotate)
     {
-        Quaternion _rotation = Quaternion.Euler(vRotate);
-        m_pMainSprite.transform.rotation = _rotation;
+        m_pMainSprite.transform.rotation = Quaternion.Euler(vRotate);
     }
 
     CTileEntity GetNextDirectTile(int nAccountX, int nAccountY, bool bIsOnlyEqualAreaCheck = false)
@@ -172,7 +171,7 @@ public class CTileEntity : CEntityBase
         return pNextDirectTileEntity;
     }
 
-    public void InitDirectionChieldTile()
+    public void InitDirectionChildTile()
     {
         if (!m_bActive)
             return;
@@ -261,11 +260,11 @@ public class CTileEntity : CEntityBase
             if (TileAreaInfo != null)
             {
                 // Area 넘어가는 타일의 경우
-                pNextDirectTileEntity.ParentTiileEntity = null;
+                pNextDirectTileEntity.ParentTileEntity = null;
             }
             else
             {
-                pNextDirectTileEntity.ParentTiileEntity = this;
+                pNextDirectTileEntity.ParentTileEntity = this;
             }
         }
     }
@@ -288,7 +287,7 @@ public class CTileEntity : CEntityBase
 
     }
 
-    public CTileEntity GetNextDirectTileEnitity(int nKey)
+    public CTileEntity GetNextDirectTileEntity(int nKey)
     {
         if (m_lstNextDirectionEntity.Count == 0)
         {

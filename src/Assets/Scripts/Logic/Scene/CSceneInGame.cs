@@ -295,7 +295,7 @@ public class CSceneInGame : CSceneBase {
         List<CEntityBase> lstTileEntity = CMapInfoManager.Get.GetEntityList(E_EntityKind.eTile);
         foreach (CEntityBase pEntityBase in lstTileEntity) {
             CTileEntity pTileEntity = pEntityBase as CTileEntity;
-            pTileEntity.InitDirectionChieldTile();
+            pTileEntity.InitDirectionChildTile();
             pTileEntity.InitParentTile();
             pTileEntity.InitPortalOutputDirection();
         }
@@ -1286,7 +1286,7 @@ public class CSceneInGame : CSceneBase {
         }
 
         if (pParentTileEntity.OwnerJewelEntity == null) {
-            bResult = IsMoveAbleParentTiileCheck(pParentTileEntity.ParentTiileEntity);
+            bResult = IsMoveAbleParentTiileCheck(pParentTileEntity.ParentTileEntity);
         } else {
             bResult = false;
             if (pParentTileEntity.AreaIndex != CMapInfoManager.Get.CurrentStageData.m_nNowPlayBlock) {
@@ -1306,13 +1306,13 @@ public class CSceneInGame : CSceneBase {
 
     private CTileEntity IsMoveAbleNextDirectTileofCheckSide(CTileEntity pNowTileEntity, int nCheckLevel) {
         CTileEntity pMoveAbleTileEntity = null;
-        CTileEntity pNextTileEntity = pNowTileEntity.GetNextDirectTileEnitity(nCheckLevel);
+        CTileEntity pNextTileEntity = pNowTileEntity.GetNextDirectTileEntity(nCheckLevel);
         bool bEmptyStateResult = false;
         if (pNextTileEntity != null) {
             if (pNextTileEntity.OwnerJewelEntity != null) {
                 return null;
             }
-            if (IsMoveAbleObParentLine(pNextTileEntity.ParentTiileEntity)) {
+            if (IsMoveAbleObParentLine(pNextTileEntity.ParentTileEntity)) {
                 bEmptyStateResult = true;
             }
 
@@ -1327,7 +1327,7 @@ public class CSceneInGame : CSceneBase {
             }
         }
         if (pNextTileEntity != null && pNextTileEntity.IsActive && pNextTileEntity.OwnerJewelEntity == null) {
-            CTileEntity pTargetTileEntity2 = pNextTileEntity.GetNextDirectTileEnitity(0);
+            CTileEntity pTargetTileEntity2 = pNextTileEntity.GetNextDirectTileEntity(0);
             if (pTargetTileEntity2 != null && pTargetTileEntity2.IsActive) {
                 if (pTargetTileEntity2.OwnerJewelEntity != null && !pTargetTileEntity2.OwnerJewelEntity.IsActive) {
                     pMoveAbleTileEntity = pNextTileEntity;
@@ -1445,7 +1445,7 @@ public class CSceneInGame : CSceneBase {
             CTileEntity pTargetTileEntity = null;
             int nValue = Random.Range(0, 100);
             if (nValue < 50) {
-                pTargetTileEntity = pNowTileEntity.GetNextDirectTileEnitity(1);
+                pTargetTileEntity = pNowTileEntity.GetNextDirectTileEntity(1);
                 if (pTargetTileEntity != null && pTargetTileEntity.IsActive && pTargetTileEntity.OwnerJewelEntity == null) {
                     if (pNowTileEntity.AreaIndex != pTargetTileEntity.AreaIndex) {
                         return null;
@@ -1461,7 +1461,7 @@ public class CSceneInGame : CSceneBase {
                 }
 
                 if (!bSuccess) {
-                    pTargetTileEntity = pNowTileEntity.GetNextDirectTileEnitity(2);
+                    pTargetTileEntity = pNowTileEntity.GetNextDirectTileEntity(2);
                     if (pTargetTileEntity != null && pTargetTileEntity.IsActive && pTargetTileEntity.OwnerJewelEntity == null) {
                         if (pNowTileEntity.AreaIndex != pTargetTileEntity.AreaIndex) {
                             return null;
@@ -1477,7 +1477,7 @@ public class CSceneInGame : CSceneBase {
                     }
                 }
             } else {
-                pTargetTileEntity = pNowTileEntity.GetNextDirectTileEnitity(2);
+                pTargetTileEntity = pNowTileEntity.GetNextDirectTileEntity(2);
                 if (pTargetTileEntity != null && pTargetTileEntity.IsActive && pTargetTileEntity.OwnerJewelEntity == null) {
                     if (pNowTileEntity.AreaIndex != pTargetTileEntity.AreaIndex) {
                         return null;
@@ -1491,7 +1491,7 @@ public class CSceneInGame : CSceneBase {
                         pMoveAbleTileEntity = pTargetTileEntity;
                     }
                 } else {
-                    pTargetTileEntity = pNowTileEntity.GetNextDirectTileEnitity(1);
+                    pTargetTileEntity = pNowTileEntity.GetNextDirectTileEntity(1);
                     if (pTargetTileEntity != null && pTargetTileEntity.IsActive && pTargetTileEntity.OwnerJewelEntity == null) {
                         if (pNowTileEntity.AreaIndex != pTargetTileEntity.AreaIndex) {
                             return null;
