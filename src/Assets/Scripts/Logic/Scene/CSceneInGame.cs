@@ -2131,9 +2131,9 @@ public class CSceneInGame : CSceneBase {
         GameObject pEffect = m_pMainInGameUI.AddInGameEntityUI(E_EntityKind.eMainUIEffect, pCreateObject, Vector3.zero);
         CUISuccessEffect pCharacterEffect = pEffect.GetComponent<CUISuccessEffect>();
         if (nIndex == 0) {
-            pCharacterEffect.PlayChanracterAnimation(CharacterAnimationResult);
+            pCharacterEffect.PlayCharacterAnimation(CharacterAnimationResult);
 		} else {
-			pCharacterEffect.PlayChanracterAnimation();
+			pCharacterEffect.PlayCharacterAnimation();
 		}
     }
 

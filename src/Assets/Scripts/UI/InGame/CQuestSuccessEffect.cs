@@ -27,7 +27,7 @@ public class CQuestSuccessEffect : MonoBehaviour
         SetScale(m_fScale);
     }
 
-    public void InitQuestSuccesEffect(CUIInGameManager pMainUI, int nQuestKind, E_EntityObjectType eObjetType, int nSuccessCount, Vector3 vStart, Vector3 vTarget, E_EntityDestroyKind eEntityDestroyType = E_EntityDestroyKind.eNone)
+    public void InitQuestSuccessEffect(CUIInGameManager pMainUI, int nQuestKind, E_EntityObjectType eObjectType, int nSuccessCount, Vector3 vStart, Vector3 vTarget, E_EntityDestroyKind eEntityDestroyType = E_EntityDestroyKind.eNone)
     {
         m_nState = 1;
         m_pMainUI = pMainUI;
@@ -46,14 +46,14 @@ public class CQuestSuccessEffect : MonoBehaviour
         m_vTarget = vTarget;
         m_vPosition = m_vStart;
 
-        InitTexture(eObjetType);
+        InitTexture(eObjectType);
     }
 
-    private void InitTexture(E_EntityObjectType eObjetType)
+    private void InitTexture(E_EntityObjectType eObjectType)
     {
         int nType = 0;
 
-        switch (eObjetType)
+        switch (eObjectType)
         {
             case E_EntityObjectType.eJewel_1:
                 nType = 10000101;
@@ -163,8 +163,7 @@ public class CQuestSuccessEffect : MonoBehaviour
 
     void SetScale(float fScale)
     {
-        Vector3 vTemp = new Vector3(fScale, fScale, fScale);
-        transform.localScale = vTemp;
+        transform.localScale = new Vector3(fScale, fScale, fScale);
     }
 
     void Update()
@@ -173,19 +172,19 @@ public class CQuestSuccessEffect : MonoBehaviour
         {
             case 1:
                 {
-                    bool bLift = false;
+                    bool bLerpEnd = false;
                     m_fScaleTimeLerp += Time.deltaTime * 2.5f;
                     if (m_fScaleTimeLerp >= m_fScaleCheckTime)
                     {
                         m_fScaleTimeLerp = m_fScaleCheckTime;
-                        bLift = true;
+                        bLerpEnd = true;
                     }
 
                     m_fScale = Mathf.Lerp(1f, m_fMaxScale, m_fScaleTimeLerp);
 
                     SetScale(m_fScale);
 
-                    if (bLift)
+                    if (bLerpEnd)
                     {
                         m_fScaleTimeLerp = 0f;
                         m_nState = 2;
@@ -196,12 +195,12 @@ public class CQuestSuccessEffect : MonoBehaviour
                 break;
             case 2:
                 {
-                    bool bLift = false;
+                    bool bLerpEnd = false;
                     m_fScaleTimeLerp += Time.deltaTime * 3f;
                     if (m_fScaleTimeLerp >= m_fScaleCheckTime)
                     {
                         m_fScaleTimeLerp = m_fScaleCheckTime;
-                        bLift = true;
+                        bLerpEnd = true;
                     }
 
                     m_fScale = Mathf.Lerp(m_fMaxScale, 0.5f, m_fScaleTimeLerp);
@@ -211,7 +210,7 @@ public class CQuestSuccessEffect : MonoBehaviour
                     m_vPosition = Vector3.Lerp(m_vStart, m_vTarget, m_fScaleTimeLerp);
                     transform.position = m_vPosition;
 
-                    if (bLift)
+                    if (bLerpEnd)
                     {
                         m_nState = 0;
                         m_pMainUI.SetArrideSuccessEffect(m_nQuestKind, m_nSuccessCount, m_eEntityDestroyType);

@@ -7,7 +7,7 @@ public class CScaleEffect : MonoBehaviour
     private float m_fStartDelay = 0.3f;
     public float m_fScaleSpeed = 10f;
     private float m_fScale = 0;
-    private float m_fLiftTick = 0f;
+    private float m_fLifeTick = 0f;
 
     void Start()
     {
@@ -18,8 +18,7 @@ public class CScaleEffect : MonoBehaviour
 
     void SetScale(float fScale)
     {
-        Vector3 vTemp = new Vector3(fScale, fScale, fScale);
-        m_pMainSprite.transform.transform.localScale = vTemp;
+        m_pMainSprite.transform.transform.localScale = new Vector3(fScale, fScale, fScale);
     }
 
     void Update()
@@ -35,10 +34,10 @@ public class CScaleEffect : MonoBehaviour
 
         SetScale(m_fScale);
 
-        m_fLiftTick += Time.deltaTime;
-        if (m_fLiftTick >= 1.5f)
+        m_fLifeTick += Time.deltaTime;
+        if (m_fLifeTick >= 1.5f)
         {
-            m_fLiftTick = 0f;
+            m_fLifeTick = 0f;
 
             Destroy(transform.gameObject);
         }

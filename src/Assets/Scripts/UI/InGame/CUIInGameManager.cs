@@ -714,7 +714,7 @@ public sealed class CUIInGameManager : CUIBase
 
 		foreach (var var in m_listTargetSlot)
 		{
-			var.SetTagetInfo(nScore);
+			var.SetTargetInfo(nScore);
 		}
 	}
 	
@@ -729,7 +729,7 @@ public sealed class CUIInGameManager : CUIBase
 			{
 				if (!bNormalJewelGroup)
 				{
-					var.SetTagetInfo(var.EntityDestroyInfo.SuccessCount);
+					var.SetTargetInfo(var.EntityDestroyInfo.SuccessCount);
 				}
 
 				vEndPosition = var.GetSpriteTargetPosition;
@@ -739,7 +739,7 @@ public sealed class CUIInGameManager : CUIBase
 		return vEndPosition;
 	}
 
-	public void SetDiaJewelArrideSuccessUICheck(Vector3 vStart, E_EntityObjectType eObjetType)
+	public void SetDiaJewelArrideSuccessUICheck(Vector3 vStart, E_EntityObjectType eObjectType)
 	{
 		CMapInfoManager.Get.m_pNowQuest.SuccessValue++;
 		vStart.z = 0;
@@ -751,7 +751,7 @@ public sealed class CUIInGameManager : CUIBase
 			vEnd.z = 0;
 		}
 
-		CreateQuestSuccessEffet(2, eObjetType, CMapInfoManager.Get.m_pNowQuest.SuccessValue, vStart, vEnd, E_EntityDestroyKind.eNone);
+		CreateQuestSuccessEffet(2, eObjectType, CMapInfoManager.Get.m_pNowQuest.SuccessValue, vStart, vEnd, E_EntityDestroyKind.eNone);
 	}
 
 	public void SetArrideSuccessEffect(int nQuestKind, int nSuccessCount, E_EntityDestroyKind eEntityDestroyType)
@@ -763,7 +763,7 @@ public sealed class CUIInGameManager : CUIBase
 				{
 					if (eEntityDestroyType == var.EntityDestroyInfo.Destroykind)
 					{
-						var.SetTagetInfo(nSuccessCount);
+						var.SetTargetInfo(nSuccessCount);
 					}
 				}
 				break;
@@ -771,14 +771,14 @@ public sealed class CUIInGameManager : CUIBase
 			case 1:
 				foreach (var var in m_listTargetSlot)
 				{
-					var.SetTagetInfo(nSuccessCount);
+					var.SetTargetInfo(nSuccessCount);
 				}
 				break;
 
 			case 2:
 				foreach (var var in m_listTargetSlot)
 				{
-					var.SetTagetInfo(nSuccessCount);
+					var.SetTargetInfo(nSuccessCount);
 				}
 				break;
 		}
@@ -801,12 +801,12 @@ public sealed class CUIInGameManager : CUIBase
 				var.MaxPointValue++;
 			}
 
-			var.SetTagetInfo(CMapInfoManager.Get.m_pNowQuest.SuccessValue);
+			var.SetTargetInfo(CMapInfoManager.Get.m_pNowQuest.SuccessValue);
 		}
 	}
 
 	// 타겟 슬롯의 카운팅 시 이펙트 효과 - 페이드 인 → 슬라이드 이동 → 페이드 아웃 순 진행
-	public void SetStarObstacleSearchCheck(Vector3 vStart, E_EntityObjectType eObjetType)
+	public void SetStarObstacleSearchCheck(Vector3 vStart, E_EntityObjectType eObjectType)
 	{
 		CMapInfoManager.Get.m_pNowQuest.SuccessValue++;
 		vStart.z = 0;
@@ -818,7 +818,7 @@ public sealed class CUIInGameManager : CUIBase
 			vEnd.z = 0;
 		}
 
-		CreateQuestSuccessEffet(1, eObjetType, CMapInfoManager.Get.m_pNowQuest.SuccessValue, vStart, vEnd, E_EntityDestroyKind.eNone);
+		CreateQuestSuccessEffet(1, eObjectType, CMapInfoManager.Get.m_pNowQuest.SuccessValue, vStart, vEnd, E_EntityDestroyKind.eNone);
 	}
 
 	public void SetShowAdsPopup(int nSlotIndex)
@@ -879,14 +879,14 @@ public sealed class CUIInGameManager : CUIBase
 		yield return null;
 	}
 
-	public void CreateQuestSuccessEffet(int nQuestKind, E_EntityObjectType eObjetType, int nSuccessCount,
+	public void CreateQuestSuccessEffet(int nQuestKind, E_EntityObjectType eObjectType, int nSuccessCount,
 								Vector3 vStart, Vector3 vTarget, E_EntityDestroyKind eEntityDestroyType = E_EntityDestroyKind.eNone)
 	{
 		string pEntityPath = "ProjectData/UI/UIEntity/Effect/UIQuestSuccessEffect";
 		GameObject pEntityUI = Resources.Load(pEntityPath) as GameObject;
 		GameObject pQuestSuccessEffect = AddInGameEntityUI(E_EntityKind.eMainUIEffect, pEntityUI, Vector3.zero);
 		CQuestSuccessEffect effect = pQuestSuccessEffect.GetComponent<CQuestSuccessEffect>();
-		effect.InitQuestSuccesEffect(this, nQuestKind, eObjetType, nSuccessCount, vStart, vTarget, eEntityDestroyType);
+		effect.InitQuestSuccessEffect(this, nQuestKind, eObjectType, nSuccessCount, vStart, vTarget, eEntityDestroyType);
 	}
 
 	public void FaileAdmobReward()

@@ -20,9 +20,9 @@ public class CUISuccessEffect : MonoBehaviour
     private float m_fCheckTime = 0.6f;
     public float m_fEndMoveSpeed = 1600.0f;
 
-    private Vector3 m_vInitPositon = Vector3.zero;
-    private Vector3 m_vStartPositon = Vector3.zero;
-    private Vector3 m_vTargetPositon = Vector3.zero;
+    private Vector3 m_vInitPosition = Vector3.zero;
+    private Vector3 m_vStartPosition = Vector3.zero;
+    private Vector3 m_vTargetPosition = Vector3.zero;
 
     private Vector3 m_vDir = Vector3.zero;
 
@@ -34,11 +34,11 @@ public class CUISuccessEffect : MonoBehaviour
 
     }
 
-    public void PlayChanracterAnimation(Action eventCallBack = null)
+    public void PlayCharacterAnimation(Action eventCallBack = null)
     {
         Debug.Log("PlaySuccessCharacter():");
 
-        m_vInitPositon = m_pMainSprite.gameObject.transform.localPosition;
+        m_vInitPosition = m_pMainSprite.gameObject.transform.localPosition;
 
         m_pEventCallBack = eventCallBack;
 
@@ -57,17 +57,17 @@ public class CUISuccessEffect : MonoBehaviour
             CSoundManager.Get.PlaySound(Vector2.zero, "CharacterShow");
 
             m_vDir = Vector3.up;
-            m_vStartPositon = m_pMainSprite.gameObject.transform.localPosition;
-            m_vTargetPositon = m_vStartPositon;
-            m_vTargetPositon.y = -150.0f;
+            m_vStartPosition = m_pMainSprite.gameObject.transform.localPosition;
+            m_vTargetPosition = m_vStartPosition;
+            m_vTargetPosition.y = -150.0f;
         }
         else if (m_eDirection == E_Direction.eRight)
         {
             m_vDir = Vector3.right;
-            m_vStartPositon = m_pMainSprite.gameObject.transform.localPosition;
-            m_vTargetPositon = m_vStartPositon;
+            m_vStartPosition = m_pMainSprite.gameObject.transform.localPosition;
+            m_vTargetPosition = m_vStartPosition;
 
-            m_vTargetPositon.x = -244.0f;
+            m_vTargetPosition.x = -244.0f;
         }
 
         m_nMoveState = 1;
@@ -87,16 +87,16 @@ public class CUISuccessEffect : MonoBehaviour
         if (m_eDirection == E_Direction.eUp)
         {
             m_vDir = Vector3.up;
-            m_vStartPositon = m_pMainSprite.gameObject.transform.localPosition;
-            m_vTargetPositon = m_vStartPositon;
+            m_vStartPosition = m_pMainSprite.gameObject.transform.localPosition;
+            m_vTargetPosition = m_vStartPosition;
 
-            m_vTargetPositon.y = -100.0f;
+            m_vTargetPosition.y = -100.0f;
         }
         else if (m_eDirection == E_Direction.eRight)
         {
             m_vDir = Vector3.right;
-            m_vStartPositon = m_pMainSprite.gameObject.transform.localPosition;
-            m_vTargetPositon = m_vStartPositon;
+            m_vStartPosition = m_pMainSprite.gameObject.transform.localPosition;
+            m_vTargetPosition = m_vStartPosition;
         }
 
         m_nMoveState = 2;
@@ -121,14 +121,14 @@ public class CUISuccessEffect : MonoBehaviour
         if (m_eDirection == E_Direction.eUp)
         {
             m_vDir = Vector3.down;
-            m_vStartPositon = m_pMainSprite.gameObject.transform.localPosition;
-            m_vTargetPositon = m_vInitPositon;
+            m_vStartPosition = m_pMainSprite.gameObject.transform.localPosition;
+            m_vTargetPosition = m_vInitPosition;
         }
         else if (m_eDirection == E_Direction.eRight)
         {
             m_vDir = Vector3.left;
-            m_vStartPositon = m_pMainSprite.gameObject.transform.localPosition;
-            m_vTargetPositon = m_vInitPositon;
+            m_vStartPosition = m_pMainSprite.gameObject.transform.localPosition;
+            m_vTargetPosition = m_vInitPosition;
         }
 
         m_nMoveState = 3;
@@ -159,20 +159,18 @@ public class CUISuccessEffect : MonoBehaviour
     {
         bool bArride = false;
 
-        float fTemp = Time.deltaTime * m_fMoveSpeed;
+        var vMove = m_vDir * (Time.deltaTime * m_fMoveSpeed);
 
-        var vTemp = m_vDir * fTemp;
-
-        var fDistace = (m_vTargetPositon - m_pMainSprite.gameObject.transform.localPosition).magnitude;
-        if (vTemp.magnitude >= fDistace)
+        var fDistance = (m_vTargetPosition - m_pMainSprite.gameObject.transform.localPosition).magnitude;
+        if (vMove.magnitude >= fDistance)
         {
             bArride = true;
 
-            m_pMainSprite.gameObject.transform.localPosition = m_vTargetPositon;
+            m_pMainSprite.gameObject.transform.localPosition = m_vTargetPosition;
         }
         else
         {
-            m_pMainSprite.gameObject.transform.localPosition += vTemp;
+            m_pMainSprite.gameObject.transform.localPosition += vMove;
         }
 
         return bArride;

@@ -95,8 +95,8 @@ public sealed class CUITargetSlot : MonoBehaviour
                 m_maxPointValue = m_questData.Value;
             }
 
-            SetTagetInfo(0);
-            SetTargetIconImamge();
+            SetTargetInfo(0);
+            SetTargetIconImage();
         }
         else
         {
@@ -104,7 +104,7 @@ public sealed class CUITargetSlot : MonoBehaviour
         }
     }
 
-    public void SetTagetInfo(int nNowPoint = 0)
+    public void SetTargetInfo(int nNowPoint = 0)
     {
         m_labelTargetCount.text = string.Empty;
 
@@ -131,13 +131,12 @@ public sealed class CUITargetSlot : MonoBehaviour
         else
         {
 
-            int nTemp = m_maxPointValue - m_nowPointValue;
-            m_labelTargetCount.text = string.Format("{0}", nTemp);
+            m_labelTargetCount.text = string.Format("{0}", m_maxPointValue - m_nowPointValue);
         }
         SetTargetIconTweenScale(true);
     }
 
-    public void SetTagetCount(int nCount)
+    public void SetTargetCount(int nCount)
     {
         {
             m_nowPointValue += nCount;
@@ -147,7 +146,7 @@ public sealed class CUITargetSlot : MonoBehaviour
             }
         }
 
-        SetTagetInfo(0);
+        SetTargetInfo(0);
         SetTargetIconTweenScale(true);
     }
 
@@ -172,11 +171,11 @@ public sealed class CUITargetSlot : MonoBehaviour
         }
     }
 
-    public void SetTargetIconImamge()
+    public void SetTargetIconImage()
     {
-        int mImageIndex = GetImageIndex();
+        int nImageIndex = GetImageIndex();
 
-        DImage pDImage = CDataScriptManager.Get.ImageTable.GetData(mImageIndex);
+        DImage pDImage = CDataScriptManager.Get.ImageTable.GetData(nImageIndex);
 
         if (pDImage != null)
         {
