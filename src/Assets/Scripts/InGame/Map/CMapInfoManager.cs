@@ -5871,7 +5871,7 @@ public class CMapInfoManager : MonoBehaviour
                 {
                     vEndPosition.z = 0.0f;
                     vStartJewelPosition.z = 0.0f;
-                    pManager.CreateQuestSuccessEffet(0, eEntityObjectType, pInfo.SuccessCount, vEndPosition, vStartJewelPosition, eJewelType);
+                    pManager.CreateQuestSuccessEffect(0, eEntityObjectType, pInfo.SuccessCount, vEndPosition, vStartJewelPosition, eJewelType);
                 }
             }
 

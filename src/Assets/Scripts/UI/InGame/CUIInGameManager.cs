@@ -5,7 +5,7 @@ using UnityEngine;
 public sealed class CUIInGameManager : CUIBase
 {
 	[SerializeField]
-	private GameObject m_pMainEffecMng = null;
+	private GameObject m_pMainEffectMng = null;
 
 	[SerializeField]
 	private CUIShowAdsPopup m_uiShowAdsPopup = null;
@@ -117,7 +117,7 @@ public sealed class CUIInGameManager : CUIBase
 
 	private Vector3 m_vTarget = Vector3.zero;
 
-	private bool m_bFirstInt = true;
+	private bool m_bFirstInit = true;
 
 	public bool m_testShuffle;
 
@@ -159,10 +159,10 @@ public sealed class CUIInGameManager : CUIBase
 	{
 		Transform[] childs = m_pJewelEntityMng.transform.GetComponentsInChildren<Transform>();
 
-		foreach(Transform var in childs)
+		foreach(Transform child in childs)
 		{
-			if (var != m_pJewelEntityMng.transform)   // the container stays for the next jewels
-				Destroy(var.gameObject);
+			if (child != m_pJewelEntityMng.transform)   // the container stays for the next jewels
+				Destroy(child.gameObject);
 		}
 	}
 
@@ -172,19 +172,19 @@ public sealed class CUIInGameManager : CUIBase
 		bool isActiveEntity = false;
 
 		List<CEntityBase> jewelList = CMapInfoManager.Get.GetJewelEntityAllList();
-		foreach (CEntityBase var in jewelList)
+		foreach (CEntityBase entity in jewelList)
 		{
-			CJewelEntity entityBase = var as CJewelEntity;
-			if (entityBase.IsActive) { isActiveEntity = true; break; }
+			CJewelEntity jewelEntity = entity as CJewelEntity;
+			if (jewelEntity.IsActive) { isActiveEntity = true; break; }
 		}
 
 		if (isActiveEntity == false)
 		{
-			List<CEntityBase> projecttileList = CMapInfoManager.Get.GetEntityList(E_EntityKind.eProjectile);
-			foreach (CEntityBase var in projecttileList)
+			List<CEntityBase> projectileList = CMapInfoManager.Get.GetEntityList(E_EntityKind.eProjectile);
+			foreach (CEntityBase entity in projectileList)
 			{
-				CProjectileEntity entityBase = var as CProjectileEntity;
-				if (entityBase.IsActive) { isActiveEntity = true; break; }
+				CProjectileEntity projectileEntity = entity as CProjectileEntity;
+				if (projectileEntity.IsActive) { isActiveEntity = true; break; }
 			}
 		}
 
@@ -242,11 +242,11 @@ public sealed class CUIInGameManager : CUIBase
 						if (m_dicAreaMoveDestroyObstacle.ContainsKey(m_nAreaMoveDestoryObstacleIndex))
 						{
 							List<CObstacleEntity> listEntity = m_dicAreaMoveDestroyObstacle[m_nAreaMoveDestoryObstacleIndex];
-							foreach (var var in listEntity)
+							foreach (var obstacle in listEntity)
 							{
-								CTileEntity tileEntity = CMapInfoManager.Get.GetTileEntity(var.AreaIndex, var.TileIndex);
+								CTileEntity tileEntity = CMapInfoManager.Get.GetTileEntity(obstacle.AreaIndex, obstacle.TileIndex);
 
-								var.SetNextAreaMoveTmp(m_pEntityMain);
+								obstacle.SetNextAreaMoveTmp(m_pEntityMain);
 							}
 						}
 						else
@@ -403,14 +403,14 @@ public sealed class CUIInGameManager : CUIBase
 		List<CAreaMoveInfo> areaList = CMapInfoManager.Get.GetAreaMoveInfoList();
 
 		int nTmpCount = 0;
-		foreach (var var in areaList)
+		foreach (var area in areaList)
 		{
 			nTmpCount++;
 
 			if (nTmpCount == areaList.Count)
 				break;
 
-			initPos += var.m_vStartPosition - areaList[nTmpCount].m_vStartPosition;
+			initPos += area.m_vStartPosition - areaList[nTmpCount].m_vStartPosition;
 		}
 	
 		m_pEntityMain.transform.localPosition = initPos;
@@ -456,9 +456,9 @@ public sealed class CUIInGameManager : CUIBase
 				{
 					List<CObstacleEntity> listCheckObstacleEntity = new List<CObstacleEntity>();
 
-					foreach(var var in listObstacle)
+					foreach(var obstacle in listObstacle)
 					{
-						listCheckObstacleEntity.Add(var);
+						listCheckObstacleEntity.Add(obstacle);
 					}
 
 					m_dicAreaMoveDestroyObstacle[nIndex++] = listCheckObstacleEntity;
@@ -494,20 +494,20 @@ public sealed class CUIInGameManager : CUIBase
 
 	public void InitNowPoint()
 	{
-		foreach (var var in m_listTargetSlot)
+		foreach (var slot in m_listTargetSlot)
 		{
 			// 감소 중인 점수를 퀘스트 성공 조건치로 초 기화
-			var.NowPointValue = CMapInfoManager.Get.m_pNowQuest.SuccessValue;
-			var.MaxPointValue = CMapInfoManager.Get.m_pNowQuest.SuccessMaxValue;
+			slot.NowPointValue = CMapInfoManager.Get.m_pNowQuest.SuccessValue;
+			slot.MaxPointValue = CMapInfoManager.Get.m_pNowQuest.SuccessMaxValue;
 		}
 	}
 
 	// 목표 슬롯 UI 삭제
 	private void ClearTargetSlotList()
 	{
-		foreach (var var in m_listTargetSlot)
+		foreach (var slot in m_listTargetSlot)
 		{
-			DestroyImmediate(var.gameObject);
+			DestroyImmediate(slot.gameObject);
 		}
 
 		m_listTargetSlot.Clear();
@@ -587,11 +587,9 @@ public sealed class CUIInGameManager : CUIBase
 		return isEnd;
 	}
 
-	public int GetStartCount(int nTotalScore)
+	public int GetStarCount(int nTotalScore)
 	{
-		int nStarCount = 0;
-
-		return nStarCount;
+		return 0;
 	}
 
 	// 현재 플레이중인 스테이지 번호 설정
@@ -669,12 +667,12 @@ public sealed class CUIInGameManager : CUIBase
 	// 현재 클릭된 인덱스 값으로 제외하고 다른 슬롯의 인게임 아이템 깜빡임 TweenAlpha와 상호 작용 fun 종료
 	public void StopConsumeItemTweenAlpha(int nIndex)
 	{
-		foreach (var var in m_listConsumeItemSlot)
+		foreach (var slot in m_listConsumeItemSlot)
 		{
-			if (var.m_itemIndex != nIndex)
+			if (slot.m_itemIndex != nIndex)
 			{
-				var.m_checkConsumeItemAlram = false;
-				var.SetConsumeItemAlarmState(false);
+				slot.m_checkConsumeItemAlram = false;
+				slot.SetConsumeItemAlarmState(false);
 			}
 		}
 	}
@@ -682,27 +680,27 @@ public sealed class CUIInGameManager : CUIBase
 	// 모든 인게임 아이템 깜빡임 TweenAlpha와 상호 작용 fun 종료
 	public void AllStopConsumeItem()
 	{
-		foreach (var var in m_listConsumeItemSlot)
+		foreach (var slot in m_listConsumeItemSlot)
 		{
-			var.m_checkConsumeItemAlram = false;
-			var.SetConsumeItemAlarmState(false);
+			slot.m_checkConsumeItemAlram = false;
+			slot.SetConsumeItemAlarmState(false);
 		}
 	}
 
 	// 인게임 아이템을 슬롯 이미지에 설정
 	public void SetConsumeItemSlotInfo()
 	{
-		foreach(var var in m_listConsumeItemSlot)
+		foreach(var slot in m_listConsumeItemSlot)
 		{
-			var.SetConsumeItemSlot();
+			slot.SetConsumeItemSlot();
 		}
 	}
 
 	public void SetConsumeItemCountInfo()
 	{
-		foreach (var var in m_listConsumeItemSlot)
+		foreach (var slot in m_listConsumeItemSlot)
 		{
-			var.SetConsumeItem();
+			slot.SetConsumeItem();
 		}
 	}
 
@@ -712,9 +710,9 @@ public sealed class CUIInGameManager : CUIBase
 		if (nScore > nTotalScore)
 			nScore = nTotalScore;
 
-		foreach (var var in m_listTargetSlot)
+		foreach (var slot in m_listTargetSlot)
 		{
-			var.SetTargetInfo(nScore);
+			slot.SetTargetInfo(nScore);
 		}
 	}
 	
@@ -723,16 +721,16 @@ public sealed class CUIInGameManager : CUIBase
 	{
 		Vector3 vEndPosition = Vector3.zero;
 
-		foreach (var var in m_listTargetSlot)
+		foreach (var slot in m_listTargetSlot)
 		{
-			if (eEntityDestroyType == var.EntityDestroyInfo.Destroykind)
+			if (eEntityDestroyType == slot.EntityDestroyInfo.Destroykind)
 			{
 				if (!bNormalJewelGroup)
 				{
-					var.SetTargetInfo(var.EntityDestroyInfo.SuccessCount);
+					slot.SetTargetInfo(slot.EntityDestroyInfo.SuccessCount);
 				}
 
-				vEndPosition = var.GetSpriteTargetPosition;
+				vEndPosition = slot.GetSpriteTargetPosition;
 			}
 		}
 
@@ -745,13 +743,13 @@ public sealed class CUIInGameManager : CUIBase
 		vStart.z = 0;
 
 		Vector3 vEnd = Vector3.zero;
-		foreach (var var in m_listTargetSlot)
+		foreach (var slot in m_listTargetSlot)
 		{
-			vEnd = var.GetSpriteTargetPosition;
+			vEnd = slot.GetSpriteTargetPosition;
 			vEnd.z = 0;
 		}
 
-		CreateQuestSuccessEffet(2, eObjectType, CMapInfoManager.Get.m_pNowQuest.SuccessValue, vStart, vEnd, E_EntityDestroyKind.eNone);
+		CreateQuestSuccessEffect(2, eObjectType, CMapInfoManager.Get.m_pNowQuest.SuccessValue, vStart, vEnd, E_EntityDestroyKind.eNone);
 	}
 
 	public void SetArrideSuccessEffect(int nQuestKind, int nSuccessCount, E_EntityDestroyKind eEntityDestroyType)
@@ -759,26 +757,26 @@ public sealed class CUIInGameManager : CUIBase
 		switch (nQuestKind)
 		{
 			case 0:
-				foreach (var var in m_listTargetSlot)
+				foreach (var slot in m_listTargetSlot)
 				{
-					if (eEntityDestroyType == var.EntityDestroyInfo.Destroykind)
+					if (eEntityDestroyType == slot.EntityDestroyInfo.Destroykind)
 					{
-						var.SetTargetInfo(nSuccessCount);
+						slot.SetTargetInfo(nSuccessCount);
 					}
 				}
 				break;
 
 			case 1:
-				foreach (var var in m_listTargetSlot)
+				foreach (var slot in m_listTargetSlot)
 				{
-					var.SetTargetInfo(nSuccessCount);
+					slot.SetTargetInfo(nSuccessCount);
 				}
 				break;
 
 			case 2:
-				foreach (var var in m_listTargetSlot)
+				foreach (var slot in m_listTargetSlot)
 				{
-					var.SetTargetInfo(nSuccessCount);
+					slot.SetTargetInfo(nSuccessCount);
 				}
 				break;
 		}
@@ -793,15 +791,15 @@ public sealed class CUIInGameManager : CUIBase
 			CMapInfoManager.Get.m_pNowQuest.SuccessValue++;
 		}
 
-		foreach (var var in m_listTargetSlot)
+		foreach (var slot in m_listTargetSlot)
 		{
 			// 감소 모드라면 목표치도 증가 시켜준다
 			if (bRevers)
 			{
-				var.MaxPointValue++;
+				slot.MaxPointValue++;
 			}
 
-			var.SetTargetInfo(CMapInfoManager.Get.m_pNowQuest.SuccessValue);
+			slot.SetTargetInfo(CMapInfoManager.Get.m_pNowQuest.SuccessValue);
 		}
 	}
 
@@ -812,13 +810,13 @@ public sealed class CUIInGameManager : CUIBase
 		vStart.z = 0;
 
 		Vector3 vEnd = Vector3.zero;
-		foreach (var var in m_listTargetSlot)
+		foreach (var slot in m_listTargetSlot)
 		{
-			vEnd = var.GetSpriteTargetPosition;
+			vEnd = slot.GetSpriteTargetPosition;
 			vEnd.z = 0;
 		}
 
-		CreateQuestSuccessEffet(1, eObjectType, CMapInfoManager.Get.m_pNowQuest.SuccessValue, vStart, vEnd, E_EntityDestroyKind.eNone);
+		CreateQuestSuccessEffect(1, eObjectType, CMapInfoManager.Get.m_pNowQuest.SuccessValue, vStart, vEnd, E_EntityDestroyKind.eNone);
 	}
 
 	public void SetShowAdsPopup(int nSlotIndex)
@@ -879,7 +877,7 @@ public sealed class CUIInGameManager : CUIBase
 		yield return null;
 	}
 
-	public void CreateQuestSuccessEffet(int nQuestKind, E_EntityObjectType eObjectType, int nSuccessCount,
+	public void CreateQuestSuccessEffect(int nQuestKind, E_EntityObjectType eObjectType, int nSuccessCount,
 								Vector3 vStart, Vector3 vTarget, E_EntityDestroyKind eEntityDestroyType = E_EntityDestroyKind.eNone)
 	{
 		string pEntityPath = "ProjectData/UI/UIEntity/Effect/UIQuestSuccessEffect";
@@ -933,7 +931,7 @@ public sealed class CUIInGameManager : CUIBase
 				break;
 
 			case E_EntityKind.eMainUIEffect:
-				pNewEntity = NGUITools.AddChild(m_pMainEffecMng, pEntityUI);
+				pNewEntity = NGUITools.AddChild(m_pMainEffectMng, pEntityUI);
 				break;
 		}
 
@@ -967,9 +965,9 @@ public sealed class CUIInGameManager : CUIBase
 		}
 
 		List<CUITargetSlot> list = new List<CUITargetSlot>();
-		List<CEntityDestroyInfo> destroyInfoInfoList = m_questData.EntityDestroyListInfo;
+		List<CEntityDestroyInfo> destroyInfoList = m_questData.EntityDestroyListInfo;
 
-		if (destroyInfoInfoList.Count == 0)
+		if (destroyInfoList.Count == 0)
 		{
 			GameObject mainGameObject = NGUITools.AddChild(m_listTable.gameObject, _TargetSlotPrefab);
 			CUITargetSlot comp = mainGameObject.GetComponent<CUITargetSlot>();
@@ -983,14 +981,14 @@ public sealed class CUIInGameManager : CUIBase
 		else
 		{
 			// 인게임 목표 UI 초기화 및 갱신 단계
-			for (int i = 0; i < destroyInfoInfoList.Count; i++)
+			for (int i = 0; i < destroyInfoList.Count; i++)
 			{
 				GameObject mainGameObject = NGUITools.AddChild(m_listTable.gameObject, _TargetSlotPrefab);
 				CUITargetSlot comp = mainGameObject.GetComponent<CUITargetSlot>();
 				comp.transform.localPosition = Vector3.zero;
 				comp.transform.localRotation = Quaternion.identity;
 				comp.transform.localScale = Vector3.one;
-				comp.SetTargetSlotInfo(this, destroyInfoInfoList[i], m_questData);
+				comp.SetTargetSlotInfo(this, destroyInfoList[i], m_questData);
 
 				m_listTargetSlot.Add(comp);
 
