@@ -52,7 +52,7 @@ public class TutorialTests : TutorialTest
         for (int i = 0; i < 300 && !CMapInfoManager.Get.IsGamePlayAct; i++) Run("frames 1");   // the board at rest
         Run("click UITutorialPopup OnClickNextProgress");
         Assert.False(Popup.Visible);
-        Assert.False(Tutorial.TutorilalProgressState);
+        Assert.False(Tutorial.TutorialProgressState);
         Run("wait 1");
         Assert.Equal(E_PositionState.eRandomBoxPopup, Now);
     }
@@ -100,7 +100,7 @@ public class TutorialRuleTests : TutorialTest
         Run("wait 20");
         Assert.True(UI<CUIResultManager>("UIResultManager").Visible);
         Assert.False(Popup.Visible);
-        Assert.False(Tutorial.TutorilalProgressState);
+        Assert.False(Tutorial.TutorialProgressState);
         Assert.Null(UI<CUIRandomBoxPopup>("UIRandomBoxPopup"));
 
         Run("click UIResultManager/m_btnLobbyBack OnClick");
@@ -117,7 +117,7 @@ public class TutorialRuleTests : TutorialTest
         StartTutorialStage(1, "OnClickPlay");
         Run("click UITutorialPopup OnClickSkip");
         Assert.False(Popup.Visible);
-        Assert.False(Tutorial.TutorilalProgressState);
+        Assert.False(Tutorial.TutorialProgressState);
         Assert.Equal(E_PositionState.eInGame, Now);
         Swap(40, 41);
         Assert.Equal("19", Moves);
@@ -125,7 +125,7 @@ public class TutorialRuleTests : TutorialTest
         StartTutorialStage(1, "OnClickPlay");
         Run("key escape");
         Assert.False(Popup.Visible);
-        Assert.False(Tutorial.TutorilalProgressState);
+        Assert.False(Tutorial.TutorialProgressState);
         Swap(40, 41);
         Assert.Equal("19", Moves);
     }

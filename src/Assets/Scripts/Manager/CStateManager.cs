@@ -552,12 +552,12 @@ public class CStateManager : MonoBehaviour
                 //------------------------------------------------------------------------------------------------------- 
                 Debug.Log("CUISetKeyName.UITutorialPopup");
                 CUIManager.Get.SetVisible("UITutorialPopup", false);
-                CTutorialManager.Get.TutorilalProgressState = false;
+                CTutorialManager.Get.TutorialProgressState = false;
 
                 Debug.Log("CGameDataManager.Get.InGameRewardItem : " + CGameDataManager.Get.InGameRewardItem);
                 if (CGameDataManager.Get.InGameRewardItem == true)
                 {
-                    CTutorialManager.Get.SetAdsRewarItem();
+                    CTutorialManager.Get.SetAdsRewardItem();
                 }
                 break;
 

@@ -1666,7 +1666,7 @@ public class CSceneInGame : CSceneBase {
             return;
         }
 
-        if (CGameDataManager.Get.InGameRewardItem && !CTutorialManager.Get.TutorilalProgressState) {
+        if (CGameDataManager.Get.InGameRewardItem && !CTutorialManager.Get.TutorialProgressState) {
             return;
         }
 
@@ -1705,7 +1705,7 @@ public class CSceneInGame : CSceneBase {
         if (Input.GetMouseButtonDown(0)) {
             if (IsPicking()) {
                 int nTileIndex = GetTileIndex();
-                if ( CTutorialManager.Get.TutorilalProgressState ) {
+                if ( CTutorialManager.Get.TutorialProgressState ) {
                     if ( CTutorialManager.Get.NowTutorialGroupData.TutorialType == E_TutorialType.eMove
                         && CTutorialManager.Get.NowTutorialGroupData.MoveIndex != nTileIndex ) {
                         return;
@@ -1748,7 +1748,7 @@ public class CSceneInGame : CSceneBase {
                                 Update_SpecialChangeJewel();
                                 m_GameKeyState.Reset();
 
-                                if (CTutorialManager.Get.TutorilalProgressState) {
+                                if (CTutorialManager.Get.TutorialProgressState) {
                                     CTutorialManager.Get.SetNextTutorialProgress();
                                 }
                             }
@@ -2223,7 +2223,7 @@ public class CSceneInGame : CSceneBase {
 
             CGameDataManager.Get.GameResult = true;
 
-            if (CTutorialManager.Get.TutorilalProgressState) {
+            if (CTutorialManager.Get.TutorialProgressState) {
                 CGameDataManager.Get.InGameRewardItem = false;
                 CStateManager.Get.OutState(E_PositionState.eNone);
             }

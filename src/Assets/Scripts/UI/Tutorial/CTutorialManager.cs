@@ -31,23 +31,23 @@ public sealed class CTutorialManager : MonoBehaviour
     CUITutorialPopup m_tutorialManagerUI;
 
     [SerializeField]
-    bool m_checkTutorilalProgressState = false;
+    bool m_checkTutorialProgressState = false;
 
     [SerializeField]
-    bool m_checkTutorilalStartTest = false;
+    bool m_checkTutorialStartTest = false;
 
     [SerializeField]
-    bool m_checkTutorilalTest = false;
+    bool m_checkTutorialTest = false;
 
     [SerializeField]
-    bool m_checkTutorilalNextTest = false;
+    bool m_checkTutorialNextTest = false;
     [SerializeField]
     List<DTutorialGroupData> m_listTutorialGroupData = new List<DTutorialGroupData>();
 
-    public bool TutorilalProgressState
+    public bool TutorialProgressState
     {
-        get => m_checkTutorilalProgressState;
-        set => m_checkTutorilalProgressState = value;
+        get => m_checkTutorialProgressState;
+        set => m_checkTutorialProgressState = value;
     }
 
     public DTutorialGroupData NowTutorialGroupData => m_nowTutorialGroupData;
@@ -64,18 +64,18 @@ public sealed class CTutorialManager : MonoBehaviour
 
     private void Update()
     {
-        if (m_checkTutorilalStartTest == true)
+        if (m_checkTutorialStartTest == true)
         {
-            m_checkTutorilalStartTest = false;
+            m_checkTutorialStartTest = false;
             if (CGameDataManager.Get.LastSelectStage <= 11)
             {
                 SetTutorialData();
             }
         }
 
-        if (m_checkTutorilalNextTest == true)
+        if (m_checkTutorialNextTest == true)
         {
-            m_checkTutorilalNextTest = false;
+            m_checkTutorialNextTest = false;
             SetNextTutorialProgress();
         }
     }
@@ -114,7 +114,7 @@ public sealed class CTutorialManager : MonoBehaviour
         Debug.Log("SetTutorialData()");
         m_nowTutorialData = null;
 
-        if (m_checkTutorilalTest == true)
+        if (m_checkTutorialTest == true)
         {
             if (CSceneManager.Get.CurrentScene.SceneType == E_SceneType.eInGame)
             {
@@ -139,7 +139,7 @@ public sealed class CTutorialManager : MonoBehaviour
 
             if (m_nowTutorialData != null)
             {
-                m_checkTutorilalProgressState = true;
+                m_checkTutorialProgressState = true;
                 CreateTutorialUI();
             }
             else
@@ -207,7 +207,7 @@ public sealed class CTutorialManager : MonoBehaviour
             }
             else
             {
-                m_checkTutorilalProgressState = false;
+                m_checkTutorialProgressState = false;
                 CStateManager.Get.OutState(E_PositionState.eNone);
             }
         }
@@ -217,7 +217,7 @@ public sealed class CTutorialManager : MonoBehaviour
         }
     }
 
-    public void SetAdsRewarItem()
+    public void SetAdsRewardItem()
     {
         StartCoroutine(StartAdmobRewardItemShow());
     }
@@ -238,7 +238,7 @@ public sealed class CTutorialManager : MonoBehaviour
 
     public bool CheckTutorialProgress()
     {
-        return TutorilalProgressState;
+        return TutorialProgressState;
     }
 
     public bool CheckTutorialStage()

@@ -161,7 +161,7 @@ public sealed class CUITutorialPopup : CUIBase
     public void SetTutorialExplantion() 
     {
         m_labelExplantion.text = string.Empty;
-        m_labelExplantion.text = (CDataScriptManager.Get as CDataScriptManager).GetText(m_nowTutorialGroupData.TutorialDialogueTextCode);
+        m_labelExplantion.text = CDataScriptManager.Get.GetText(m_nowTutorialGroupData.TutorialDialogueTextCode);
     }
 
     /// <summary>
@@ -237,11 +237,11 @@ public sealed class CUITutorialPopup : CUIBase
                 break;
         }
 
-        int nBarrelValue = nIndex / 9;
-        int nBarrelPlusValue = nIndex % 9;
+        int nRow = nIndex / 9;
+        int nColumn = nIndex % 9;
 
-        int nY = nBarrelValue - 4;
-        int nX = nBarrelPlusValue - 4;
+        int nY = nRow - 4;
+        int nX = nColumn - 4;
 
         int nNewX = nX * m_blockLength;          // Position X
         int nNewY = (nY *  -1) * m_blockLength;  // Position Y
@@ -329,7 +329,7 @@ public sealed class CUITutorialPopup : CUIBase
                     CTutorialManager.Get.SetNextTutorialProgress();
                     break;
                 case E_TutorialType.eComplete:
-                    CTutorialManager.Get.TutorilalProgressState = false;
+                    CTutorialManager.Get.TutorialProgressState = false;
                     AllActiveTutorialTypeManager(false);
                     CTutorialManager.Get.SetNextTutorialProgress();
                     break;
@@ -370,7 +370,7 @@ public sealed class CUITutorialPopup : CUIBase
                     CTutorialManager.Get.SetNextTutorialProgress();
                     break;
                 case E_TutorialType.eComplete:
-                    CTutorialManager.Get.TutorilalProgressState = false;
+                    CTutorialManager.Get.TutorialProgressState = false;
                     AllActiveTutorialTypeManager(false);
                     CTutorialManager.Get.SetNextTutorialProgress();
                     break;
@@ -393,7 +393,7 @@ public sealed class CUITutorialPopup : CUIBase
         {
             return;
         }
-        CTutorialManager.Get.TutorilalProgressState = false;
-        (CStateManager.Get as CStateManager).OutState(E_PositionState.eNone);
+        CTutorialManager.Get.TutorialProgressState = false;
+        CStateManager.Get.OutState(E_PositionState.eNone);
     }
 }
