@@ -26,7 +26,7 @@ public sealed class CUIMissionFailPopup : CUIBase
 	[SerializeField] private bool m_checkAdsDelayTime;
 
 	[SerializeField] private bool m_checkAdsPopupOpen;
-	[SerializeField] private bool m_checkGlodRewardAdsPopupOpen;
+	[SerializeField] private bool m_checkGoldRewardAdsPopupOpen;
 
 
 	//-----------------------------------------------------------------
@@ -96,7 +96,7 @@ public sealed class CUIMissionFailPopup : CUIBase
 		m_checkAdsDelayTime = false;
 
 		m_checkAdsPopupOpen = false;
-		m_checkGlodRewardAdsPopupOpen = false;
+		m_checkGoldRewardAdsPopupOpen = false;
 
 		m_priceContinue = 500;
 
@@ -190,7 +190,7 @@ public sealed class CUIMissionFailPopup : CUIBase
 		}
 		Debug.Log( "2 - StartResultAdmobReward()" );
 
-		m_checkGlodRewardAdsPopupOpen = false;
+		m_checkGoldRewardAdsPopupOpen = false;
 		CAdmobManager.Get.isRewardADShowClose = false;
 
 		CGameDataManager.Get.PlayerInfo.AddGold( m_priceContinue );
@@ -221,21 +221,21 @@ public sealed class CUIMissionFailPopup : CUIBase
 
 	public bool CheckPlayerGold()
 	{
-		bool gold = false;
+		bool enoughGold = false;
 
 		if ( CGameDataManager.Get.PlayerInfo.Gold >= m_priceContinue )
 		{
-			gold = true;
+			enoughGold = true;
 		}
 
-		return gold;
+		return enoughGold;
 	}
 
 	public void FaileAdmobReward()
 	{
 		Debug.Log( "FaileAdmobReward()" );
 
-		m_checkGlodRewardAdsPopupOpen = false;
+		m_checkGoldRewardAdsPopupOpen = false;
 	}
 
 	//----------------------------------------------------------
@@ -280,7 +280,7 @@ public sealed class CUIMissionFailPopup : CUIBase
 		else
 		{
 			ActiveGameContinueButton( false );
-			m_checkGlodRewardAdsPopupOpen = true;
+			m_checkGoldRewardAdsPopupOpen = true;
 
 			ActiveAdsGoldButton( true );
 		}

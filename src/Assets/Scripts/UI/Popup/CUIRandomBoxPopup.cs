@@ -63,7 +63,7 @@ public sealed class CUIRandomBoxPopup : CUIBase
 		m_maxPlayTime = 2.0f;
 		m_checkPlayTime = false;
 
-		InitializeText();
+		InitializeRewardItemType();
 		InitSpineTwinkle();
 		ActiveClickButton( true );
 
@@ -87,7 +87,7 @@ public sealed class CUIRandomBoxPopup : CUIBase
 		spine_Twinkle.AnimationState.SetAnimation( 0, "ing", false );
 	}
 
-	private void InitializeText()
+	private void InitializeRewardItemType()
 	{
 		int nRand = Random.Range( 0, 5 );
 
@@ -133,7 +133,7 @@ public sealed class CUIRandomBoxPopup : CUIBase
 	//패각설정
 	//겹치지 않도록 한다.
 
-	private CJewelEntity GetRandomeNormalJewel( CJewelEntity pCheckJewelEntity )
+	private CJewelEntity GetRandomNormalJewel( CJewelEntity pCheckJewelEntity )
 	{
 		List<CEntityBase> entityList = CMapInfoManager.Get.GetJewelEntityList( CMapInfoManager.Get.CurrentStageData.m_nNowPlayBlock );
 
@@ -201,7 +201,7 @@ public sealed class CUIRandomBoxPopup : CUIBase
 		List<CEntityBase> entityList = CMapInfoManager.Get.GetJewelEntityList( CMapInfoManager.Get.CurrentStageData.m_nNowPlayBlock );
 
 		CJewelEntity pJewelEntity1 = null;
-		pJewelEntity1 = GetRandomeNormalJewel( null );
+		pJewelEntity1 = GetRandomNormalJewel( null );
 
 		if ( pJewelEntity1 == null )
 		{
@@ -231,7 +231,7 @@ public sealed class CUIRandomBoxPopup : CUIBase
 				pJewelEntity1.ResetEntity( tempObjectType3 );
 				pJewelEntity1.PlayTwinkle();
 
-				CJewelEntity pJewelEntity2 = GetRandomeNormalJewel( pJewelEntity1 );
+				CJewelEntity pJewelEntity2 = GetRandomNormalJewel( pJewelEntity1 );
 
 				if ( pJewelEntity2 != null )
 				{
@@ -247,7 +247,7 @@ public sealed class CUIRandomBoxPopup : CUIBase
 				pJewelEntity1.ResetEntity( tempObjectType4 );
 				pJewelEntity1.PlayTwinkle();
 
-				CJewelEntity pJewelEntity3 = GetRandomeNormalJewel( pJewelEntity1 );
+				CJewelEntity pJewelEntity3 = GetRandomNormalJewel( pJewelEntity1 );
 
 				if ( pJewelEntity3 != null )
 				{
