@@ -97,39 +97,39 @@ public class CEffectParticle : MonoBehaviour
     public void InitSprite(E_EntityObjectType eType, E_Direction eDir, int nLevel)
     {
         int nType = 0;
-        int nSell = 0;
+        int nDirectionOffset = 0;
 
         if (eDir == E_Direction.eRight)
         {
-            nSell = 100;
+            nDirectionOffset = 100;
         }
 
-        int n = nLevel;
-        if (n > 0)
-            n--;
+        int nLevelIndex = nLevel;
+        if (nLevelIndex > 0)
+            nLevelIndex--;
 
         switch (eType)
         {
             case E_EntityObjectType.eLowFloor:
-                nType = 10400101 + nSell + n;
+                nType = 10400101 + nDirectionOffset + nLevelIndex;
                 break;
             case E_EntityObjectType.eBlockingFloor:
-                nType = 10400104 + nSell + n;
+                nType = 10400104 + nDirectionOffset + nLevelIndex;
                 break;
             case E_EntityObjectType.eHigthTent:
-                nType = 10400108 + nSell + n;
+                nType = 10400108 + nDirectionOffset + nLevelIndex;
                 break;
             case E_EntityObjectType.eSpiderWeb:
-                nType = 10400112 + nSell + n;
+                nType = 10400112 + nDirectionOffset + nLevelIndex;
                 break;
             case E_EntityObjectType.eInfectionIceFloor:
-                nType = 10400114 + nSell + n;
+                nType = 10400114 + nDirectionOffset + nLevelIndex;
                 break;
             case E_EntityObjectType.eInfectionBlockingFloor:
-                nType = 10400115 + nSell + n;
+                nType = 10400115 + nDirectionOffset + nLevelIndex;
                 break;
             case E_EntityObjectType.eBlockingMoveAbleStone:
-                nType = 10400116 + nSell + n;
+                nType = 10400116 + nDirectionOffset + nLevelIndex;
                 break;
         }
 
