@@ -538,7 +538,7 @@ public class CJewelEntity : CEntityBase
 	{
 		if(m_pAnimCtrl != null)
 		{
-			m_pAnimCtrl.GetRemoveAnimationName(m_eCreateEntityObjectType);
+			m_pAnimCtrl.SetRemoveAnimationName(m_eCreateEntityObjectType);
 			m_pAnimCtrl.PlayJewelDestroyAnimation();
 		}
 		
@@ -607,7 +607,7 @@ public class CJewelEntity : CEntityBase
 	{		
 		if(m_pAnimCtrl != null)
 		{
-			m_pAnimCtrl.PlayTwinkel();
+			m_pAnimCtrl.PlayTwinkle();
 		}
 	}
 
@@ -985,7 +985,7 @@ public class CJewelEntity : CEntityBase
 				}
 			}
 
-            pNextDirectTileEntity = pNowTileEntity.GetNextDirectTileEnitity(nLevel);
+            pNextDirectTileEntity = pNowTileEntity.GetNextDirectTileEntity(nLevel);
         }
         // 포탈 타일일 경우
         else
@@ -995,7 +995,7 @@ public class CJewelEntity : CEntityBase
 			{
 				Debug.LogError("Portal Tile Error");
 				pNowTileEntity.TileAreaInfo = null;
-				pNextDirectTileEntity = pNowTileEntity.GetNextDirectTileEnitity(nLevel);
+				pNextDirectTileEntity = pNowTileEntity.GetNextDirectTileEntity(nLevel);
 			}
 			else
 			{
@@ -1096,7 +1096,7 @@ public class CJewelEntity : CEntityBase
         // 포탈 타일이 아닐 경우
         else
         {
-			pTargetDirectTileEntity = pNowTileEntity.GetNextDirectTileEnitity(0);
+			pTargetDirectTileEntity = pNowTileEntity.GetNextDirectTileEntity(0);
         }
 
 		if(pTargetDirectTileEntity != null)
@@ -1124,7 +1124,7 @@ public class CJewelEntity : CEntityBase
 				{
 					if(pTargetDirectTileEntity.AreaIndex != pNowTileEntity.AreaIndex)
 					{
-						CTileEntity pTriangleCheck = pTargetDirectTileEntity.GetNextDirectTileEnitity(0);
+						CTileEntity pTriangleCheck = pTargetDirectTileEntity.GetNextDirectTileEntity(0);
 						if(pTriangleCheck != null && pTriangleCheck.AreaIndex == pNowTileEntity.AreaIndex && pTriangleCheck.TileIndex == pNowTileEntity.TileIndex)
 						{
 							return false;

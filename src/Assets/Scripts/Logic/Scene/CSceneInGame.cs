@@ -295,7 +295,7 @@ public class CSceneInGame : CSceneBase {
         List<CEntityBase> lstTileEntity = CMapInfoManager.Get.GetEntityList(E_EntityKind.eTile);
         foreach (CEntityBase pEntityBase in lstTileEntity) {
             CTileEntity pTileEntity = pEntityBase as CTileEntity;
-            pTileEntity.InitDirectionChieldTile();
+            pTileEntity.InitDirectionChildTile();
             pTileEntity.InitParentTile();
             pTileEntity.InitPortalOutputDirection();
         }
@@ -1284,7 +1284,7 @@ public class CSceneInGame : CSceneBase {
         }
 
         if (pParentTileEntity.OwnerJewelEntity == null) {
-            bResult = IsMoveAbleParentTileCheck(pParentTileEntity.ParentTiileEntity);
+            bResult = IsMoveAbleParentTileCheck(pParentTileEntity.ParentTileEntity);
         } else {
             bResult = false;
             if (pParentTileEntity.AreaIndex != CMapInfoManager.Get.CurrentStageData.m_nNowPlayBlock) {
@@ -1302,13 +1302,13 @@ public class CSceneInGame : CSceneBase {
 
     private CTileEntity IsMoveAbleNextDirectTileofCheckSide(CTileEntity pNowTileEntity, int nCheckLevel) {
         CTileEntity pMoveAbleTileEntity = null;
-        CTileEntity pNextTileEntity = pNowTileEntity.GetNextDirectTileEnitity(nCheckLevel);
+        CTileEntity pNextTileEntity = pNowTileEntity.GetNextDirectTileEntity(nCheckLevel);
         bool bEmptyStateResult = false;
         if (pNextTileEntity != null) {
             if (pNextTileEntity.OwnerJewelEntity != null) {
                 return null;
             }
-            if (IsMoveAbleObParentLine(pNextTileEntity.ParentTiileEntity)) {
+            if (IsMoveAbleObParentLine(pNextTileEntity.ParentTileEntity)) {
                 bEmptyStateResult = true;
             }
 
@@ -1323,7 +1323,7 @@ public class CSceneInGame : CSceneBase {
             }
         }
         if (pNextTileEntity != null && pNextTileEntity.IsActive && pNextTileEntity.OwnerJewelEntity == null) {
-            CTileEntity pAfterNextTileEntity = pNextTileEntity.GetNextDirectTileEnitity(0);
+            CTileEntity pAfterNextTileEntity = pNextTileEntity.GetNextDirectTileEntity(0);
             if (pAfterNextTileEntity != null && pAfterNextTileEntity.IsActive) {
                 if (pAfterNextTileEntity.OwnerJewelEntity != null && !pAfterNextTileEntity.OwnerJewelEntity.IsActive) {
                     pMoveAbleTileEntity = pNextTileEntity;
@@ -1441,7 +1441,7 @@ public class CSceneInGame : CSceneBase {
             CTileEntity pTargetTileEntity = null;
             int nValue = Random.Range(0, 100);
             if (nValue < 50) {
-                pTargetTileEntity = pNowTileEntity.GetNextDirectTileEnitity(1);
+                pTargetTileEntity = pNowTileEntity.GetNextDirectTileEntity(1);
                 if (pTargetTileEntity != null && pTargetTileEntity.IsActive && pTargetTileEntity.OwnerJewelEntity == null) {
                     if (pNowTileEntity.AreaIndex != pTargetTileEntity.AreaIndex) {
                         return null;
@@ -1457,7 +1457,7 @@ public class CSceneInGame : CSceneBase {
                 }
 
                 if (!bSuccess) {
-                    pTargetTileEntity = pNowTileEntity.GetNextDirectTileEnitity(2);
+                    pTargetTileEntity = pNowTileEntity.GetNextDirectTileEntity(2);
                     if (pTargetTileEntity != null && pTargetTileEntity.IsActive && pTargetTileEntity.OwnerJewelEntity == null) {
                         if (pNowTileEntity.AreaIndex != pTargetTileEntity.AreaIndex) {
                             return null;
@@ -1473,7 +1473,7 @@ public class CSceneInGame : CSceneBase {
                     }
                 }
             } else {
-                pTargetTileEntity = pNowTileEntity.GetNextDirectTileEnitity(2);
+                pTargetTileEntity = pNowTileEntity.GetNextDirectTileEntity(2);
                 if (pTargetTileEntity != null && pTargetTileEntity.IsActive && pTargetTileEntity.OwnerJewelEntity == null) {
                     if (pNowTileEntity.AreaIndex != pTargetTileEntity.AreaIndex) {
                         return null;
@@ -1487,7 +1487,7 @@ public class CSceneInGame : CSceneBase {
                         pMoveAbleTileEntity = pTargetTileEntity;
                     }
                 } else {
-                    pTargetTileEntity = pNowTileEntity.GetNextDirectTileEnitity(1);
+                    pTargetTileEntity = pNowTileEntity.GetNextDirectTileEntity(1);
                     if (pTargetTileEntity != null && pTargetTileEntity.IsActive && pTargetTileEntity.OwnerJewelEntity == null) {
                         if (pNowTileEntity.AreaIndex != pTargetTileEntity.AreaIndex) {
                             return null;
@@ -1662,7 +1662,7 @@ public class CSceneInGame : CSceneBase {
             return;
         }
 
-        if (CGameDataManager.Get.InGameRewardItem && !CTutorialManager.Get.TutorilalProgressState) {
+        if (CGameDataManager.Get.InGameRewardItem && !CTutorialManager.Get.TutorialProgressState) {
             return;
         }
 
@@ -1701,7 +1701,7 @@ public class CSceneInGame : CSceneBase {
         if (Input.GetMouseButtonDown(0)) {
             if (IsPicking()) {
                 int nTileIndex = GetTileIndex();
-                if ( CTutorialManager.Get.TutorilalProgressState ) {
+                if ( CTutorialManager.Get.TutorialProgressState ) {
                     if ( CTutorialManager.Get.NowTutorialGroupData.TutorialType == E_TutorialType.eMove
                         && CTutorialManager.Get.NowTutorialGroupData.MoveIndex != nTileIndex ) {
                         return;
@@ -1744,7 +1744,7 @@ public class CSceneInGame : CSceneBase {
                                 Update_SpecialChangeJewel();
                                 m_GameKeyState.Reset();
 
-                                if (CTutorialManager.Get.TutorilalProgressState) {
+                                if (CTutorialManager.Get.TutorialProgressState) {
                                     CTutorialManager.Get.SetNextTutorialProgress();
                                 }
                             }
@@ -2125,9 +2125,9 @@ public class CSceneInGame : CSceneBase {
         GameObject pEffect = m_pMainInGameUI.AddInGameEntityUI(E_EntityKind.eMainUIEffect, pCreateObject, Vector3.zero);
         CUISuccessEffect pCharacterEffect = pEffect.GetComponent<CUISuccessEffect>();
         if (nIndex == 0) {
-            pCharacterEffect.PlayChanracterAnimation(CharacterAnimationResult);
+            pCharacterEffect.PlayCharacterAnimation(CharacterAnimationResult);
 		} else {
-			pCharacterEffect.PlayChanracterAnimation();
+			pCharacterEffect.PlayCharacterAnimation();
 		}
     }
 
@@ -2217,7 +2217,7 @@ public class CSceneInGame : CSceneBase {
 
             CGameDataManager.Get.GameResult = true;
 
-            if (CTutorialManager.Get.TutorilalProgressState) {
+            if (CTutorialManager.Get.TutorialProgressState) {
                 CGameDataManager.Get.InGameRewardItem = false;
                 CStateManager.Get.OutState(E_PositionState.eNone);
             }
