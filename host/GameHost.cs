@@ -81,7 +81,7 @@ public class GameHost
     {
         if (CUIManager.Get == null || CUIManager.Get.m_pUiCamera == null) return null;
         foreach (GameObject root in Engine.SceneRoots)
-            foreach (CPickTille pick in root.GetComponentsInChildren<CPickTille>())
+            foreach (CPickTile pick in root.GetComponentsInChildren<CPickTile>())
                 if (pick.m_nTileIndex == nTile) return CUIManager.Get.m_pUiCamera.WorldToScreenPoint(pick.transform.position);
         return null;
     }

@@ -28,7 +28,7 @@ public abstract class ItemTest : InGameTest
     // a touch at the tile's pick collider, through the UI camera
     protected void Tap(int nTile)
     {
-        foreach (CPickTille pick in Hud.GetComponentsInChildren<CPickTille>())
+        foreach (CPickTile pick in Hud.GetComponentsInChildren<CPickTile>())
         {
             if (pick.m_nTileIndex != nTile) continue;
             Vector3 p = CUIManager.Get.m_pUiCamera.WorldToScreenPoint(pick.transform.position);

@@ -99,7 +99,7 @@ public enum E_EntityKind
 // Jewels 0..31: the stage gacha casts slot i to (E_EntityObjectType)i, so eJewel_1..6 = 0..5.
 // Obstacles = 50 + their map code ob_N, ordered by layer (the code compares them with < and >):
 // eNone (-1) and the jewels stay below every obstacle, `> 52` (CSceneInGame.CreateObstacle) lets
-// a fill floor go over the two floor kinds ob_1/ob_2 only, and `<= 100` (CUIIItemAnimation) holds
+// a fill floor go over the two floor kinds ob_1/ob_2 only, and `<= 100` (CUIItemAnimation) holds
 // for every obstacle.
 public enum E_EntityObjectType
 {

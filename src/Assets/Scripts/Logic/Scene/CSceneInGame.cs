@@ -805,11 +805,11 @@ public class CSceneInGame : CSceneBase {
 
     public int GetTileIndex() {
         int nTileIndex = 0;
-        CPickTille pPickTile = null;
+        CPickTile pPickTile = null;
 		Ray pRay = CUIManager.Get.m_pUiCamera.ScreenPointToRay(Input.mousePosition);
         if (Physics.Raycast(pRay, out m_pUIPickHit, 1000.0f, m_nUIPickMask, QueryTriggerInteraction.Ignore)) {
 			// 타일인덱스 획득
-            pPickTile = m_pUIPickHit.collider.GetComponent<CPickTille>();
+            pPickTile = m_pUIPickHit.collider.GetComponent<CPickTile>();
             nTileIndex = pPickTile.m_nTileIndex;
         }
         return nTileIndex;
@@ -1129,8 +1129,8 @@ public class CSceneInGame : CSceneBase {
         string effectPath = "ProjectData/UI/UIEntity/Effect/UIItemEffect";
         GameObject pCreateObject = (GameObject)Resources.Load(effectPath);
         GameObject pEffect = m_pMainInGameUI.AddInGameEntityUI(E_EntityKind.eEffect, pCreateObject, Vector3.zero);
-        CUIIItemAnimation pUiIItemAnimation = pEffect.GetComponent<CUIIItemAnimation>();
-        pUiIItemAnimation.PlayHammer(pTileEntity, m_nItemUseState, pTileEntity.AreaIndex, pTileEntity.TileIndex);
+        CUIItemAnimation pUiItemAnimation = pEffect.GetComponent<CUIItemAnimation>();
+        pUiItemAnimation.PlayHammer(pTileEntity, m_nItemUseState, pTileEntity.AreaIndex, pTileEntity.TileIndex);
         m_nItemUseState = -1;
     }
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class CUIIItemAnimation : MonoBehaviour
+public class CUIItemAnimation : MonoBehaviour
 {
     private System.Action m_pEventCallBack;
 
