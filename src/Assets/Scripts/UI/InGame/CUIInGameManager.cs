@@ -783,10 +783,10 @@ public sealed class CUIInGameManager : CUIBase
 	}
 
 	// 흭득한 오브젝트를 파괴 하는 조건을 가졌다면 실행
-	public void SetObstacleRemoveSuccessUICheck(bool bRevers = false)
+	public void SetObstacleRemoveSuccessUICheck(bool bReverse = false)
 	{
 		// 감소 모드가 아니라면 퀘스트 현재 값을 증가 시킴
-		if (!bRevers)
+		if (!bReverse)
 		{
 			CMapInfoManager.Get.m_pNowQuest.SuccessValue++;
 		}
@@ -794,7 +794,7 @@ public sealed class CUIInGameManager : CUIBase
 		foreach (var slot in m_listTargetSlot)
 		{
 			// 감소 모드라면 목표치도 증가 시켜준다
-			if (bRevers)
+			if (bReverse)
 			{
 				slot.MaxPointValue++;
 			}
